@@ -1,0 +1,878 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using Welririx.Core;
+using Welririx.Core.Business;
+using Welririx.Core.ConfigurationNew.Derived.CDR;
+using Welririx.Resources;
+using Welririx.UI.Web;
+using Welririx.UI.Web.Controls;
+using Welririx.UI.Web.Events;
+
+namespace Welririx.CDR
+{
+  /// <summary>
+  /// Base for applets that add, edit, delete or re-flag applicants on a CDR application. Selection
+  /// state (application and applicant component ids, transfer type, resp-account-holder mode) lives
+  /// in applet state so it survives round trips between modal views; CleanUpStateSettings must
+  /// clear every key saved here.
+  /// </summary>
+  public abstract class CDRChangeApplicantsAppletBase : ChildVisualApplet
+  {
+    protected string _ChangeApplicantURL = "";
+
+    protected CDRChangeApplicantsAppletBase()
+    {
+    }
+
+    protected const string Applicant = "Applicant";
+    protected const string SupervisorApproval = "SupervisorApproval";
+    private const string ChangeAccountTransferTransaction = "ChangeAcctXferTrns";
+    protected const string RespAccountHolderPropName = "RespAccountHolder";
+    protected const string ContactControlAppletMoniker = "Welririx.Resources.ContactControlApplet";
+    private const string ApplicationComponentCompListId = "ApplicationComponent";
+    private const string ApplicantComponentCompListId = "ApplicantComponent";
+    private const string ChangeRespAccountHolder = "ChangeRespAccountHolder";
+    private const string ChangePrimaryApplicant = "ChangePrimaryApplicant";
+    private const string RespAccountHolderFlagId = "RespAccountHolderFlagId";
+
+    public abstract Result OnCheckApplicantOk();
+
+    public abstract Result OnCheckApplicantCancel();
+
+    protected CDRRespAccountHolder RespAccountHolder
+    {
+      // The state key is the constant's text, not the property name, so CleanUpStateSettings
+      // clears it by that same string.
+      get => this.GetStateValue<CDRRespAccountHolder>("RespAccountHolderFlagId");
+      set => this.SaveStateValue("RespAccountHolderFlagId", (object) value);
+    }
+
+    protected CDRApplicantChangeAction ApplicantChangeAction
+    {
+      get => this.GetStateValue<CDRApplicantChangeAction>(nameof (ApplicantChangeAction));
+      set => this.SaveStateValue(nameof (ApplicantChangeAction), (object) value);
+    }
+
+    protected EventDelegate SetParentValues
+    {
+      get => this.GetStateValue<EventDelegate>(nameof (SetParentValues));
+      set => this.SaveStateValue(nameof (SetParentValues), (object) value);
+    }
+
+    protected string ApplicationComponentId
+    {
+      // Stored under "ApplicationComponent"; this id is looked up in CompList by every handler
+      // below, so it must be set before any of them run.
+      get => this.GetStateValue<string>("ApplicationComponent");
+      set => this.SaveStateValue("ApplicationComponent", (object) value);
+    }
+
+    protected string ApplicantComponentId
+    {
+      get => this.GetStateValue<string>("ApplicantComponent");
+      set => this.SaveStateValue("ApplicantComponent", (object) value);
+    }
+
+    /// <summary>
+    /// Every billing-related branch in this class is skipped when the "CDR Billing" server license
+    /// is absent, so without it applicants behave as plain contacts.
+    /// </summary>
+    protected bool HasCDRBillingLicense => this.CurrentUser.HasPurchasedServerLicense("CDR Billing");
+
+    protected BillingAccountChangeTransferType ChangeAccountTransferType
+    {
+      get => this.GetStateValue<BillingAccountChangeTransferType>("ChangeAcctXferTrns");
+      set => this.SaveStateValue("ChangeAcctXferTrns", (object) value);
+    }
+
+    public override Result InitView()
+    {
+      Result result = Result.Success;
+      result = base.InitView();
+      return result;
+    }
+
+    protected override void CleanUpStateSettings()
+    {
+      // Each key cleared here must match the key its property saves under; a mismatch leaves stale
+      // selection data for the next use of the applet.
+      this.ClearStateValue("SetParentValues");
+      this.ClearStateValue(nameof (ApplicantChangeAction));
+      this.ClearStateValue("ApplicationComponent");
+      this.ClearStateValue("ApplicantComponent");
+      this.ClearStateValue("ChangeAcctXferTrns");
+      this.ClearStateValue("RespAccountHolderFlagId");
+      base.CleanUpStateSettings();
+    }
+
+    protected override Result SetDefaultValues()
+    {
+      Result result = Result.Success;
+      Result defaultValues = base.SetDefaultValues();
+      if (this.CompList != null)
+        this.CompList.Clear();
+      // NotSet makes SetRespAccountHolderCheckBoxProperties copy the mode from the application
+      // type on the next call; any other value here would be kept instead.
+      this.RespAccountHolder = CDRRespAccountHolder.NotSet;
+      return defaultValues;
+    }
+
+    protected override Result InitialLoad()
+    {
+      Result result = Result.Success;
+      Result val = result + base.InitialLoad();
+      return val;
+    }
+
+    /// <summary>
+    /// Keeps at most one primary applicant and at most one responsible account holder: when the
+    /// given applicant holds a flag, every other applicant in ContactLinks loses it. The given
+    /// applicant is matched with CompareApplicant, so it keeps its own flags. Always returns
+    /// Success.
+    /// </summary>
+    protected virtual Result CheckOtherPrimaryAccountHolders(
+      ICommonApplication application,
+      ICommonApplicant applicant)
+    {
+      Result success = Result.Success;
+      if (applicant.IsPrimary)
+      {
+        IEnumerable<ICommonApplicant> cast = ((IEnumerable) application.ContactLinks).Cast<ICommonApplicant>();
+        foreach (ICommonApplicant commonApplicant in cast.Where<ICommonApplicant>(x => x.IsPrimary && !x.CompareApplicant(applicant)))
+          commonApplicant.IsPrimary = false;
+      }
+      if (applicant.IsRespAccountHolder)
+      {
+        IEnumerable<ICommonApplicant> cast = ((IEnumerable) application.ContactLinks).Cast<ICommonApplicant>();
+        foreach (ICommonApplicant commonApplicant in cast.Where<ICommonApplicant>(x => x.IsRespAccountHolder && !x.CompareApplicant(applicant)))
+          commonApplicant.IsRespAccountHolder = false;
+      }
+      return success;
+    }
+
+    protected virtual Result CloseAndSave(string rule)
+    {
+      return this.CloseModalView(rule, (object) true, (object) false);
+    }
+
+    protected virtual Result CloseAndCancel() => this.CloseWindow();
+
+    protected virtual Result ChangeAccount(Result res) => res;
+
+    public virtual Result ChangeAccount() => Result.Success;
+
+    public virtual void HandleUnpaidFees(string msg)
+    {
+      this.OpenMessageBox(msg, CmdShowMessageBox.MessageBoxType.Error);
+    }
+
+    protected virtual void HandleUnpaidFees(ICommonApplication application, Result res)
+    {
+      this.OpenMessageBox(this.GetValidationMessage(application, res), CmdShowMessageBox.MessageBoxType.Error);
+    }
+
+    /// <summary>
+    /// Shows the responsible-account-holder check box according to the application type's settings.
+    /// Nothing changes when the type is null or the billing license is missing.
+    /// </summary>
+    protected virtual Result SetRespAccountHolderCheckBoxProperties(
+      ICommonApplicationType applicationType,
+      string respAccountHolderCBCtrlId)
+    {
+      Result result = Result.Success;
+      bool hide = false;
+      bool addBuiltinAccountAsync = false;
+      if (applicationType != null && this.HasCDRBillingLicense)
+      {
+        // Only the first call fills the mode from the type; later calls keep whatever the user or
+        // SetDefaultValues left.
+        if (this.RespAccountHolder == CDRRespAccountHolder.NotSet)
+          this.RespAccountHolder = applicationType.RespAccountHolder;
+        result = CDRUtils.GetRespAccountSettings(applicationType, ref hide, ref addBuiltinAccountAsync);
+        if (result.IsSuccess)
+        {
+          CheckBox control = this.FindControl<CheckBox>(this.GetDecoratedName(respAccountHolderCBCtrlId));
+          // The value named hide is assigned directly to IsVisible, so true from
+          // GetRespAccountSettings shows the check box.
+          if (control != null)
+            control.IsVisible = hide;
+          else
+            result += this.SetControlAttribute(this.GetDecoratedName(respAccountHolderCBCtrlId), "visible", (object) hide);
+        }
+      }
+      return result;
+    }
+
+    protected virtual Result ShowHideRespAccountHolderGridColumn(
+      GridState gridState,
+      ICommonApplicationType applicationType,
+      string primaryApplicantGridColumnId,
+      string respAcctHoldGridColumnId)
+    {
+      Result result = Result.Success;
+      bool hide = false;
+      bool addBuiltinAccountAsync = false;
+      if (this.HasCDRBillingLicense && applicationType != null && gridState != null)
+      {
+        result = CDRUtils.GetRespAccountSettings(applicationType, ref hide, ref addBuiltinAccountAsync);
+        if (result.IsSuccess)
+        {
+          GridColumn gridColumn = gridState.Columns[(object) gridState.GetColumnIndex(respAcctHoldGridColumnId, false)];
+          if (gridColumn != null)
+          {
+            // HideAlways is the inverse of the flag, matching the visibility rule used for the
+            // check box above.
+            gridColumn.HideAlways = !hide;
+            // The grid column flag alone only changes server state; this command pushes the
+            // visibility change to the browser.
+            this.Page.AddCommand((Command) new CmdChangeGridColumnVisibility(this.GetDecoratedName(gridState.ID), gridColumn.ID, gridColumn.HideAlways));
+          }
+          gridState.Refresh(true);
+        }
+      }
+      return result;
+    }
+
+    /// <summary>
+    /// Runs after the contact child applet returns: copies its key into the bound property, then
+    /// continues only for a saved contact, that is one with ContactKey greater than 1.
+    /// </summary>
+    protected virtual Result CheckContinue(IContact contact)
+    {
+      Result result = Result.Success;
+      if (this.ChildDelegates.Count > 0)
+      {
+        VisualDelegate visualDelegate = this.FindChild("Welririx.Resources.ContactControlApplet");
+        if (visualDelegate != null && visualDelegate.Moniker.CompareTo("Welririx.Resources.ContactControlApplet") == 0)
+        {
+          if (visualDelegate.Bind != null && visualDelegate.Bind.Length > 0)
+            this.SetComponentProperty(visualDelegate.Bind, (object) this.GetDelegateProperty(visualDelegate, "PrimaryKey"));
+          if (((IContactBase) contact).ContactKey > 1)
+          {
+            string changeMode = (string) this.GetStateValue("ChangeMode");
+            // "Single" change mode validates this one application and, on failure, closes with
+            // Finish false; any other mode, including no mode, updates the applicant across
+            // applications.
+            if (changeMode != null && changeMode.CompareTo("Single") == 0)
+            {
+              result = this.CheckBeforeAddOrUpdate();
+              if (!result.IsSuccess)
+              {
+                this.SaveStateValue("Finish", (object) false);
+                result = this.CloseModalView("OnApplicantInfoSave", (object) false, (object) false);
+              }
+            }
+            else
+              result = this.ChangeApplicantInfoForApplications();
+          }
+        }
+      }
+      return result;
+    }
+
+    /// <summary>
+    /// Returns an empty string for any code other than the unpaid-fee and deposit-balance codes, so
+    /// callers must handle an empty message.
+    /// </summary>
+    protected virtual string BeforeAddUpdateConditionFailureMsg(Result result)
+    {
+      string str = string.Empty;
+      // Resource names are looked up against the base type, so subclasses share one resource set.
+      if (result.Code == 2290998L)
+        str = this.LoadLocalString("CannotChangeAcctUnpaidFeesMsg", this.GetType().BaseType);
+      else if (result.Code == 2290997L)
+        str = this.LoadLocalString("CannotChangeAcctDepositBalanceMsg", this.GetType().BaseType);
+      return str;
+    }
+
+    /// <summary>
+    /// Runs OnValidate on the first contact child applet only, then stops. The key is copied back
+    /// only when validation neither failed nor warned. With no such child the result stays Success.
+    /// </summary>
+    protected virtual Result ValidateContact()
+    {
+      Result result1 = Result.Success;
+      if (this.ChildDelegates.Count > 0)
+      {
+        foreach (VisualDelegate childDelegate in this.ChildDelegates)
+        {
+          if (childDelegate != null && childDelegate.Moniker.CompareTo("Welririx.Resources.ContactControlApplet") == 0)
+          {
+            result1 = VisualApplet.CallEventProc(childDelegate.AppletID, childDelegate.Moniker, "OnValidate", this.VContext.Data, (string) null, this.VContext.Page, (EventDelegate) null);
+            if (!result1.HasFailed && result1.Severity != ResultSeverity.Warning && childDelegate.Bind != null && childDelegate.Bind.Length > 0)
+              this.SetComponentProperty(childDelegate.Bind, (object) this.GetDelegateProperty(childDelegate, "PrimaryKey"));
+            break;
+          }
+        }
+      }
+      return result1;
+    }
+
+    /// <summary>
+    /// Maps known result codes to localized text; for any other code the result's own message is
+    /// shown.
+    /// </summary>
+    protected string GetValidationMessage(ICommonApplication application, Result res)
+    {
+      string validationMessage = string.Empty;
+      switch (res.Code)
+      {
+        case 2029L:
+          validationMessage = this.LoadLocalString("ApplicantExpired", this.GetType().BaseType);
+          break;
+        case 2290970L:
+          validationMessage = this.LoadLocalString("CannotChangeAcctPartialPaidFeesMsg", this.GetType().BaseType);
+          break;
+        case 2290972L:
+          this.LoadStringFromResourceFile(ref validationMessage, "APPLICANTAccountChangeSetupError", this.GetType().BaseType.Namespace);
+          break;
+        case 2290976L:
+          validationMessage = this.LoadLocalString("MsgDuplicateApplicant", this.GetType().BaseType);
+          break;
+        case 2290977L:
+          this.LoadStringFromResourceFile(ref validationMessage, "CannotUpdateResponsibleToNonResponsibleAccountHolder", this.GetType().BaseType.Namespace);
+          // The message has a format placeholder filled with the word for the product family, so
+          // the text names the item correctly.
+          validationMessage = this.ReplaceTokenInMessage(((IApplicationBase) application.Application).CDRProductFamily, validationMessage);
+          break;
+        case 2290978L:
+          this.LoadStringFromResourceFile(ref validationMessage, "CannotUpdatePrimaryToNonPrimaryApplicant", this.GetType().BaseType.Namespace);
+          break;
+        case 2290979L:
+          this.LoadStringFromResourceFile(ref validationMessage, "CannotDeleteRespAccountHolder", this.GetType().BaseType.Namespace);
+          break;
+        case 2290980L:
+          this.LoadStringFromResourceFile(ref validationMessage, "CannotDeletePrimaryApplicant", this.GetType().BaseType.Namespace);
+          break;
+        case 2290989L:
+          validationMessage = this.LoadLocalString("ACCOUNTIdentityValFailed", this.GetType().BaseType);
+          break;
+        case 2290990L:
+          validationMessage = this.LoadLocalString("ACCOUNTLocValFailed", this.GetType().BaseType);
+          break;
+        case 2290991L:
+          validationMessage = this.LoadLocalString("ACCOUNTAutoValFailed", this.GetType().BaseType);
+          break;
+        case 2290997L:
+          this.LoadStringFromResourceFile(ref validationMessage, "CannotChangeAcctDepositBalanceMsg", this.GetType().BaseType.Namespace);
+          break;
+        case 2290998L:
+          this.LoadStringFromResourceFile(ref validationMessage, "CannotChangeAcctUnpaidFeesMsg", this.GetType().BaseType.Namespace);
+          break;
+        default:
+          validationMessage = res.Message;
+          break;
+      }
+      return validationMessage;
+    }
+
+    /// <summary>
+    /// Writes the edited applicant into the application's contact links inside one transaction. A
+    /// key greater than 1 marks an existing link, which is removed first and then updated; any
+    /// other key adds a new link. Any failure before commit rolls back.
+    /// </summary>
+    protected virtual Result AddOrUpdateContactLinkInformation()
+    {
+      Result customError = Result.Success;
+      ICommonApplication byId = this.CompList.GetById<ICommonApplication>(this.ApplicationComponentId);
+      ICommonApplicant applicant = this.CompList.GetById<ICommonApplicant>(this.ApplicantComponentId);
+      if (applicant != null && byId != null)
+      {
+        customError = ((IComponent) byId).BeginTransaction("Update CDR Application");
+        if (customError.IsSuccess)
+        {
+          customError = this.CheckOtherPrimaryAccountHolders(byId, applicant);
+          if (customError.IsSuccess)
+          {
+            if ((int) ((IComponent) applicant).PrimaryKey > 1)
+              customError = byId.ContactLinks.RemoveByKey(((IComponent) applicant).PrimaryKey);
+            customError = ((IComponent) byId.ContactLinks).Update();
+          }
+          if (customError.IsSuccess)
+          {
+            if ((int) ((IComponent) applicant).PrimaryKey > 1)
+            {
+              customError = byId.UpdateContactLink(applicant);
+            }
+            else
+            {
+              ((IComponent) applicant.CommonApplication).PrimaryKey = ((IComponent) byId).PrimaryKey;
+              ((IComponent) applicant.CommonApplication).LoadByKey();
+              customError = byId.AddContactLink(applicant, false);
+            }
+          }
+          if (customError.IsSuccess)
+          {
+            customError = ((IComponent) byId).CommitTransaction("Update CDR Application");
+            if (customError.IsSuccess)
+            {
+              customError = ((IComponent) byId).LoadByKey();
+              // After commit the applicant is replaced with a fresh component bound to the
+              // reloaded application, so a later save starts from an empty applicant.
+              applicant = (ICommonApplicant) this.NewComponent(((IReadOnlyComponent) applicant).MonikerName);
+              applicant.CommonApplication = byId;
+            }
+          }
+          else
+            customError += ((IComponent) byId).RollBackTransaction("Update CDR Application");
+        }
+      }
+      return customError;
+    }
+
+    /// <summary>
+    /// Approval is needed only for fee-transaction transfers, and config can waive it per product
+    /// family. When the config is missing, approval stays required.
+    /// </summary>
+    protected virtual bool TransferRequiresApproval()
+    {
+      bool isApprovalRequired = false;
+      ICommonApplication byId = this.CompList.GetById<ICommonApplication>(this.ApplicationComponentId);
+      if (this.ChangeAccountTransferType == BillingAccountChangeTransferType.TransferFeeTransactions)
+      {
+        isApprovalRequired = true;
+        CDRConfig config = (CDRConfig) Welririx.Core.ServerApplication.ConfigContext.GetConfig("CDR");
+        if (config != null && !config.TransferAllAccountRequiresApproval(((IApplicationBase) byId.Application).CDRProductFamily))
+          isApprovalRequired = false;
+      }
+      return isApprovalRequired;
+    }
+
+    protected virtual Result CheckBeforeAddOrUpdate() => Result.Success;
+
+    protected virtual Result ChangeApplicantInfoForApplications() => Result.Success;
+
+    protected virtual string GetConfirmApplicantChangeWindowTitle(long changeApplicantCode)
+    {
+      string title = string.Empty;
+      switch (changeApplicantCode)
+      {
+        // Both responsible-account-holder codes share one title; unknown codes give an empty
+        // title.
+        case 2290981L:
+        case 2290982L:
+          title = this.LoadLocalString("ChangeRespAccountHolder", this.GetType().BaseType);
+          break;
+        case 2290983L:
+          title = this.LoadLocalString("ChangePrimaryApplicant", this.GetType().BaseType);
+          break;
+      }
+      return title;
+    }
+
+    /// <summary>
+    /// Page navigation is a Stack in state under pageNav; nothing is pushed when no stack exists.
+    /// </summary>
+    protected void AddCurrentPage(string pageNav, string currentPageUrl)
+    {
+      if (!(this.GetStateValue(pageNav) is Stack stateValue))
+        return;
+      stateValue.Push((object) currentPageUrl);
+    }
+
+    protected string GetPreviousPage(string pageNav)
+    {
+      string previousPage = string.Empty;
+      if (this.GetStateValue(pageNav) is Stack stateValue)
+      {
+        // Pops the current page and peeks at the one below. A stack holding only one entry throws
+        // on Peek.
+        stateValue.Pop();
+        previousPage = (string) stateValue.Peek();
+      }
+      return previousPage;
+    }
+
+    protected string GetCurrentPage(string pageNav)
+    {
+      string currentPage = string.Empty;
+      if (this.GetStateValue(pageNav) is Stack stateValue)
+        currentPage = (string) stateValue.Peek();
+      return currentPage;
+    }
+
+    public virtual Result OnPrimaryCheckYesClick(
+      ICommonApplication application,
+      ICommonApplicant applicantToUpdate)
+    {
+      Result result1 = Result.Success;
+      ICommonApplicant primaryApplicant = (ICommonApplicant) null;
+      // When the new primary is also the account holder, billing is set first, and any failure
+      // there stops the primary switch.
+      if (applicantToUpdate.IsRespAccountHolder && this.HasCDRBillingLicense)
+        result1 = this.OnRespAccountCheckYesClick(application, applicantToUpdate, application.CommonApplicationType.AccountType);
+      if (result1.IsSuccess)
+      {
+        result1 += application.GetPrimaryApplicant(ref primaryApplicant);
+        // NoDataFound means no current primary, so no flags are cleared.
+        if (result1.IsSuccess && !result1.IsNoDataFound)
+        {
+          primaryApplicant.IsPrimary = false;
+          // In Single mode the primary and the account holder are one person, so the old primary
+          // loses both flags.
+          if (this.RespAccountHolder == CDRRespAccountHolder.Single)
+            primaryApplicant.IsRespAccountHolder = false;
+        }
+      }
+      return result1;
+    }
+
+    public virtual Result OnPrimaryCheckNoClick(ICommonApplicant applicant)
+    {
+      Result result = Result.Success;
+      applicant.IsPrimary = false;
+      return result;
+    }
+
+    /// <summary>
+    /// Saves the link first; the billing account key is changed only after a successful save.
+    /// </summary>
+    protected virtual Result ChangeAccountAndUpdate(
+      ICommonApplication application,
+      ICommonApplicant applicant)
+    {
+      Result result = Result.Success;
+      Result customError = this.AddOrUpdateContactLinkInformation();
+      if (customError.IsSuccess)
+        customError = this.UpdateAccountKey(application);
+      return customError;
+    }
+
+    public virtual Result OnRespAccountCheckYesClick(
+      ICommonApplication application,
+      ICommonApplicant applicant,
+      short accountType)
+    {
+      Result result = Result.Success;
+      Result customError = CDRUtils.SetRespAccountHolder(application, applicant, accountType);
+      return customError;
+    }
+
+    public virtual Result OnRespAccountCheckNoClick(ICommonApplicant applicant)
+    {
+      Result result = Result.Success;
+      applicant.IsRespAccountHolder = false;
+      return result;
+    }
+
+    protected virtual Result OnCheckApplicantOk(
+      ICommonApplication application,
+      ICommonApplicant applicant,
+      short accountType)
+    {
+      Result result = Result.Success;
+      Result customError = this.OnPrimaryCheckYesClick(application, applicant);
+      return customError;
+    }
+
+    protected virtual Result OnCheckApplicantCancel(ICommonApplicant applicant)
+    {
+      Result result = Result.Success;
+      applicant.IsRespAccountHolder = false;
+      applicant.IsPrimary = false;
+      this.CloseAndCancel();
+      return Result.Success;
+    }
+
+    /// <summary>
+    /// Deletes the grid's deleted rows from the collection and the store. It stops at the first
+    /// missing row or failure, and refuses the responsible account holder under billing. The grid
+    /// is refreshed in every case, and that result is added.
+    /// </summary>
+    public virtual Result DeleteApplicants<C>(C applicants, string gridId) where C : IComponentCollection
+    {
+      Result result = Result.Success;
+      try
+      {
+        GridState controlValContaining = this.GetControlValContaining<GridState>(gridId);
+        if (controlValContaining != null)
+        {
+          IComponent component;
+          foreach (int deletedKey in controlValContaining.DeletedKeys)
+          {
+            component = (IComponent) null;
+            result = applicants.FindByKey<IComponent>((object) deletedKey, ref component);
+            if (!result.IsSuccess || result.IsNoDataFound)
+              break;
+            if (this.HasCDRBillingLicense && ((ICommonApplicant) component).IsRespAccountHolder)
+            {
+              result = new Result(2290979L, ResultSeverity.ERROR, "The responsible account holder cannot be deleted");
+              break;
+            }
+            result = applicants.Remove(component);
+            if (!result.IsSuccess)
+              break;
+            result = component.Delete();
+            if (!result.IsSuccess)
+              break;
+          }
+          result += controlValContaining.Refresh(true);
+        }
+      }
+      catch (Exception ex)
+      {
+        result = new Result(-1L, ResultSeverity.Exception, ex);
+      }
+      return result;
+    }
+
+    /// <summary>
+    /// Removes the rows from the collection only; nothing is deleted from the store here.
+    /// </summary>
+    public virtual Result OnDeleteApplicant<C>(C applicants, string gridId) where C : IComponentCollection
+    {
+      Result result = Result.Success;
+      try
+      {
+        GridState controlValContaining = this.GetControlValContaining<GridState>(gridId);
+        if (controlValContaining != null)
+        {
+          foreach (int deletedKey in controlValContaining.DeletedKeys)
+          {
+            result = applicants.RemoveByKey((object) deletedKey);
+            if (!result.IsSuccess)
+              break;
+          }
+          result += controlValContaining.Refresh(true);
+        }
+      }
+      catch (Exception ex)
+      {
+        result = new Result(-1L, ResultSeverity.Exception, ex);
+      }
+      return result;
+    }
+
+    private void OpenChangeBillAccountApprovalWindow()
+    {
+      ICommonApplication byId = (ICommonApplication) this.CompList.GetByID(this.ApplicationComponentId);
+      // Checks the chosen transfer type before approval. Only the partial-paid-fees code produces
+      // a message; other failures close nothing.
+      Result result = byId.Application.CheckBeforeChangingBillingAccount(this.ChangeAccountTransferType);
+      if (result.IsSuccess)
+      {
+        this.CloseModalView("OpenChangeBillAccountApproval");
+        return;
+      }
+      if (result.Code == 2290970L)
+        this.CloseModalView("HandleUnpaidFees", (object) this.GetValidationMessage(byId, result));
+    }
+
+    public virtual void OnTransferFeeTransactionsOption()
+    {
+      this.ChangeAccountTransferType = BillingAccountChangeTransferType.TransferFeeTransactions;
+      this.OpenChangeBillAccountApprovalWindow();
+    }
+
+    public virtual void OnChangeAccountOnlyOption()
+    {
+      this.ChangeAccountTransferType = BillingAccountChangeTransferType.WithResetFeeTransBalance;
+      this.OpenChangeBillAccountApprovalWindow();
+    }
+
+    public virtual void OnTransferUnpaidBalancesOption()
+    {
+      this.ChangeAccountTransferType = BillingAccountChangeTransferType.TransferDepositBalances;
+      this.OpenChangeBillAccountApprovalWindow();
+    }
+
+    /// <summary>
+    /// Edits the applicant in memory only: replaces or adds it in ContactLinks, renumbers keys,
+    /// then notifies the parent through SetParentValues, which must be set.
+    /// </summary>
+    protected virtual Result ApplicantEditSave(bool Edit)
+    {
+      ICommonApplication byId = this.CompList.GetById<ICommonApplication>(this.ApplicationComponentId);
+      ICommonApplicant applicant = this.CompList.GetById<ICommonApplicant>(this.ApplicantComponentId);
+      Result val = Result.Success;
+      applicant.CommonApplication = byId;
+      val = ((IComponent) applicant.CommonApplication.CommonApplicationType).LoadByKey();
+      if (val.IsSuccess)
+        val = this.CheckOtherPrimaryAccountHolders(byId, applicant);
+      if (Edit && val.IsSuccess)
+        val = byId.ContactLinks.RemoveByKey(((IComponent) applicant).PrimaryKey);
+      if (val.IsSuccess)
+        val = byId.ContactLinks.Add((IComponent) applicant);
+      if (val.IsSuccess)
+      {
+        // Renumbering keeps every in-memory key above 1, so unsaved rows stay distinct and are not
+        // taken as the key of a new row.
+        this.MakeKey(byId.ContactLinks);
+        val = this.SetParentValues();
+      }
+      if (val.IsSuccess)
+        val += this.CloseModalView(true, (object) false);
+      return val;
+    }
+
+    protected virtual Result PrimaryCheckYesClickHandler()
+    {
+      Result result = Result.Success;
+      try
+      {
+        ICommonApplication byId = this.CompList.GetById<ICommonApplication>(this.ApplicationComponentId);
+        ICommonApplicant applicantToUpdate = this.CompList.GetById<ICommonApplicant>(this.ApplicantComponentId);
+        result = this.OnPrimaryCheckYesClick(byId, applicantToUpdate);
+        // Warning means the account changed; with fees present the user picks a transfer option,
+        // otherwise the page reloads. Other severities leave the result unchanged.
+        switch (result.Severity)
+        {
+          case ResultSeverity.Warning:
+            if (((ICollection) ((IApplicationBase) byId.Application).Fees).Count > 0)
+              result = this.CloseModalView("ChangeAccount");
+            else
+              result = this.CloseModalView("OnCloseAndReload", (object) true);
+            break;
+          case ResultSeverity.Info:
+            result = this.CloseModalView("OnCloseAndReload", (object) true);
+            break;
+          case ResultSeverity.ERROR:
+            result = this.CloseModalView("HandleUnpaidFees", (object) this.GetValidationMessage(byId, result));
+            break;
+        }
+      }
+      catch (Exception ex)
+      {
+        result = new Result(-1L, ResultSeverity.Exception, ex);
+      }
+      return result;
+    }
+
+    protected virtual Result RespAccountCheckYesClickHandler()
+    {
+      Result result = Result.Success;
+      ICommonApplication byId = this.CompList.GetById<ICommonApplication>(this.ApplicationComponentId);
+      ICommonApplicant applicant = this.CompList.GetById<ICommonApplicant>(this.ApplicantComponentId);
+      result = this.OnRespAccountCheckYesClick(byId, applicant, byId.CommonApplicationType.AccountType);
+      switch (result.Severity)
+      {
+        case ResultSeverity.Warning:
+          if (((ICollection) ((IApplicationBase) byId.Application).Fees).Count > 0)
+            result = this.CloseModalView("ChangeAccount");
+          else
+            result = this.CloseModalView("OnCloseAndReload", (object) true);
+          break;
+        case ResultSeverity.Info:
+          result = this.CloseModalView("OnCloseAndReload", (object) false);
+          break;
+        case ResultSeverity.ERROR:
+          result = this.CloseModalView("HandleUnpaidFees", (object) this.GetValidationMessage(byId, result));
+          break;
+      }
+      return result;
+    }
+
+    protected virtual Result CheckApplicantOkHandler()
+    {
+      Result result = Result.Success;
+      ICommonApplication byId = this.CompList.GetById<ICommonApplication>(this.ApplicationComponentId);
+      ICommonApplicant applicant = this.CompList.GetById<ICommonApplicant>(this.ApplicantComponentId);
+      result = this.OnCheckApplicantOk(byId, applicant, byId.CommonApplicationType.AccountType);
+      switch (result.Severity)
+      {
+        case ResultSeverity.Warning:
+          if (((ICollection) ((IApplicationBase) byId.Application).Fees).Count > 0)
+            result = this.CloseModalView("ChangeAccount");
+          else
+            result = this.CloseModalView("OnCloseAndReload", (object) true);
+          break;
+        case ResultSeverity.Info:
+          result = this.CloseModalView("OnCloseAndReload", (object) false);
+          break;
+        case ResultSeverity.ERROR:
+          result = this.CloseModalView("HandleUnpaidFees", (object) this.GetValidationMessage(byId, result));
+          break;
+      }
+      return result;
+    }
+
+    public virtual void OnChangeAction()
+    {
+      if (!this.HasCDRBillingLicense)
+        return;
+      if (this.GetControlValContaining<string>(this.VContext.SourceID) == "Remove")
+        this.SetControlAttribute(this.GetDecoratedName("cbRespAccountHolder"), "visible", (object) "false");
+      else
+        this.SetControlAttribute(this.GetDecoratedName("cbRespAccountHolder"), "visible", (object) "true");
+    }
+
+    /// <summary>
+    /// Picks the noun for the product family. An unlisted family yields an empty string in the
+    /// message.
+    /// </summary>
+    private string ReplaceTokenInMessage(CDRProductFamily productFamily, string message)
+    {
+      string str = string.Empty;
+      switch (productFamily)
+      {
+        case CDRProductFamily.Permit:
+        case CDRProductFamily.Project:
+        case CDRProductFamily.Admin:
+        case CDRProductFamily.Business:
+          str = this.LoadLocalString("Application", this.GetType().BaseType);
+          break;
+        case CDRProductFamily.Case:
+          str = this.LoadLocalString("Case", this.GetType().BaseType);
+          break;
+        case CDRProductFamily.License:
+        case CDRProductFamily.Rental:
+          str = this.LoadLocalString("License", this.GetType().BaseType);
+          break;
+      }
+      return string.Format(message, (object) str);
+    }
+
+    public Result UpdateAccountKey(ICommonApplication application)
+    {
+      Result customError = Result.Success;
+      if (this.HasCDRBillingLicense)
+      {
+        customError = ((IComponent) application).LoadByKey();
+        // Sets the active billing account only when the application loaded. Update runs even after
+        // a failed load, and its result replaces any earlier result.
+        if (customError.IsSuccess && !customError.IsNoDataFound)
+          customError = application.Application.SetActiveBillingAccount(application);
+        customError = ((IComponent) application.Application).Update();
+      }
+      return customError;
+    }
+
+    /// <summary>
+    /// Keys start at 2; for example three applicants get 2, 3 and 4, so key 1 is never used.
+    /// </summary>
+    private void MakeKey(IComponentCollection applicants)
+    {
+      int num = 1;
+      foreach (ICommonApplicant applicant in (IEnumerable) applicants)
+      {
+        ++num;
+        ((IComponent) applicant).PrimaryKey = (object) num;
+      }
+    }
+
+    protected virtual Result ValidateApplicant(ICommonApplication application, ICommonApplicant applicant)
+    {
+      Result customError = Result.Success;
+      // In Single mode the primary and account-holder flags must both be set or both be clear.
+      if (application.CommonApplicationType.RespAccountHolder == CDRRespAccountHolder.Single && this.HasCDRBillingLicense && (!applicant.IsPrimary && applicant.IsRespAccountHolder || applicant.IsPrimary && !applicant.IsRespAccountHolder))
+        customError = new Result(2290981L, ResultSeverity.ERROR, "Primary/Account Holder setup validation error");
+      if (customError.IsSuccess)
+      {
+        IEnumerable<ICommonApplicant> cast = ((IEnumerable) application.ContactLinks).Cast<ICommonApplicant>();
+        // Any existing link that matches the applicant counts as a duplicate, including the
+        // applicant's own link.
+        ICommonApplicant commonApplicant = cast.FirstOrDefault<ICommonApplicant>(x => x.CompareApplicant(applicant));
+        if (commonApplicant != null)
+          customError = new Result(2290976L, ResultSeverity.ERROR, "Duplicate contact");
+      }
+      return customError;
+    }
+
+    public struct ResultCodesApplet
+    {
+      public static long NULLComponent;
+    }
+  }
+}

@@ -1,0 +1,49 @@
+using System;
+using System.ComponentModel;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.HtmlControls;
+
+using Welririx.Core;
+using Welririx.Core.Business;
+using Welririx.Core.Converters;
+using Welririx.Core.Data;
+using Welririx.Core.Data.Connection;
+using Welririx.Core.Util.TableParser;
+using Welririx.Framework;
+using Welririx.UI.Web;
+using Welririx.UI.Web.Controls;
+
+namespace Welririx.CDR
+{
+	/// <summary>
+	/// Code-behind for the outsourced plan copy change page; it only wires Page_Load, which is
+	/// empty.
+	/// </summary>
+	public class PlanCopyOutsourceChange : Welririx.UI.Web.Controls.Page
+	{
+		private void Page_Load(object sender, System.EventArgs e)
+		{
+		}
+
+		#region Web Form Designer generated code
+		override protected void OnInit(EventArgs e)
+		{
+			//
+			// CODEGEN: This call is required by the ASP.NET Web Form Designer.
+			//
+			InitializeComponent();
+			base.OnInit(e);
+		}
+		
+		/// <summary>
+		///		Required method for Designer support - do not modify
+		///		the contents of this method with the code editor.
+		/// </summary>
+		private void InitializeComponent()
+		{    
+			this.Load += new System.EventHandler(this.Page_Load);
+		}
+		#endregion
+	}
+}
