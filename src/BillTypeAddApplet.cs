@@ -5,7 +5,6 @@ using Welririx.UI.Web.Controls;
 using Welririx.UI.Web.Events;
 using Welririx.UI.Web.Sessions;
 using Welririx.Core;
-using Welririx.Core.DataServices;
 using Welririx.Core.Data;
 using Welririx.Core.Business;
 using Welririx.Core.AccessControl;

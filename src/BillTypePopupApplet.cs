@@ -11,7 +11,6 @@ using Welririx.Core.Bulk;
 using Welririx.Core.Business;
 using Welririx.Core.Collections;
 using Welririx.Core.Data;
-using Welririx.Core.DataServices;
 using Welririx.Core.Reflection;
 using Welririx.Core.Validation;
 using Welririx.MetaData;
@@ -105,7 +104,7 @@ namespace Welririx.CDR
 
                 // The nested group is joined to the other criteria with And, so the expiry test
                 // applies on top of the family filter.
-                wheres.Add(new IDOpNestCollection(orWheres, Concatinator.And, Concatinator.None));
+                wheres.Add(new IDOpNestCollection(orWheres, Concatinator.Or, Concatinator.And));
 
                 result = base.PerformSearch(wheres, substitute);
             }

@@ -7,7 +7,6 @@ using Welririx.Common;
 using Welririx.Core;
 using Welririx.Core.AccessControl;
 using Welririx.Core.Data;
-using Welririx.Core.DataServices;
 using Welririx.MetaData;
 using Welririx.UI.Web;
 using Welririx.UI.Web.Controls;

@@ -1,0 +1,14 @@
+// Part of the replacement of the platform, written from its callers.
+// Namespaces the product's files import without using a type of them; each needs one type to
+// exist for the using line to compile.
+namespace Welririx.Common { internal static class NamespaceMarker { } }
+namespace Welririx.Components.Address { internal static class NamespaceMarker { } }
+namespace Welririx.Core.Bulk { internal static class NamespaceMarker { } }
+namespace Welririx.Core.Collections { internal static class NamespaceMarker { } }
+namespace Welririx.Core.Reflection { internal static class NamespaceMarker { } }
+namespace Welririx.Core.Validation { internal static class NamespaceMarker { } }
+namespace Welririx.MetaData { internal static class NamespaceMarker { } }
+namespace Welririx.ObjectAttributes { internal static class NamespaceMarker { } }
+namespace Welririx.UI.Web.Sessions { internal static class NamespaceMarker { } }
+namespace Welririx.UI.Web.XMLFeedBacks { internal static class NamespaceMarker { } }
+namespace Welririx.Users.NET { internal static class NamespaceMarker { } }

@@ -1,0 +1,41 @@
+// Part of the replacement of the platform, written from its callers.
+using System.Collections;
+using Welririx.Core.AccessControl;
+using Welririx.Core.Data;
+
+namespace Welririx.Core.Business
+{
+    /// <summary>
+    /// A business object: one row of one table, addressed by its moniker "Welririx.Family.Table".
+    /// </summary>
+    public interface IComponent
+    {
+        string MonikerName { get; }
+        object PrimaryKey { get; }
+        IAccessUser UserInfo { get; }
+        object GetProperty(string path);
+        T GetProperty<T>(string path);
+        Result SetProperty(string name, object value);
+        Result Load();
+        Result LoadByKey();
+        Result Add();
+        Result Update();
+        Result Delete();
+        Result Clear();
+    }
+
+    /// <summary>
+    /// Rows of one table.
+    /// </summary>
+    public interface IComponentCollection : IEnumerable
+    {
+        string MonikerName { get; }
+        object Parent { get; set; }
+        int Count { get; }
+        IComponent this[int index] { get; }
+        Result Add(IComponent component);
+        Result SetProperty(string name, object value);
+        Result Load();
+        Result Load(DBOperativeCollection wheres);
+    }
+}

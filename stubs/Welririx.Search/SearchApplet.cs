@@ -1,0 +1,105 @@
+// Part of the replacement of the platform, written from its callers.
+using System;
+using System.Data;
+using System.Linq;
+using Welririx.Core;
+using Welririx.Core.Business;
+using Welririx.Core.Data;
+using Welririx.UI.Web;
+using Welririx.UI.Web.Controls;
+
+namespace Welririx.Search
+{
+    /// <summary>
+    /// A search screen: criteria controls, a result grid "gdSearch", and search, clear, select
+    /// and close. A criteria control's id names what it searches:
+    /// "SearchEdit_Family_Table_Property" searches Table.Property of the family by its start.
+    /// </summary>
+    public abstract class SearchApplet : ChildVisualApplet
+    {
+        private const string m_SearchEditPrefix = "SearchEdit_";
+        private const string m_GridName = "gdSearch";
+
+        public string DefaultTitle { get; set; }
+
+        public Result InitView(bool modal, string url)
+        {
+            return InitView(modal, true, url);
+        }
+
+        public Result InitView(bool modal, bool searchOnLoad, string url)
+        {
+            if (modal && ParentApplet != null)
+                return OpenModalWindow(url, 760, 520, DefaultTitle);
+            return SetViewPage(url);
+        }
+
+        /// <summary>The first showing runs the search.</summary>
+        protected override Result InitialLoad()
+        {
+            return PerformSearch();
+        }
+
+        public string GetGridName()
+        {
+            return m_GridName;
+        }
+
+        /// <summary>Searches with the criteria the user entered.</summary>
+        public Result PerformSearch()
+        {
+            var wheres = new DBOperativeCollection();
+            foreach (string id in VContext.ControlValues.Keys.Cast<object>().Select(k => k.ToString())
+                .Where(k => k.StartsWith(m_SearchEditPrefix)).OrderBy(k => k))
+            {
+                string value = Convert.ToString(VContext.ControlValues[id]);
+                string[] parts = id.Substring(m_SearchEditPrefix.Length).Split('_');
+                if (value.Trim().Length > 0 && parts.Length >= 3)
+                    wheres.Add(new IDOperativeByCommonID(parts[0], string.Join(".", parts.Skip(1)),
+                        ComparisonOperator.StartsWith, value.Trim()));
+            }
+            return PerformSearch(wheres, false);
+        }
+
+        /// <summary>
+        /// Lists the rows of the criteria's table that meet them in the result grid.
+        /// </summary>
+        protected virtual Result PerformSearch(DBOperativeCollection wheres, bool substitute)
+        {
+            IDOperativeByCommonID first = ComponentSearch.FirstCriterion(wheres);
+            if (first == null)
+                return new Result(-1L, ResultSeverity.Error, "The search has no criteria");
+            string table = first.CommonId.Split('.')[0];
+            DataTable data = ComponentSearch.Search(first.Family, table, null, wheres, null, CurrentUser);
+            var state = GetControlValue(m_GridName) as GridState;
+            if (state == null)
+                SetControlValue(m_GridName, state = new GridState(m_GridName));
+            return state.AddData(data, false);
+        }
+
+        public Result OnSearch()
+        {
+            return PerformSearch();
+        }
+
+        public Result OnClear()
+        {
+            foreach (string id in VContext.ControlValues.Keys.Cast<object>().Select(k => k.ToString())
+                .Where(k => k.StartsWith(m_SearchEditPrefix)).ToList())
+                VContext.ControlValues[id] = "";
+            var state = GetControlValue(m_GridName) as GridState;
+            return state == null ? Result.Success : state.AddData(new DataTable(), false);
+        }
+
+        /// <summary>Hands the grid's state with the selected row to the parent and closes.</summary>
+        public Result OnSelect()
+        {
+            return CloseModalView(GetControlValue(m_GridName));
+        }
+
+        public Result OnClose()
+        {
+            return CloseModalView();
+        }
+    }
+}

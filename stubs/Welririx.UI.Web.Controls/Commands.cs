@@ -1,0 +1,140 @@
+// Part of the replacement of the platform, written from its callers.
+using System;
+using System.Web;
+using System.Web.UI;
+using Welririx.UI.Web.Events;
+
+namespace Welririx.UI.Web.Controls
+{
+    /// <summary>
+    /// Something an applet asks its page to do after the handler has run.
+    /// </summary>
+    public abstract class Command
+    {
+        /// <summary>Applies the command's effect on the applet's state when it is queued.</summary>
+        public virtual void Apply(VisualApplet applet)
+        {
+        }
+
+        /// <summary>Writes what the command shows at the end of the page.</summary>
+        public virtual void Render(HtmlTextWriter writer, Page page)
+        {
+        }
+    }
+
+    /// <summary>
+    /// Shows a child applet's view as a modal window over the page.
+    /// </summary>
+    public class CmdOpenModalWindow : Command
+    {
+        public CmdOpenModalWindow(VisualApplet child)
+        {
+            Child = child;
+        }
+
+        public VisualApplet Child { get; private set; }
+
+        public override void Render(HtmlTextWriter writer, Page page)
+        {
+            if (Child.IsClosed) return;
+            writer.Write("<div class=\"wx-overlay\"><div class=\"wx-modal\" style=\"width:{0}px\"><div class=\"wx-title\">{1}</div>"
+                + "<iframe src=\"{2}\" style=\"width:100%;height:{3}px;border:0\"></iframe></div></div>",
+                Child.ModalWidth, HttpUtility.HtmlEncode(Child.ViewTitle),
+                HttpUtility.HtmlAttributeEncode(AppletManager.ViewAddress(Child)), Child.ModalHeight);
+        }
+    }
+
+    /// <summary>
+    /// A message box; with a callback, the text of the pressed button goes back to it.
+    /// </summary>
+    public class CmdShowMessageBox : Command
+    {
+        public enum MessageBoxType
+        {
+            OkOnly,
+            OkCancel,
+            YesNo,
+            YesNoCancel
+        }
+
+        public enum MessageBoxButton
+        {
+            Ok,
+            Cancel,
+            Yes,
+            No
+        }
+
+        public CmdShowMessageBox(string message, MessageBoxType type, EventDelegate callback, MessageBoxButton defaultButton)
+        {
+            Message = message;
+            Type = type;
+            Callback = callback;
+            DefaultButton = defaultButton;
+            ReplyId = Guid.NewGuid().ToString("N");
+        }
+
+        public string Message { get; private set; }
+        public MessageBoxType Type { get; private set; }
+        public EventDelegate Callback { get; private set; }
+        public MessageBoxButton DefaultButton { get; private set; }
+        public string ReplyId { get; private set; }
+
+        public override void Apply(VisualApplet applet)
+        {
+            if (Callback != null)
+                applet.Replies[ReplyId] = Callback;
+        }
+
+        public string[] Buttons
+        {
+            get
+            {
+                switch (Type)
+                {
+                    case MessageBoxType.OkCancel: return new[] { "Ok", "Cancel" };
+                    case MessageBoxType.YesNo: return new[] { "Yes", "No" };
+                    case MessageBoxType.YesNoCancel: return new[] { "Yes", "No", "Cancel" };
+                    default: return new[] { "Ok" };
+                }
+            }
+        }
+
+        public override void Render(HtmlTextWriter writer, Page page)
+        {
+            writer.Write("<div class=\"wx-overlay wx-msgbox\"><div class=\"wx-modal\"><p class=\"wx-message\">{0}</p>",
+                HttpUtility.HtmlEncode(Message));
+            foreach (string button in Buttons)
+            {
+                if (Callback == null)
+                    writer.Write("<button type=\"button\" onclick=\"this.parentNode.parentNode.style.display='none'\">{0}</button>", button);
+                else
+                    writer.Write("<button type=\"submit\" name=\"__event\" value=\"__reply|{0}|{1}\"{2}>{1}</button>",
+                        ReplyId, button, button == DefaultButton.ToString() ? " autofocus" : "");
+            }
+            writer.Write("</div></div>");
+        }
+    }
+
+    /// <summary>
+    /// Sets an attribute ("enabled", "IsVisible", …) of a control.
+    /// </summary>
+    public class CmdSetControlAttribute : Command
+    {
+        public CmdSetControlAttribute(string controlId, string attribute, object value)
+        {
+            ControlId = controlId;
+            Attribute = attribute;
+            Value = value;
+        }
+
+        public string ControlId { get; private set; }
+        public string Attribute { get; private set; }
+        public object Value { get; private set; }
+
+        public override void Apply(VisualApplet applet)
+        {
+            applet.SetControlAttribute(ControlId, Attribute, Value);
+        }
+    }
+}

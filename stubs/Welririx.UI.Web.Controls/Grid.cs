@@ -1,0 +1,126 @@
+// Part of the replacement of the platform, written from its callers.
+using System;
+using System.Collections.Specialized;
+using System.Data;
+using System.Linq;
+using System.Web;
+using System.Web.UI;
+using Welririx.Core;
+
+namespace Welririx.UI.Web.Controls
+{
+    /// <summary>
+    /// A column of a grid: the data column named by Bind, shown under Header.
+    /// </summary>
+    public class GridColumn : Control
+    {
+        public string Bind { get; set; }
+        public string Header { get; set; }
+    }
+
+    /// <summary>
+    /// A grid of rows with selection; its value is a GridState. Select, add and delete call
+    /// the applet handlers named by SelectHandler, AddHandler and DeleteHandler.
+    /// </summary>
+    public class Grid : WxControl
+    {
+        public string KeyColumn { get; set; }
+        public string SelectHandler { get; set; }
+        public string AddHandler { get; set; }
+        public string DeleteHandler { get; set; }
+
+        private bool m_CanAdd = true, m_CanEdit = true, m_CanDelete = true;
+        public bool CanAdd { get { return m_CanAdd; } set { m_CanAdd = value; } }
+        public bool CanEdit { get { return m_CanEdit; } set { m_CanEdit = value; } }
+        public bool CanDelete { get { return m_CanDelete; } set { m_CanDelete = value; } }
+        public int AddAccessID { get; set; }
+        public int EditAccessID { get; set; }
+        public int DeleteAccessID { get; set; }
+
+        /// <summary>The grid's state, kept in the applet's control values.</summary>
+        public GridState State
+        {
+            get
+            {
+                var state = Applet.VContext.ControlValues[ID] as GridState;
+                if (state == null)
+                    Applet.VContext.ControlValues[ID] = state = new GridState(ID);
+                if (KeyColumn != null)
+                    state.KeyColumn = KeyColumn;
+                return state;
+            }
+        }
+
+        public Result AddData(DataTable data)
+        {
+            return State.AddData(data, false);
+        }
+
+        public override object GetValue()
+        {
+            return State;
+        }
+
+        /// <summary>The rows ticked in the page become the selection.</summary>
+        public override void ReadPosted(NameValueCollection form)
+        {
+            if (Applet == null) return;
+            GridState state = State;
+            state.SelectedKeys.Clear();
+            foreach (string text in form.GetValues(ID + "$sel") ?? new string[0])
+            {
+                object key = state.FindKey(text);
+                if (key != null) state.SelectedKeys.Add(key);
+            }
+            state.DeletedKeys.Clear();
+        }
+
+        /// <summary>A row button posts "sel:key" or "del:key".</summary>
+        public void PrepareEvent(string argument)
+        {
+            GridState state = State;
+            if (argument.Length < 4) return;
+            object key = state.FindKey(argument.Substring(4));
+            if (key == null) return;
+            if (argument.StartsWith("del:")) state.DeletedKeys.Add(key);
+            if (argument.StartsWith("sel:"))
+            {
+                state.SelectedKeys.Clear();
+                state.SelectedKeys.Add(key);
+            }
+        }
+
+        protected override void Render(HtmlTextWriter writer)
+        {
+            if (!IsShown) return;
+            GridState state = State;
+            GridColumn[] columns = Controls.OfType<GridColumn>().ToArray();
+            writer.Write("<div class=\"wx-grid\" id=\"{0}\">", ID);
+            if (!string.IsNullOrEmpty(AddHandler) && CanAdd)
+                writer.Write("<button type=\"submit\" name=\"__event\" value=\"{0}|{1}|\">Add</button>", ID, AddHandler);
+            writer.Write("<table><tr><th></th>");
+            foreach (GridColumn column in columns)
+                writer.Write("<th>{0}</th>", HttpUtility.HtmlEncode(column.Header ?? column.Bind));
+            writer.Write("<th></th></tr>");
+            foreach (DataRow row in state.Data.Rows)
+            {
+                string key = Format(state.RowKey(row));
+                bool selected = state.SelectedKeys.Cast<object>().Any(k => Format(k) == key);
+                writer.Write("<tr><td><input type=\"checkbox\" name=\"{0}$sel\" value=\"{1}\"{2}/></td>",
+                    ID, HttpUtility.HtmlAttributeEncode(key), selected ? " checked" : "");
+                foreach (GridColumn column in columns)
+                    writer.Write("<td>{0}</td>", HttpUtility.HtmlEncode(
+                        column.Bind != null && state.Data.Columns.Contains(column.Bind) ? Format(row[column.Bind]) : ""));
+                writer.Write("<td>");
+                if (!string.IsNullOrEmpty(SelectHandler))
+                    writer.Write("<button type=\"submit\" name=\"__event\" value=\"{0}|{1}|sel:{2}\">Select</button>",
+                        ID, SelectHandler, HttpUtility.HtmlAttributeEncode(key));
+                if (!string.IsNullOrEmpty(DeleteHandler) && CanDelete)
+                    writer.Write("<button type=\"submit\" name=\"__event\" value=\"{0}|{1}|del:{2}\" onclick=\"return confirm('Delete?')\">Delete</button>",
+                        ID, DeleteHandler, HttpUtility.HtmlAttributeEncode(key));
+                writer.Write("</td></tr>");
+            }
+            writer.Write("</table></div>");
+        }
+    }
+}

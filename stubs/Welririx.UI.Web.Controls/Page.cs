@@ -1,0 +1,143 @@
+// Part of the replacement of the platform, written from its callers.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Web;
+using System.Web.UI;
+using Welririx.Core;
+
+namespace Welririx.UI.Web.Controls
+{
+    /// <summary>
+    /// The platform page: finds its applet by the "vid" of the url, runs InitialLoad on the
+    /// view's first showing, reads posted values into controls and components, calls the applet
+    /// handler the clicked control names, and shows the commands the applet queued.
+    /// </summary>
+    public class Page : System.Web.UI.Page
+    {
+        public VisualApplet Applet { get; private set; }
+
+        public Result AddCommand(Command command)
+        {
+            return Applet == null ? Result.Success : Applet.AddCommand(command);
+        }
+
+        private string m_OpenError;
+
+        protected override void OnInit(EventArgs e)
+        {
+            base.OnInit(e);
+            // "?open=<moniker>" opens an applet with no parent and goes to its view.
+            string open = Request.QueryString["open"];
+            if (open != null)
+            {
+                VisualApplet opened;
+                Result opening = AppletManager.Open(open, out opened);
+                if (opening.IsSuccess)
+                {
+                    Response.Redirect(AppletManager.ViewAddress(opened), false);
+                    return;
+                }
+                m_OpenError = opening.Description;
+            }
+            Applet = AppletManager.Get(Request.QueryString["vid"]);
+            if (Applet == null) return;
+            Applet.Page = this;
+            Applet.VContext.Page = this;
+            // A user control view is shown inside the platform's view page.
+            Control holder = FindControl("phView");
+            if (holder != null && Applet.ViewUrl != null && Applet.ViewUrl.EndsWith(".ascx", StringComparison.OrdinalIgnoreCase))
+                holder.Controls.Add(LoadControl(Applet.ViewUrl));
+        }
+
+        protected override void OnLoad(EventArgs e)
+        {
+            base.OnLoad(e);
+            if (Applet == null) return;
+            Result result = Applet.RunRetrieveStateSettings();
+            string evt = Request.Form["__event"];
+            if (evt != null)
+            {
+                foreach (WxControl control in WxControls(this))
+                    control.ReadPosted(Request.Form);
+                result += Dispatch(evt);
+            }
+            else if (!Applet.IsLoaded)
+            {
+                result += Applet.RunInitialLoad();
+            }
+            if (!result.IsSuccess && !string.IsNullOrEmpty(result.Description))
+                Applet.OpenMessageBox(result.Description);
+            if (!Applet.IsClosed)
+                Applet.RunSaveStateSettings(false);
+        }
+
+        /// <summary>
+        /// Runs an event posted as "sourceId|handler|argument".
+        /// </summary>
+        private Result Dispatch(string evt)
+        {
+            string[] parts = evt.Split(new[] { '|' }, 3);
+            string source = parts[0];
+            string handler = parts.Length > 1 ? parts[1] : "";
+            string argument = parts.Length > 2 ? parts[2] : "";
+            if (source == "__reply")
+            {
+                var callback = Applet.Replies.ContainsKey(handler) ? Applet.Replies[handler] : null;
+                Applet.Replies.Remove(handler);
+                return callback == null ? Result.Success : callback(argument);
+            }
+            Applet.VContext.SourceID = source;
+            Grid grid = FindWxControl(source) as Grid;
+            if (grid != null)
+                grid.PrepareEvent(argument);
+            if (handler.Length == 0) return Result.Success;
+            return argument.Length > 0 && grid == null ? Applet.InvokeHandler(handler, argument) : Applet.InvokeHandler(handler);
+        }
+
+        protected override void OnPreRender(EventArgs e)
+        {
+            base.OnPreRender(e);
+            if (m_OpenError != null && Form != null)
+                Form.Controls.AddAt(0, new LiteralControl("<p class=\"wx-message\">" + HttpUtility.HtmlEncode(m_OpenError) + "</p>"));
+            if (Applet == null || Applet.IsClosed || Form == null) return;
+            var writer = new StringWriter();
+            var html = new HtmlTextWriter(writer);
+            foreach (Command command in Applet.Commands)
+                command.Render(html, this);
+            // A modal child stays shown over its parent until it closes.
+            Applet.Commands.RemoveAll(c => !(c is CmdOpenModalWindow) || ((CmdOpenModalWindow)c).Child.IsClosed);
+            Form.Controls.Add(new LiteralControl(writer.ToString()));
+        }
+
+        protected override void Render(HtmlTextWriter writer)
+        {
+            if (Applet != null && Applet.IsClosed)
+            {
+                // A closed modal view reloads its parent's page; any other goes back to the start.
+                bool toParent = Applet.ParentApplet != null && !Applet.ParentApplet.IsClosed;
+                string target = toParent ? AppletManager.ViewAddress(Applet.ParentApplet) : ResolveUrl("~/Default.aspx");
+                writer.Write("<html><body><script>window.{0}.location.href = {1};</script></body></html>",
+                    toParent ? "parent" : "top", HttpUtility.JavaScriptStringEncode(target, true));
+                return;
+            }
+            base.Render(writer);
+        }
+
+        public WxControl FindWxControl(string id)
+        {
+            return WxControls(this).FirstOrDefault(c => c.ID == id);
+        }
+
+        private static IEnumerable<WxControl> WxControls(Control parent)
+        {
+            foreach (Control child in parent.Controls)
+            {
+                if (child is WxControl) yield return (WxControl)child;
+                foreach (WxControl inner in WxControls(child))
+                    yield return inner;
+            }
+        }
+    }
+}

@@ -1,0 +1,194 @@
+// Part of the replacement of the platform, written from its callers.
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Globalization;
+using System.Web;
+using System.Web.UI;
+using Welririx.Core.Business;
+
+namespace Welririx.UI.Web.Controls
+{
+    /// <summary>
+    /// The base of the platform controls. A control's value lives in the applet's control
+    /// values under its id; with a Bind path ("BillType.EffectiveDate": a CompList id, then a
+    /// property path) it is read from and written to that component.
+    /// </summary>
+    public abstract class WxControl : Control
+    {
+        public string Bind { get; set; }
+        public string Label { get; set; }
+
+        protected VisualApplet Applet
+        {
+            get { return Page is Page ? ((Page)Page).Applet : null; }
+        }
+
+        /// <summary>The control's current value.</summary>
+        public virtual object GetValue()
+        {
+            if (Applet == null) return null;
+            IComponent component;
+            string property;
+            if (ResolveBind(out component, out property))
+                return component.GetProperty(property);
+            return Applet.VContext.ControlValues[ID];
+        }
+
+        /// <summary>Takes the posted value into the control values and the bound component.</summary>
+        public virtual void ReadPosted(NameValueCollection form)
+        {
+            if (Applet == null || form[ID] == null || !IsEnabled) return;
+            object value = ConvertPosted(form[ID]);
+            Applet.VContext.ControlValues[ID] = value;
+            IComponent component;
+            string property;
+            if (ResolveBind(out component, out property))
+                component.SetProperty(property, value);
+        }
+
+        protected virtual object ConvertPosted(string text)
+        {
+            return text;
+        }
+
+        private bool ResolveBind(out IComponent component, out string property)
+        {
+            component = null;
+            property = null;
+            if (string.IsNullOrEmpty(Bind) || Bind.IndexOf('.') < 0) return false;
+            int dot = Bind.IndexOf('.');
+            component = Applet.CompList.GetByID(Bind.Substring(0, dot)) as IComponent;
+            property = Bind.Substring(dot + 1);
+            return component != null;
+        }
+
+        /// <summary>An attribute the applet set on this control, or the fallback.</summary>
+        protected object GetAttribute(string name, object fallback)
+        {
+            Dictionary<string, object> attributes;
+            object value;
+            if (Applet != null && Applet.ControlAttributes.TryGetValue(ID, out attributes) && attributes.TryGetValue(name, out value))
+                return value;
+            return fallback;
+        }
+
+        private bool m_Enabled = true;
+
+        public bool Enabled
+        {
+            get { return m_Enabled; }
+            set { m_Enabled = value; }
+        }
+
+        protected bool IsEnabled
+        {
+            get { return Convert.ToBoolean(GetAttribute("enabled", Enabled)); }
+        }
+
+        protected bool IsShown
+        {
+            get { return Convert.ToBoolean(GetAttribute("IsVisible", true)); }
+        }
+
+        protected static string Encode(object value)
+        {
+            return HttpUtility.HtmlAttributeEncode(Format(value));
+        }
+
+        protected static string Format(object value)
+        {
+            if (value == null || value is DBNull) return "";
+            if (value is DateTime) return ((DateTime)value).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
+            return Convert.ToString(value, CultureInfo.InvariantCulture);
+        }
+
+        protected void RenderLabel(HtmlTextWriter writer)
+        {
+            if (!string.IsNullOrEmpty(Label))
+                writer.Write("<label for=\"{0}\">{1}</label> ", ID, HttpUtility.HtmlEncode(Label));
+        }
+    }
+
+    /// <summary>A text box.</summary>
+    public class EditBox : WxControl
+    {
+        protected virtual string InputType
+        {
+            get { return "text"; }
+        }
+
+        protected override void Render(HtmlTextWriter writer)
+        {
+            if (!IsShown) return;
+            writer.Write("<span class=\"wx-field\">");
+            RenderLabel(writer);
+            writer.Write("<input type=\"{0}\" id=\"{1}\" name=\"{1}\" value=\"{2}\"{3}/></span>",
+                InputType, ID, Encode(GetValue()), IsEnabled ? "" : " disabled");
+        }
+    }
+
+    /// <summary>A date box; posts its value as a date.</summary>
+    public class DateBox : EditBox
+    {
+        protected override string InputType
+        {
+            get { return "date"; }
+        }
+
+        protected override object ConvertPosted(string text)
+        {
+            DateTime date;
+            if (DateTime.TryParse(text, CultureInfo.InvariantCulture, DateTimeStyles.None, out date))
+                return date;
+            return null;
+        }
+    }
+
+    /// <summary>A text shown as it is.</summary>
+    public class Label : WxControl
+    {
+        public string Text { get; set; }
+
+        protected override void Render(HtmlTextWriter writer)
+        {
+            if (!IsShown) return;
+            object value = Bind != null || (Applet != null && Applet.VContext.ControlValues.ContainsKey(ID)) ? GetValue() : Text;
+            writer.Write("<span id=\"{0}\" class=\"wx-label\">{1}</span>", ID, HttpUtility.HtmlEncode(Format(value)));
+        }
+    }
+
+    /// <summary>A button that calls the applet handler named by Handler.</summary>
+    public class Button : WxControl
+    {
+        public string Text { get; set; }
+        public string Handler { get; set; }
+
+        public override void ReadPosted(NameValueCollection form)
+        {
+        }
+
+        protected override void Render(HtmlTextWriter writer)
+        {
+            if (!IsShown) return;
+            writer.Write("<button type=\"submit\" id=\"{0}\" name=\"__event\" value=\"{0}|{1}|\"{2}>{3}</button> ",
+                ID, Handler, IsEnabled ? "" : " disabled", HttpUtility.HtmlEncode(Text));
+        }
+    }
+
+    /// <summary>A bar of buttons.</summary>
+    public class NavigationBar : WxControl
+    {
+        public override void ReadPosted(NameValueCollection form)
+        {
+        }
+
+        protected override void Render(HtmlTextWriter writer)
+        {
+            if (!IsShown) return;
+            writer.Write("<div id=\"{0}\" class=\"wx-navbar\">", ID);
+            RenderChildren(writer);
+            writer.Write("</div>");
+        }
+    }
+}

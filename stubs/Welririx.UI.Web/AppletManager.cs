@@ -1,0 +1,85 @@
+// Part of the replacement of the platform, written from its callers.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Web;
+using Welririx.Core;
+
+namespace Welririx.UI.Web
+{
+    /// <summary>
+    /// Creates applets from their monikers and keeps the live ones per user session, under their
+    /// instance ids.
+    /// </summary>
+    public static class AppletManager
+    {
+        private const string m_SessionKey = "Welririx.Applets";
+        private static readonly Dictionary<string, VisualApplet> m_Local = new Dictionary<string, VisualApplet>();
+
+        private static Dictionary<string, VisualApplet> Store
+        {
+            get
+            {
+                var session = HttpContext.Current == null ? null : HttpContext.Current.Session;
+                if (session == null) return m_Local;
+                var store = session[m_SessionKey] as Dictionary<string, VisualApplet>;
+                if (store == null) session[m_SessionKey] = store = new Dictionary<string, VisualApplet>();
+                return store;
+            }
+        }
+
+        /// <summary>
+        /// Finds the applet class by its moniker (full type name), creates it, keeps it and sets its
+        /// default values.
+        /// </summary>
+        public static Result Create(string moniker, out VisualApplet applet)
+        {
+            applet = null;
+            Type type = AppDomain.CurrentDomain.GetAssemblies()
+                .Select(a => a.GetType(moniker, false))
+                .FirstOrDefault(t => t != null && !t.IsAbstract && typeof(VisualApplet).IsAssignableFrom(t));
+            if (type == null)
+                return new Result(-1L, ResultSeverity.Error, "The applet " + moniker + " is not available");
+            applet = (VisualApplet)Activator.CreateInstance(type);
+            Store[applet.VContext.InstanceId] = applet;
+            Result result = applet.RunSetDefaultValues();
+            result += applet.RunRetrieveStateSettings();
+            return result;
+        }
+
+        /// <summary>
+        /// Creates an applet with no parent and opens its view.
+        /// </summary>
+        public static Result Open(string moniker, out VisualApplet applet, params object[] args)
+        {
+            Result result = Create(moniker, out applet);
+            if (result.IsSuccess)
+                result += applet.CallInitView(args);
+            return result;
+        }
+
+        public static VisualApplet Get(string instanceId)
+        {
+            VisualApplet applet;
+            return instanceId != null && Store.TryGetValue(instanceId, out applet) ? applet : null;
+        }
+
+        public static void Remove(VisualApplet applet)
+        {
+            Store.Remove(applet.VContext.InstanceId);
+        }
+
+        /// <summary>
+        /// The address of an applet's view: a page is shown itself, a user control inside the
+        /// platform's view page.
+        /// </summary>
+        public static string ViewAddress(VisualApplet applet)
+        {
+            string url = applet.ViewUrl ?? "";
+            if (url.EndsWith(".ascx", StringComparison.OrdinalIgnoreCase))
+                url = "~/View.aspx";
+            return VirtualPathUtility.ToAbsolute(url, HttpRuntime.AppDomainAppVirtualPath ?? "/")
+                + "?vid=" + applet.VContext.InstanceId;
+        }
+    }
+}

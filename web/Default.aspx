@@ -1,0 +1,13 @@
+<%@ Page Language="C#" Inherits="Welririx.UI.Web.Controls.Page" %>
+<!DOCTYPE html>
+<html>
+<head><title>Community Development</title><link rel="stylesheet" href="wx.css" /></head>
+<body>
+<form id="form1" runat="server">
+<h1>Community Development</h1>
+<ul>
+<li><a href="Default.aspx?open=Welririx.CDR.BillTypePopupApplet">Bill Types</a></li>
+</ul>
+</form>
+</body>
+</html>
