@@ -12,3 +12,5 @@ namespace Welririx.ObjectAttributes { internal static class NamespaceMarker { } 
 namespace Welririx.UI.Web.Sessions { internal static class NamespaceMarker { } }
 namespace Welririx.UI.Web.XMLFeedBacks { internal static class NamespaceMarker { } }
 namespace Welririx.Users.NET { internal static class NamespaceMarker { } }
+namespace Welririx.UI.Web.WebControls { internal static class NamespaceMarker { } }
+namespace Welririx.UI.Web.ServerControls { internal static class NamespaceMarker { } }

@@ -9,6 +9,8 @@ using Welririx.UI.Web;
 using Welririx.UI.Web.Controls;
 using Xunit;
 
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Welririx.CDR.Tests
 {
     /// <summary>

@@ -7,6 +7,8 @@
 <h1>Community Development</h1>
 <ul>
 <li><a href="Default.aspx?open=Welririx.CDR.BillTypePopupApplet">Bill Types</a></li>
+<li><a href="Default.aspx?open=Welririx.CDR.ManageJournalSetupApplet">Journal Setup</a></li>
+<li><a href="TaskManager.aspx?task=Welririx.CDR.CreateCdrJournalRunTaskManagerApplet">Create CDR Journal Run</a> (task settings)</li>
 </ul>
 </form>
 </body>

@@ -12,8 +12,11 @@ namespace Welririx.Core.Business
     /// <summary>
     /// Rows of one table. The collection's moniker ends in "Collection"; its elements' moniker is
     /// the same without it ("Welririx.CDR.JournalSetupCollection" holds "Welririx.CDR.JournalSetup").
+    /// It is also a component, as callers take collections from NewComponent(moniker) (typed
+    /// IComponent): its properties are its Load filters; Add() adds the elements not yet stored,
+    /// Update() and Delete() act on every element.
     /// </summary>
-    public class ComponentCollection : IComponentCollection
+    public class ComponentCollection : IComponentCollection, IComponent
     {
         private readonly List<IComponent> m_Items = new List<IComponent>();
         private readonly List<KeyValuePair<string, object>> m_Filters = new List<KeyValuePair<string, object>>();
@@ -154,6 +157,59 @@ namespace Welririx.Core.Business
         {
             return m_Items.GetEnumerator();
         }
+
+        #region As a component
+
+        object IComponent.PrimaryKey
+        {
+            get { return null; }
+        }
+
+        /// <summary>
+        /// The value of a Load filter; null when none is set.
+        /// </summary>
+        public object GetProperty(string path)
+        {
+            return m_Filters.Where(f => string.Equals(f.Key, path, StringComparison.OrdinalIgnoreCase))
+                .Select(f => f.Value).FirstOrDefault();
+        }
+
+        public T GetProperty<T>(string path)
+        {
+            return ValueConverter.To<T>(GetProperty(path));
+        }
+
+        Result IComponent.LoadByKey()
+        {
+            return Load();
+        }
+
+        /// <summary>Adds the elements that have no key yet.</summary>
+        Result IComponent.Add()
+        {
+            return m_Items.Where(c => c.PrimaryKey == null).Aggregate(Result.Success, (r, c) => r + c.Add());
+        }
+
+        Result IComponent.Update()
+        {
+            return m_Items.Aggregate(Result.Success, (r, c) => r + c.Update());
+        }
+
+        Result IComponent.Delete()
+        {
+            return m_Items.Aggregate(Result.Success, (r, c) => r + c.Delete());
+        }
+
+        /// <summary>
+        /// Empties the list; the filters stay.
+        /// </summary>
+        public Result Clear()
+        {
+            m_Items.Clear();
+            return Result.Success;
+        }
+
+        #endregion
     }
 
     /// <summary>

@@ -138,3 +138,42 @@ namespace Welririx.UI.Web.Controls
         }
     }
 }
+
+namespace Welririx.UI.Web.Controls
+{
+    /// <summary>Shows a validation message beside a control.</summary>
+    public class CmdSetValidationMsg : Command
+    {
+        private readonly string m_ControlId;
+        private readonly string m_Message;
+
+        public CmdSetValidationMsg(string controlId, string message)
+        {
+            m_ControlId = controlId;
+            m_Message = message;
+        }
+
+        public override void Apply(VisualApplet applet)
+        {
+            applet.ValidationMessages[m_ControlId] = m_Message;
+        }
+    }
+
+    /// <summary>Disables or enables a button of the page.</summary>
+    public class CmdSetInternalButtonDisabled : Command
+    {
+        private readonly string m_ButtonId;
+        private readonly bool m_Disabled;
+
+        public CmdSetInternalButtonDisabled(string buttonId, bool disabled)
+        {
+            m_ButtonId = buttonId;
+            m_Disabled = disabled;
+        }
+
+        public override void Apply(VisualApplet applet)
+        {
+            applet.SetControlAttribute(m_ButtonId, "enabled", !m_Disabled);
+        }
+    }
+}

@@ -24,10 +24,23 @@ namespace Welririx.UI.Web.Controls
     /// </summary>
     public class Grid : WxControl
     {
-        public string KeyColumn { get; set; }
+        private string m_KeyColumn;
+
+        /// <summary>The data column whose values are the row keys.</summary>
+        public string KeyColumn
+        {
+            get { return m_KeyColumn; }
+            set
+            {
+                m_KeyColumn = value;
+                if (Applet != null) State.KeyColumn = value;
+            }
+        }
         public string SelectHandler { get; set; }
         public string AddHandler { get; set; }
         public string DeleteHandler { get; set; }
+        public string EditHandler { get; set; }
+        public string NewHandler { get; set; }
 
         private bool m_CanAdd = true, m_CanEdit = true, m_CanDelete = true;
         public bool CanAdd { get { return m_CanAdd; } set { m_CanAdd = value; } }
@@ -75,19 +88,23 @@ namespace Welririx.UI.Web.Controls
             state.DeletedKeys.Clear();
         }
 
-        /// <summary>A row button posts "sel:key" or "del:key".</summary>
-        public void PrepareEvent(string argument)
+        /// <summary>
+        /// A row button posts "sel:key", "del:key" or "edit:key"; the edit handler gets the key.
+        /// </summary>
+        public override string PrepareEvent(string argument)
         {
             GridState state = State;
-            if (argument.Length < 4) return;
+            if (argument.StartsWith("edit:")) return argument.Substring(5);
+            if (argument.Length < 4) return null;
             object key = state.FindKey(argument.Substring(4));
-            if (key == null) return;
+            if (key == null) return null;
             if (argument.StartsWith("del:")) state.DeletedKeys.Add(key);
             if (argument.StartsWith("sel:"))
             {
                 state.SelectedKeys.Clear();
                 state.SelectedKeys.Add(key);
             }
+            return null;
         }
 
         protected override void Render(HtmlTextWriter writer)
@@ -98,6 +115,8 @@ namespace Welririx.UI.Web.Controls
             writer.Write("<div class=\"wx-grid\" id=\"{0}\">", ID);
             if (!string.IsNullOrEmpty(AddHandler) && CanAdd)
                 writer.Write("<button type=\"submit\" name=\"__event\" value=\"{0}|{1}|\">Add</button>", ID, AddHandler);
+            if (!string.IsNullOrEmpty(NewHandler) && CanAdd)
+                writer.Write("<button type=\"submit\" name=\"__event\" value=\"{0}|{1}|\">New</button>", ID, NewHandler);
             writer.Write("<table><tr><th></th>");
             foreach (GridColumn column in columns)
                 writer.Write("<th>{0}</th>", HttpUtility.HtmlEncode(column.Header ?? column.Bind));
@@ -115,6 +134,9 @@ namespace Welririx.UI.Web.Controls
                 if (!string.IsNullOrEmpty(SelectHandler))
                     writer.Write("<button type=\"submit\" name=\"__event\" value=\"{0}|{1}|sel:{2}\">Select</button>",
                         ID, SelectHandler, HttpUtility.HtmlAttributeEncode(key));
+                if (!string.IsNullOrEmpty(EditHandler) && CanEdit)
+                    writer.Write("<button type=\"submit\" name=\"__event\" value=\"{0}|{1}|edit:{2}\">Edit</button>",
+                        ID, EditHandler, HttpUtility.HtmlAttributeEncode(key));
                 if (!string.IsNullOrEmpty(DeleteHandler) && CanDelete)
                     writer.Write("<button type=\"submit\" name=\"__event\" value=\"{0}|{1}|del:{2}\" onclick=\"return confirm('Delete?')\">Delete</button>",
                         ID, DeleteHandler, HttpUtility.HtmlAttributeEncode(key));

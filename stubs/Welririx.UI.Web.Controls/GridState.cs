@@ -59,6 +59,17 @@ namespace Welririx.UI.Web.Controls
             return AddData(data, false);
         }
 
+        /// <summary>Removes the rows whose keys are in DeletedKeys.</summary>
+        public void DropDeletedRows()
+        {
+            foreach (object key in DeletedKeys)
+            {
+                DataRow row = FindRow(key);
+                if (row != null) Data.Rows.Remove(row);
+            }
+            DeletedKeys.Clear();
+        }
+
         /// <summary>The key of the row whose key reads as the given text.</summary>
         public object FindKey(string text)
         {

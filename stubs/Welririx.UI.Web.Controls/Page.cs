@@ -16,7 +16,13 @@ namespace Welririx.UI.Web.Controls
     /// </summary>
     public class Page : System.Web.UI.Page
     {
-        public VisualApplet Applet { get; private set; }
+        public VisualApplet Applet { get; internal set; }
+
+        /// <summary>A page outside any request, for an applet run on its own.</summary>
+        internal static Page Detached(VisualApplet applet)
+        {
+            return new Page { Applet = applet };
+        }
 
         public Result AddCommand(Command command)
         {
@@ -45,6 +51,12 @@ namespace Welririx.UI.Web.Controls
             if (Applet == null) return;
             Applet.Page = this;
             Applet.VContext.Page = this;
+            // Swapped user controls come back before posted values are read.
+            foreach (var view in Applet.ContainerViews)
+            {
+                var container = FindWxControl(view.Key) as UserControlContainer;
+                if (container != null) container.Show(view.Value);
+            }
             // A user control view is shown inside the platform's view page.
             Control holder = FindControl("phView");
             if (holder != null && Applet.ViewUrl != null && Applet.ViewUrl.EndsWith(".ascx", StringComparison.OrdinalIgnoreCase))
@@ -89,11 +101,14 @@ namespace Welririx.UI.Web.Controls
                 return callback == null ? Result.Success : callback(argument);
             }
             Applet.VContext.SourceID = source;
-            Grid grid = FindWxControl(source) as Grid;
-            if (grid != null)
-                grid.PrepareEvent(argument);
+            WxControl control = FindWxControl(source);
+            string handlerArgument = control != null ? control.PrepareEvent(argument) : (argument.Length > 0 ? argument : null);
             if (handler.Length == 0) return Result.Success;
-            return argument.Length > 0 && grid == null ? Applet.InvokeHandler(handler, argument) : Applet.InvokeHandler(handler);
+            Result result = handlerArgument == null ? Applet.InvokeHandler(handler) : Applet.InvokeHandler(handler, handlerArgument);
+            // Rows the handler deleted leave the grid, unless it reloaded the grid itself.
+            if (control is Grid && result.IsSuccess)
+                ((Grid)control).State.DropDeletedRows();
+            return result;
         }
 
         protected override void OnPreRender(EventArgs e)
@@ -109,6 +124,14 @@ namespace Welririx.UI.Web.Controls
             // A modal child stays shown over its parent until it closes.
             Applet.Commands.RemoveAll(c => !(c is CmdOpenModalWindow) || ((CmdOpenModalWindow)c).Child.IsClosed);
             Form.Controls.Add(new LiteralControl(writer.ToString()));
+        }
+
+        protected override void OnUnload(EventArgs e)
+        {
+            base.OnUnload(e);
+            if (Applet == null) return;
+            Applet.ValidationMessages.Clear();
+            Applet.Page = null;
         }
 
         protected override void Render(HtmlTextWriter writer)
@@ -128,6 +151,20 @@ namespace Welririx.UI.Web.Controls
         public WxControl FindWxControl(string id)
         {
             return WxControls(this).FirstOrDefault(c => c.ID == id);
+        }
+
+        /// <summary>Swaps a container's user control; the controls of the old one lose their values.</summary>
+        internal void SwapContainer(string containerId, string url)
+        {
+            var container = FindWxControl(containerId) as UserControlContainer;
+            if (container == null) return;
+            foreach (WxControl control in WxControls(container))
+            {
+                Applet.VContext.ControlValues.Remove(control.ID);
+                Applet.ControlAttributes.Remove(control.ID);
+                Applet.ExplicitValues.Remove(control.ID);
+            }
+            container.Show(url);
         }
 
         private static IEnumerable<WxControl> WxControls(Control parent)

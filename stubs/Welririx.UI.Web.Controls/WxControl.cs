@@ -30,9 +30,19 @@ namespace Welririx.UI.Web.Controls
             if (Applet == null) return null;
             IComponent component;
             string property;
-            if (ResolveBind(out component, out property))
+            // A value the applet set wins over the bound component's.
+            if (!Applet.ExplicitValues.Contains(ID) && ResolveBind(out component, out property))
                 return component.GetProperty(property);
             return Applet.VContext.ControlValues[ID];
+        }
+
+        /// <summary>
+        /// Prepares the control for an event it raised; returns the argument for the handler, or
+        /// null when the handler takes none.
+        /// </summary>
+        public virtual string PrepareEvent(string argument)
+        {
+            return argument.Length > 0 ? argument : null;
         }
 
         /// <summary>Takes the posted value into the control values and the bound component.</summary>
@@ -113,6 +123,9 @@ namespace Welririx.UI.Web.Controls
     /// <summary>A text box.</summary>
     public class EditBox : WxControl
     {
+        /// <summary>The applet handler of the box's popup button, if it has one.</summary>
+        public string PopupHandler { get; set; }
+
         protected virtual string InputType
         {
             get { return "text"; }
@@ -123,8 +136,15 @@ namespace Welririx.UI.Web.Controls
             if (!IsShown) return;
             writer.Write("<span class=\"wx-field\">");
             RenderLabel(writer);
-            writer.Write("<input type=\"{0}\" id=\"{1}\" name=\"{1}\" value=\"{2}\"{3}/></span>",
+            writer.Write("<input type=\"{0}\" id=\"{1}\" name=\"{1}\" value=\"{2}\"{3}/>",
                 InputType, ID, Encode(GetValue()), IsEnabled ? "" : " disabled");
+            if (!string.IsNullOrEmpty(PopupHandler))
+                writer.Write("<button type=\"submit\" name=\"__event\" value=\"{0}|{1}|\"{2}>...</button>",
+                    ID, PopupHandler, IsEnabled ? "" : " disabled");
+            string message;
+            if (Applet != null && Applet.ValidationMessages.TryGetValue(ID, out message))
+                writer.Write(" <span class=\"wx-message\">{0}</span>", HttpUtility.HtmlEncode(message));
+            writer.Write("</span>");
         }
     }
 

@@ -48,6 +48,18 @@ namespace Welririx.UI.Web
     /// </summary>
     public abstract class ContainedVisualApplet : VisualApplet
     {
+        /// <summary>The key of the record the host shows.</summary>
+        public object ContainerKey { get; private set; }
+
+        /// <summary>
+        /// Shows the applet's view inside its host for the record with the given key.
+        /// </summary>
+        public Result InitViewEx(object key, string id)
+        {
+            ContainerKey = key;
+            return SetViewPage(PageUrl);
+        }
+
         public virtual Result OnValidate()
         {
             return Result.Success;

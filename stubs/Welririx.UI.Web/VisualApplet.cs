@@ -42,7 +42,28 @@ namespace Welririx.UI.Web
         public bool IsLoaded { get; set; }
         public bool IsClean { get; set; }
         public PageValidationMode PageValidationMode { get; set; }
-        public Page Page { get; set; }
+
+        private Page m_Page;
+
+        /// <summary>The page showing the applet now; a detached one when no request shows it.</summary>
+        public Page Page
+        {
+            get { return m_Page ?? (m_Page = Page.Detached(this)); }
+            set
+            {
+                m_Page = value;
+                if (value != null) value.Applet = this;
+            }
+        }
+
+        /// <summary>The user control each container shows, by container id.</summary>
+        public Dictionary<string, string> ContainerViews { get; } = new Dictionary<string, string>();
+
+        /// <summary>Controls whose value the applet set, which wins over their bound component.</summary>
+        public HashSet<string> ExplicitValues { get; } = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+
+        /// <summary>Validation messages to show beside controls on the next showing.</summary>
+        public Dictionary<string, string> ValidationMessages { get; } = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
         public VisualApplet ParentApplet { get; internal set; }
         public EventDelegate ParentDelegate { get; internal set; }
@@ -122,6 +143,15 @@ namespace Welririx.UI.Web
             return Result.Success;
         }
 
+        /// <summary>Shows the user control at the url in the container.</summary>
+        public Result SwapView(string containerId, string controlUrl)
+        {
+            ContainerViews[containerId] = controlUrl;
+            if (m_Page != null && m_Page.Form != null)
+                m_Page.SwapContainer(containerId, controlUrl);
+            return Result.Success;
+        }
+
         public Result SetViewTabTitle(string title)
         {
             ViewTitle = title;
@@ -183,6 +213,7 @@ namespace Welririx.UI.Web
         public Result SetControlValue(string id, object value)
         {
             VContext.ControlValues[id] = value;
+            ExplicitValues.Add(id);
             return Result.Success;
         }
 

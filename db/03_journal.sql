@@ -1,0 +1,98 @@
+-- Journal setup: the platform's events and their handlers (the formulas written for an event), and
+-- per CDR fee transaction type the formulas giving its debit and credit budget numbers.
+-- Key 1 stands for "none": handler 1 is "no formula" (attached to no event, so it never lists) and
+-- journal setup 1 is a placeholder; the serials start after them.
+
+CREATE SCHEMA CORE;
+CREATE SCHEMA CDR;
+
+CREATE TABLE CORE.WELRIRIXEVENT (
+    EVENTKEY serial PRIMARY KEY,
+    PRODUCTFAMILYNAME varchar(100) NOT NULL,   -- family of the owner moniker, e.g. CDR
+    BUSINESSOBJECTNAME varchar(100) NOT NULL,  -- component of the owner moniker, e.g. JournalSetup
+    NAME varchar(100) NOT NULL,
+    UNIQUE (PRODUCTFAMILYNAME, BUSINESSOBJECTNAME, NAME)
+);
+
+CREATE TABLE CORE.EVENTHANDLER (
+    HANDLERKEY serial PRIMARY KEY,
+    EVENTKEY int REFERENCES CORE.WELRIRIXEVENT,
+    HANDLERDISPLAYNAME varchar(100),
+    METHODNAME varchar(100),
+    FORMULA text
+);
+
+CREATE TABLE CDR.JOURNALSETUP (
+    JOURNALSETUPKEY serial PRIMARY KEY,
+    FEETRANSACTIONTYPE int NOT NULL,    -- CDRFeeTransactionType
+    DEBITBUDGETNUMBERFORMULA int NOT NULL DEFAULT 1 REFERENCES CORE.EVENTHANDLER,
+    CREDITBUDGETNUMBERFORMULA int NOT NULL DEFAULT 1 REFERENCES CORE.EVENTHANDLER
+);
+
+INSERT INTO CORE.EVENTHANDLER (HANDLERKEY, EVENTKEY, HANDLERDISPLAYNAME, METHODNAME, FORMULA) VALUES (1, NULL, '', '', '');
+ALTER SEQUENCE CORE.EVENTHANDLER_HANDLERKEY_SEQ RESTART WITH 2;
+
+INSERT INTO CDR.JOURNALSETUP (JOURNALSETUPKEY, FEETRANSACTIONTYPE, DEBITBUDGETNUMBERFORMULA, CREDITBUDGETNUMBERFORMULA) VALUES (1, 0, 1, 1);
+ALTER SEQUENCE CDR.JOURNALSETUP_JOURNALSETUPKEY_SEQ RESTART WITH 2;
+
+INSERT INTO CORE.WELRIRIXEVENT (PRODUCTFAMILYNAME, BUSINESSOBJECTNAME, NAME) VALUES ('CDR', 'JournalSetup', 'CdrBudgetNumberFormula');
+
+-- Sample budget number formulas to pick from.
+INSERT INTO CORE.EVENTHANDLER (EVENTKEY, HANDLERDISPLAYNAME, METHODNAME, FORMULA)
+SELECT EV.EVENTKEY, F.NAME, F.METHOD, F.FORMULA
+FROM CORE.WELRIRIXEVENT EV,
+     (VALUES ('Fund 100 Budget Number', 'Fund100BudgetNumber', 'return "100-000-4100";'),
+             ('Fund 200 Budget Number', 'Fund200BudgetNumber', 'return "200-000-4100";'),
+             ('Deposit Liability Budget Number', 'DepositLiabilityBudgetNumber', 'return "100-000-2200";')) AS F (NAME, METHOD, FORMULA)
+WHERE EV.PRODUCTFAMILYNAME = 'CDR' AND EV.BUSINESSOBJECTNAME = 'JournalSetup' AND EV.NAME = 'CdrBudgetNumberFormula';
+
+-- METADATA rows of these tables.
+INSERT INTO METADATA.PRODUCTFAMILY (NAME, OWNER, SCHEMANAME) VALUES ('Core', 'WELRIRIX', 'CORE'), ('CDR', 'WELRIRIX', 'CDR');
+
+INSERT INTO METADATA.DBTABLE (PRODFAMILYKEY, COMMONID, NAME)
+SELECT PF.PRODFAMILYKEY, T.COMMONID, T.NAME
+FROM METADATA.PRODUCTFAMILY PF
+JOIN (VALUES ('Core', 'WelririxEvent', 'WELRIRIXEVENT'),
+             ('Core', 'EventHandler', 'EVENTHANDLER'),
+             ('CDR', 'JournalSetup', 'JOURNALSETUP')) AS T (FAMILY, COMMONID, NAME) ON T.FAMILY = PF.NAME;
+
+INSERT INTO METADATA.DBCOLUMN (TABLEKEY, COMMONID, NAME, DATATYPE, ISPRIMARYKEY)
+SELECT TBL.TABLEKEY, C.COMMONID, C.NAME, C.DATATYPE, C.ISPRIMARYKEY
+FROM METADATA.PRODUCTFAMILY PF
+JOIN METADATA.DBTABLE TBL ON TBL.PRODFAMILYKEY = PF.PRODFAMILYKEY
+JOIN (VALUES
+    ('Core', 'WelririxEvent', 'EventKey', 'EVENTKEY', 'int', true),
+    ('Core', 'WelririxEvent', 'ProductFamilyName', 'PRODUCTFAMILYNAME', 'string', false),
+    ('Core', 'WelririxEvent', 'BusinessObjectName', 'BUSINESSOBJECTNAME', 'string', false),
+    ('Core', 'WelririxEvent', 'Name', 'NAME', 'string', false),
+    ('Core', 'EventHandler', 'HandlerKey', 'HANDLERKEY', 'int', true),
+    ('Core', 'EventHandler', 'EventKey', 'EVENTKEY', 'int', false),
+    ('Core', 'EventHandler', 'HandlerDisplayName', 'HANDLERDISPLAYNAME', 'string', false),
+    ('Core', 'EventHandler', 'MethodName', 'METHODNAME', 'string', false),
+    ('Core', 'EventHandler', 'Formula', 'FORMULA', 'string', false),
+    ('CDR', 'JournalSetup', 'JournalSetupKey', 'JOURNALSETUPKEY', 'int', true),
+    ('CDR', 'JournalSetup', 'FeeTransactionType', 'FEETRANSACTIONTYPE', 'int', false),
+    ('CDR', 'JournalSetup', 'DebitBudgetNumberFormula', 'DEBITBUDGETNUMBERFORMULA', 'int', false),
+    ('CDR', 'JournalSetup', 'CreditBudgetNumberFormula', 'CREDITBUDGETNUMBERFORMULA', 'int', false)
+) AS C (FAMILY, TBL, COMMONID, NAME, DATATYPE, ISPRIMARYKEY) ON C.FAMILY = PF.NAME AND C.TBL = TBL.COMMONID;
+
+-- Foreign keys: constraint name, family, table and column referring, family, table and column referred to.
+CREATE TEMPORARY TABLE FK (NAME, FAMILY, TBL, COL, REFFAMILY, REFTBL, REFCOL) AS VALUES
+    ('FK_EVENTHANDLER_EVENT', 'Core', 'EventHandler', 'EventKey', 'Core', 'WelririxEvent', 'EventKey'),
+    ('FK_JOURNALSETUP_DEBITFORMULA', 'CDR', 'JournalSetup', 'DebitBudgetNumberFormula', 'Core', 'EventHandler', 'HandlerKey'),
+    ('FK_JOURNALSETUP_CREDITFORMULA', 'CDR', 'JournalSetup', 'CreditBudgetNumberFormula', 'Core', 'EventHandler', 'HandlerKey');
+
+INSERT INTO METADATA.DBCONSTRAINT (NAME, TYPE, CARDINALITYCHILD) SELECT NAME, 'F', 0 FROM FK;
+
+INSERT INTO METADATA.DBCOLUMNCONSTRAINTLINK (CONSTRAINTKEY, COLUMNKEY, REFCOLUMNKEY, COLORDER)
+SELECT CST.CONSTRAINTKEY, COL.COLUMNKEY, REFCOL.COLUMNKEY, 1
+FROM FK
+JOIN METADATA.DBCONSTRAINT CST ON CST.NAME = FK.NAME
+JOIN METADATA.PRODUCTFAMILY PF ON PF.NAME = FK.FAMILY
+JOIN METADATA.DBTABLE TBL ON TBL.PRODFAMILYKEY = PF.PRODFAMILYKEY AND TBL.COMMONID = FK.TBL
+JOIN METADATA.DBCOLUMN COL ON COL.TABLEKEY = TBL.TABLEKEY AND COL.COMMONID = FK.COL
+JOIN METADATA.PRODUCTFAMILY REFPF ON REFPF.NAME = FK.REFFAMILY
+JOIN METADATA.DBTABLE REFTBL ON REFTBL.PRODFAMILYKEY = REFPF.PRODFAMILYKEY AND REFTBL.COMMONID = FK.REFTBL
+JOIN METADATA.DBCOLUMN REFCOL ON REFCOL.TABLEKEY = REFTBL.TABLEKEY AND REFCOL.COMMONID = FK.REFCOL;
+
+DROP TABLE FK;

@@ -1,0 +1,26 @@
+// Part of the replacement of the platform, written from its callers.
+using System;
+using System.Globalization;
+
+namespace Welririx.Core
+{
+    /// <summary>
+    /// Conversions of values that may be null or DBNull.
+    /// </summary>
+    public static class Converter
+    {
+        /// <summary>The value as text; null and DBNull give "".</summary>
+        public static string CastToString(object value)
+        {
+            return value == null || value is DBNull ? "" : Convert.ToString(value, CultureInfo.InvariantCulture);
+        }
+    }
+
+    /// <summary>
+    /// The values that stand for "nothing" in place of null.
+    /// </summary>
+    public static class NullDefault
+    {
+        public const string StringDefault = "";
+    }
+}

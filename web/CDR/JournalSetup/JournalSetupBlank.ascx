@@ -1,0 +1,2 @@
+<%@ Control Language="C#" %>
+<p>Select a transaction type.</p>
