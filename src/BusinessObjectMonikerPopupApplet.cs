@@ -281,7 +281,7 @@ namespace Welririx.CDR
                     string childMoniker = string.Format("{0}.{1}.{2}", strChildMoniker[0], strChildMoniker[1], strChildMoniker[2]);
 
                     // close out the modal view with the habmod data
-                    oResult += CloseModalView(iTableKey, childMoniker, strChildMoniker[1]);
+                    oResult += CloseModalView(iTableKey, childMoniker);
                 }
             }
             return oResult;

@@ -810,9 +810,9 @@ namespace Welririx.CDR
         public Result OnDeleteFeeTypeConfirmPrompt(params object[] obj)
         {
             Result result = Result.Success; ;
-            // The reply must be exactly "Ok" to delete; any other value leaves the fee type
+            // The reply must be exactly "Yes" to delete; any other value leaves the fee type
             // untouched.
-            if (obj.Length > 0 && obj[0].ToString().Equals("Ok"))
+            if (obj.Length > 0 && obj[0].ToString().Equals("Yes"))
             {
                 result += DeleteFeeType();
             }
@@ -2595,7 +2595,7 @@ namespace Welririx.CDR
                     if (ddbValueType != null && ddiValueType != null)
                     {
                         ddiValueType.ID = "ddiValueRateTable";
-                        ddiValueType.Value = "RateCode";
+                        ddiValueType.Value = "RateTable";
                         ddiValueType.Text = "Rate Code";
                         ddbValueType.Items.Add(ddiValueType);
                     }

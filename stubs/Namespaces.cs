@@ -9,8 +9,15 @@ namespace Welririx.Core.Reflection { internal static class NamespaceMarker { } }
 namespace Welririx.Core.Validation { internal static class NamespaceMarker { } }
 namespace Welririx.MetaData { internal static class NamespaceMarker { } }
 namespace Welririx.ObjectAttributes { internal static class NamespaceMarker { } }
+namespace Welririx.ObjectEditor { internal static class NamespaceMarker { } }
+namespace Welririx.RelationshipEditor.BMP { internal static class NamespaceMarker { } }
 namespace Welririx.UI.Web.Sessions { internal static class NamespaceMarker { } }
 namespace Welririx.UI.Web.XMLFeedBacks { internal static class NamespaceMarker { } }
 namespace Welririx.Users.NET { internal static class NamespaceMarker { } }
 namespace Welririx.UI.Web.WebControls { internal static class NamespaceMarker { } }
 namespace Welririx.UI.Web.ServerControls { internal static class NamespaceMarker { } }
+namespace Welririx.Core.Usertype { internal static class NamespaceMarker { } }
+namespace Welririx.UI.Web.Factory { internal static class NamespaceMarker { } }
+namespace Welririx.Web { internal static class NamespaceMarker { } }
+namespace Welririx.Web.Page { internal static class NamespaceMarker { } }
+namespace Welririx.Web.Controls { internal static class NamespaceMarker { } }

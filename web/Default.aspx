@@ -8,6 +8,13 @@
 <ul>
 <li><a href="Default.aspx?open=Welririx.CDR.BillTypePopupApplet">Bill Types</a></li>
 <li><a href="Default.aspx?open=Welririx.CDR.ManageJournalSetupApplet">Journal Setup</a></li>
+<li><a href="Default.aspx?open=Welririx.CDR.FeeLibraryBuildingApplet">Fee Library: Building</a></li>
+<li><a href="Default.aspx?open=Welririx.CDR.FeeLibraryBusinessLicenseApplet">Fee Library: Business License</a></li>
+<li><a href="Default.aspx?open=Welririx.CDR.FeeLibraryCodeEnforcementApplet">Fee Library: Code Enforcement</a></li>
+<li><a href="Default.aspx?open=Welririx.CDR.FeeLibraryPlanningApplet">Fee Library: Planning</a></li>
+<li><a href="Default.aspx?open=Welririx.CDR.FeeLibraryProjectApplet">Fee Library: Project</a></li>
+<li><a href="Default.aspx?open=Welririx.CDR.FeeLibraryTradeLicenseApplet">Fee Library: Trade License</a></li>
+<li><a href="Default.aspx?open=Welririx.CDR.FeeLibraryUseApplet">Fee Library: Use</a></li>
 <li><a href="TaskManager.aspx?task=Welririx.CDR.CreateCdrJournalRunTaskManagerApplet">Create CDR Journal Run</a> (task settings)</li>
 </ul>
 </form>

@@ -15,6 +15,15 @@ namespace Welririx.Core.AccessControl
         bool HasLicense(string license);
         bool HasPurchasedServerLicense(string license);
         bool HaveAccRight(string right);
+
+        /// <summary>The id of the access item a path "Group/…/Item" names; 0 when unknown.</summary>
+        int GetAccessId(string accessPath, ref Result result);
+
+        /// <summary>The key of the access group a path "Group/…/Group" names; 0 when unknown.</summary>
+        int GetGroupId(string groupPath, ref Result result);
+
+        /// <summary>Whether the user holds the right of this access id.</summary>
+        bool HasAccess(int accessId);
     }
 
     /// <summary>
@@ -66,6 +75,31 @@ namespace Welririx.Core.AccessControl
             string rights = ConfigurationManager.AppSettings["AccessRights"] ?? "*";
             return rights.Split(';').Select(r => r.Trim())
                 .Any(r => r == "*" || string.Equals(r, right, StringComparison.OrdinalIgnoreCase));
+        }
+
+        public int GetAccessId(string accessPath, ref Result result)
+        {
+            return AccessPath.FindItem(this, accessPath, ref result);
+        }
+
+        public int GetGroupId(string groupPath, ref Result result)
+        {
+            return AccessPath.FindGroup(this, groupPath, ref result);
+        }
+
+        /// <summary>
+        /// True when "AccessRights" lists "*", the id, the item's path, or the path of a group
+        /// the item is in ("CDR/Building" holds every right under it).
+        /// </summary>
+        public bool HasAccess(int accessId)
+        {
+            if (HaveAccRight(accessId.ToString()))
+                return true;
+            string path = AccessPath.OfItem(this, accessId);
+            for (int end = path == null ? -1 : path.Length; end > 0; end = path.LastIndexOf('/', end - 1))
+                if (HaveAccRight(path.Substring(0, end)))
+                    return true;
+            return false;
         }
     }
 }

@@ -135,16 +135,22 @@ namespace Welririx.Core.Business
                 }
                 PropertyInfo property = steps.Length == 1 ? ClassProperty(steps[0]) : null;
                 if (property == null || !property.CanWrite)
-                    return Result.Fail(Table + " has no property " + name + ".");
+                    return new Result(NoSuchPropertyCode, ResultSeverity.Error, Table + " has no property " + name + ".");
                 property.SetValue(this, ValueConverter.To(value, property.PropertyType), null);
                 return Result.Success;
             }
             catch (Exception ex) when (ex is FormatException || ex is InvalidCastException || ex is OverflowException
                                        || ex is ArgumentException)
             {
-                return new Result(-1L, ResultSeverity.Error, "'" + value + "' is not a valid " + name + ".", ex);
+                return new Result(WrongTypeCode, ResultSeverity.Error, "'" + value + "' is not a valid " + name + ".", ex);
             }
         }
+
+        /// <summary>SetProperty's code for a name that is no property of the component.</summary>
+        public const long NoSuchPropertyCode = 11016;
+
+        /// <summary>SetProperty's code for a value that does not fit the property's type.</summary>
+        public const long WrongTypeCode = 11017;
 
         /// <summary>
         /// A column's value as T (null gives default(T)).
@@ -199,7 +205,7 @@ namespace Welririx.Core.Business
         private object Value(MetaColumn column)
         {
             object value;
-            return m_Values.TryGetValue(column.CommonId, out value) ? value : null;
+            return column != null && m_Values.TryGetValue(column.CommonId, out value) ? value : null;
         }
 
         private void Store(MetaColumn column, object value)
@@ -301,6 +307,49 @@ namespace Welririx.Core.Business
         {
             m_Values.Clear();
             return Result.Success;
+        }
+
+        public Result BeginTransaction(string name)
+        {
+            return Guard(() => ComponentTransaction.Begin(name, Provider));
+        }
+
+        public Result CommitTransaction(string name)
+        {
+            return Guard(() => ComponentTransaction.Commit(name));
+        }
+
+        public Result RollBackTransaction(string name)
+        {
+            return Guard(() => ComponentTransaction.RollBack(name));
+        }
+
+        /// <summary>
+        /// Takes the column values of another component of the same table (its key too when
+        /// copyKey); columns the source has no value for are unset here. The copy is shallow. The
+        /// platform's other three copy options are accepted but not used: the one caller passes
+        /// false for them.
+        /// </summary>
+        public virtual Result CopyFrom(IComponent source, bool copyKey, bool option2, bool option3, bool option4)
+        {
+            if (source == null)
+                return Result.Fail(Table + ": nothing to copy from.");
+            Component component = source as Component;
+            return Guard(() =>
+            {
+                foreach (MetaColumn column in Table.Columns)
+                {
+                    if (column.IsPrimaryKey && !copyKey)
+                        continue;
+                    object value = component != null ? component.Value(component.Table.FindColumn(column.CommonId))
+                                                     : source.GetProperty(column.CommonId);
+                    if (value == null)
+                        m_Values.Remove(column.CommonId);
+                    else
+                        Store(column, value);
+                }
+                return Result.Success;
+            });
         }
 
         /// <summary>

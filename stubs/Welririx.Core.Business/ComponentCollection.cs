@@ -85,6 +85,23 @@ namespace Welririx.Core.Business
         }
 
         /// <summary>
+        /// Puts a component in the list without storing it (for collections kept in memory until
+        /// their owner is saved).
+        /// </summary>
+        protected void AddToList(IComponent component)
+        {
+            m_Items.Add(component);
+        }
+
+        /// <summary>
+        /// Takes a component out of the list without deleting its row; false when it is not there.
+        /// </summary>
+        protected bool RemoveFromList(IComponent component)
+        {
+            return m_Items.Remove(component);
+        }
+
+        /// <summary>
         /// Sets a filter for Load: only rows whose column (or path) equals the value.
         /// </summary>
         public Result SetProperty(string name, object value)
@@ -207,6 +224,21 @@ namespace Welririx.Core.Business
         {
             m_Items.Clear();
             return Result.Success;
+        }
+
+        public Result BeginTransaction(string name)
+        {
+            return ComponentTransaction.Begin(name, (UserInfo != null ? UserInfo.GetProvider() : null) ?? DataProvider.Default);
+        }
+
+        public Result CommitTransaction(string name)
+        {
+            return ComponentTransaction.Commit(name);
+        }
+
+        public Result RollBackTransaction(string name)
+        {
+            return ComponentTransaction.RollBack(name);
         }
 
         #endregion

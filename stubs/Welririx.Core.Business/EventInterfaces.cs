@@ -15,6 +15,12 @@ namespace Welririx.Core.Business
 
         /// <summary>The formulas written for the event; filled by the event's Load().</summary>
         IEventHandlerCollection AssociatedEvents { get; }
+
+        /// <summary>
+        /// Reads the event named by ProductFamilyName, BusinessObjectName and Name; NoDataFound,
+        /// leaving the values as set, when there is none.
+        /// </summary>
+        Result LoadByID();
     }
 
     /// <summary>
@@ -28,6 +34,18 @@ namespace Welririx.Core.Business
         string HandlerDisplayName { get; set; }
         string MethodName { get; set; }
         string Formula { get; set; }
+
+        /// <summary>
+        /// The handler's event, kept with it: loading or clearing the handler points it at the
+        /// stored EventKey (1, "no event", when there is none).
+        /// </summary>
+        IWelririxEvent Event { get; }
+
+        /// <summary>
+        /// Reads the handler named HandlerDisplayName among the handlers of Event (by its
+        /// EventKey); NoDataFound, leaving the values as set, when there is none or Event is none.
+        /// </summary>
+        Result LoadByID();
     }
 
     /// <summary>

@@ -22,6 +22,14 @@ namespace Welririx.Core.Business
         Result Update();
         Result Delete();
         Result Clear();
+
+        /// <summary>
+        /// Opens the named component transaction: every component saved until its Commit or
+        /// RollBack joins one database transaction. A name begun inside another shares the outer one.
+        /// </summary>
+        Result BeginTransaction(string name);
+        Result CommitTransaction(string name);
+        Result RollBackTransaction(string name);
     }
 
     /// <summary>

@@ -14,6 +14,13 @@ namespace Welririx.Core
         {
             return value == null || value is DBNull ? "" : Convert.ToString(value, CultureInfo.InvariantCulture);
         }
+
+        /// <summary>The value as a number; null, DBNull and "" give 0.</summary>
+        public static int CastToInt(object value)
+        {
+            string text = CastToString(value);
+            return text.Length == 0 ? 0 : Convert.ToInt32(value, CultureInfo.InvariantCulture);
+        }
     }
 
     /// <summary>

@@ -8,6 +8,9 @@ namespace Welririx.Core
     /// </summary>
     public class EventHandler : Component, IEventHandler
     {
+        private const int m_NoEvent = 1;
+        private WelririxEvent m_Event;
+
         public int HandlerKey
         {
             get { return Get<int>("HandlerKey"); }
@@ -22,7 +25,7 @@ namespace Welririx.Core
 
         public string HandlerDisplayName
         {
-            get { return Get<string>("HandlerDisplayName"); }
+            get { return Get<string>("HandlerDisplayName") ?? ""; }
             set { Set("HandlerDisplayName", value); }
         }
 
@@ -38,6 +41,62 @@ namespace Welririx.Core
         {
             get { return Get<string>("Formula"); }
             set { Set("Formula", value); }
+        }
+
+        public IWelririxEvent Event
+        {
+            get
+            {
+                if (m_Event == null)
+                {
+                    m_Event = new WelririxEvent { UserInfo = UserInfo };
+                    ResetEvent();
+                }
+                return m_Event;
+            }
+        }
+
+        public override Result LoadByKey()
+        {
+            Result result = base.LoadByKey();
+            ResetEvent();
+            return result;
+        }
+
+        public override Result Clear()
+        {
+            Result result = base.Clear();
+            ResetEvent();
+            return result;
+        }
+
+        public Result LoadByID()
+        {
+            int eventKey = Event.EventKey;
+            if (eventKey <= m_NoEvent || HandlerDisplayName.Length == 0)
+                return Result.NoDataFound;
+            EventHandlerCollection found = new EventHandlerCollection { UserInfo = UserInfo };
+            found.SetProperty("EventKey", eventKey);
+            found.SetProperty("HandlerDisplayName", HandlerDisplayName);
+            Result result = found.Load();
+            if (result.HasFailed || result.IsNoDataFound)
+                return result;
+            HandlerKey = found[0].HandlerKey;
+            return LoadByKey();
+        }
+
+        /// <summary>
+        /// Points the kept event at the stored EventKey (1 when none) and loads a real one.
+        /// </summary>
+        private void ResetEvent()
+        {
+            if (m_Event == null)
+                return;
+            int key = EventKey;
+            m_Event.Clear();
+            m_Event.EventKey = System.Math.Max(key, m_NoEvent);
+            if (key > m_NoEvent)
+                m_Event.LoadByKey();
         }
     }
 

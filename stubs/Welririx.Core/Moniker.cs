@@ -4,8 +4,16 @@ namespace Welririx.Core
     /// <summary>
     /// The parts of a component moniker "[Agency.]Family.Component", e.g. "Welririx.CDR.JournalSetup".
     /// </summary>
-    public static class Moniker
+    public class Moniker
     {
+        public Moniker(string name)
+        {
+            Name = name;
+        }
+
+        /// <summary>The moniker as written.</summary>
+        public string Name { get; private set; }
+
         /// <summary>The product family: the part before the last ("CDR"); "" when there is none.</summary>
         public static string GetFamilyName(string moniker)
         {

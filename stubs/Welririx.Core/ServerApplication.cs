@@ -32,6 +32,30 @@ namespace Welririx.Core
             return ComponentFactory.Create(moniker, user) as IComponent;
         }
 
+        /// <summary>
+        /// Resolves a component moniker; NoDataFound when no table of the metadata has it.
+        /// </summary>
+        public static Result GetMoniker(string moniker, ref Moniker resolved)
+        {
+            if (Metadata.FindTable(moniker) == null)
+                return Result.NoDataFound;
+            resolved = new Moniker(moniker);
+            return Result.Success;
+        }
+
+        /// <summary>
+        /// The agency's extensions of a product page; this installation has none.
+        /// </summary>
+        public static Result GetPageExtensionCollection(string product, string applet, string pageName, ref AgencyPageExtensionColl coll)
+        {
+            return Result.Success;
+        }
+
+        public static Result GetPageExtensionCollection(System.Collections.ArrayList classNames, ref AgencyPageExtensionColl coll)
+        {
+            return Result.Success;
+        }
+
         public static DateTime GetDateToday()
         {
             return DateTime.Today;

@@ -68,6 +68,19 @@ namespace Welririx.Core
             return LoadByKey();
         }
 
+        public Result LoadByID()
+        {
+            ComponentCollection<WelririxEvent> found = new ComponentCollection<WelririxEvent>(UserInfo);
+            found.SetProperty("ProductFamilyName", ProductFamilyName);
+            found.SetProperty("BusinessObjectName", BusinessObjectName);
+            found.SetProperty("Name", Name);
+            Result result = found.Load();
+            if (result.HasFailed || result.IsNoDataFound)
+                return result;
+            EventKey = found[0].EventKey;
+            return LoadByKey();
+        }
+
         public override Result LoadByKey()
         {
             Result result = base.LoadByKey();

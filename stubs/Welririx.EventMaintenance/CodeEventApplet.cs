@@ -11,8 +11,8 @@ namespace Welririx.EventMaintenance
 {
     /// <summary>
     /// Writes a new formula of an event, or edits one, in a modal window (CodeEvent.aspx: the name
-    /// in ebFormulaName, the text in ebFormula). Saving stores it as a handler of the event and
-    /// closes the window, so the caller's callback refreshes.
+    /// in ebFormulaName, the text in ebFormula). Saving stores it as a handler of the event (adding
+    /// the event's row when it has none yet) and closes the window, so the caller's callback refreshes.
     /// </summary>
     public class CodeEventApplet : ChildVisualApplet
     {
@@ -91,7 +91,17 @@ namespace Welririx.EventMaintenance
             if (result.HasFailed)
                 return result;
             if (result.IsNoDataFound)
-                return OpenMessageBox("There is no event " + welririxEvent.Name + " of " + welririxEvent.BusinessObjectName + ".");
+            {
+                // The event has no row yet: its first formula creates it.
+                IWelririxEvent created = (IWelririxEvent)NewComponent("Welririx.Core.WelririxEvent");
+                created.ProductFamilyName = welririxEvent.ProductFamilyName;
+                created.BusinessObjectName = welririxEvent.BusinessObjectName;
+                created.Name = welririxEvent.Name;
+                result = created.Add();
+                if (result.HasFailed)
+                    return result;
+                welririxEvent = created;
+            }
             int key = (int)GetStateValue("handlerKey");
             if (welririxEvent.AssociatedEvents.Cast<IEventHandler>().Any(h => h.HandlerKey != key && h.HandlerDisplayName == name))
                 return OpenMessageBox("The event already has a formula named " + name + ".");
@@ -125,7 +135,7 @@ namespace Welririx.EventMaintenance
         {
             string owner = (string)GetStateValue("owner");
             welririxEvent = (IWelririxEvent)NewComponent("Welririx.Core.WelririxEvent");
-            welririxEvent.ProductFamilyName = Moniker.GetFamilyName(owner);
+            welririxEvent.ProductFamilyName = FormulaPopupApplet.EventFamilyOf(owner);
             welririxEvent.BusinessObjectName = Moniker.GetCompName(owner);
             welririxEvent.Name = (string)GetStateValue("event");
             return welririxEvent.Load();

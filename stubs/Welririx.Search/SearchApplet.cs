@@ -22,6 +22,27 @@ namespace Welririx.Search
 
         public string DefaultTitle { get; set; }
 
+        /// <summary>Rows repeated through joins are listed once.</summary>
+        public bool UseDistinctSelect { get; set; }
+
+        /// <summary>The applet's context: its user.</summary>
+        public Applet Context
+        {
+            get { return this; }
+        }
+
+        /// <summary>
+        /// Opens the search with criteria of the caller: each goes into its criteria control, so
+        /// the first search uses it.
+        /// </summary>
+        public Result InitView(bool modal, bool searchOnLoad, string url, DBOperativeCollection criteria)
+        {
+            foreach (IDOperativeByCommonID criterion in criteria.OfType<IDOperativeByCommonID>())
+                SetControlValue(m_SearchEditPrefix + criterion.Family + "_" + criterion.CommonId.Replace('.', '_'),
+                    Convert.ToString(criterion.Value));
+            return InitView(modal, searchOnLoad, url);
+        }
+
         public Result InitView(bool modal, string url)
         {
             return InitView(modal, true, url);
@@ -66,15 +87,47 @@ namespace Welririx.Search
         /// </summary>
         protected virtual Result PerformSearch(DBOperativeCollection wheres, bool substitute)
         {
+            return PerformSearch(this, wheres);
+        }
+
+        protected Result PerformSearch(DBOperativeCollection wheres, bool substitute, SqlBuilder builder)
+        {
+            return SearchApplet.PerformSearch(this, wheres);
+        }
+
+        private static Result PerformSearch(SearchApplet applet, DBOperativeCollection wheres)
+        {
             IDOperativeByCommonID first = ComponentSearch.FirstCriterion(wheres);
             if (first == null)
                 return new Result(-1L, ResultSeverity.Error, "The search has no criteria");
             string table = first.CommonId.Split('.')[0];
-            DataTable data = ComponentSearch.Search(first.Family, table, null, wheres, null, CurrentUser);
-            var state = GetControlValue(m_GridName) as GridState;
+            DataTable data = ComponentSearch.Search(first.Family, table, null, wheres, null, applet.CurrentUser);
+            var state = applet.GetControlValue(m_GridName) as GridState;
             if (state == null)
-                SetControlValue(m_GridName, state = new GridState(m_GridName));
+                applet.SetControlValue(m_GridName, state = new GridState(m_GridName));
             return state.AddData(data, false);
+        }
+
+        /// <summary>
+        /// Empties the criteria and the results; a control whose OnClearingControlValue answers
+        /// true keeps its value.
+        /// </summary>
+        public Result ForcedClearForm()
+        {
+            foreach (string id in VContext.ControlValues.Keys.Cast<object>().Select(k => k.ToString()).ToList())
+            {
+                object value = VContext.ControlValues[id];
+                if (id == m_GridName || OnClearingControlValue(id, value)) continue;
+                VContext.ControlValues[id] = value is bool ? (object)false : "";
+            }
+            var state = GetControlValue(m_GridName) as GridState;
+            return state == null ? Result.Success : state.AddData(new DataTable(), false);
+        }
+
+        /// <summary>True keeps the control's value when the form is cleared.</summary>
+        protected virtual bool OnClearingControlValue(string controlId, object currentValue)
+        {
+            return false;
         }
 
         public Result OnSearch()
@@ -84,11 +137,7 @@ namespace Welririx.Search
 
         public Result OnClear()
         {
-            foreach (string id in VContext.ControlValues.Keys.Cast<object>().Select(k => k.ToString())
-                .Where(k => k.StartsWith(m_SearchEditPrefix)).ToList())
-                VContext.ControlValues[id] = "";
-            var state = GetControlValue(m_GridName) as GridState;
-            return state == null ? Result.Success : state.AddData(new DataTable(), false);
+            return ForcedClearForm();
         }
 
         /// <summary>Hands the grid's state with the selected row to the parent and closes.</summary>

@@ -34,13 +34,20 @@ namespace Welririx.UI.Web.Controls
 
         public VisualApplet Child { get; private set; }
 
+        /// <summary>A child's view is open until it closes; an applet's own modal page until CloseModalView.</summary>
+        public bool IsOpen
+        {
+            get { return !Child.IsClosed && (Child.ModalUrl != null || Child.ParentApplet != null); }
+        }
+
         public override void Render(HtmlTextWriter writer, Page page)
         {
-            if (Child.IsClosed) return;
+            // The applet's own modal page does not show itself again.
+            if (!IsOpen || string.Equals(page.AppRelativeVirtualPath, Child.ModalUrl, StringComparison.OrdinalIgnoreCase)) return;
             writer.Write("<div class=\"wx-overlay\"><div class=\"wx-modal\" style=\"width:{0}px\"><div class=\"wx-title\">{1}</div>"
                 + "<iframe src=\"{2}\" style=\"width:100%;height:{3}px;border:0\"></iframe></div></div>",
                 Child.ModalWidth, HttpUtility.HtmlEncode(Child.ViewTitle),
-                HttpUtility.HtmlAttributeEncode(AppletManager.ViewAddress(Child)), Child.ModalHeight);
+                HttpUtility.HtmlAttributeEncode(AppletManager.ViewAddress(Child, Child.ModalUrl ?? Child.ViewUrl)), Child.ModalHeight);
         }
     }
 
@@ -52,6 +59,7 @@ namespace Welririx.UI.Web.Controls
         public enum MessageBoxType
         {
             OkOnly,
+            Error,
             OkCancel,
             YesNo,
             YesNoCancel
@@ -174,6 +182,70 @@ namespace Welririx.UI.Web.Controls
         public override void Apply(VisualApplet applet)
         {
             applet.SetControlAttribute(m_ButtonId, "enabled", !m_Disabled);
+        }
+    }
+}
+
+namespace Welririx.UI.Web.Controls
+{
+    /// <summary>Runs a script in the page.</summary>
+    public class CmdRenderScript : Command
+    {
+        private readonly string m_Script;
+
+        public CmdRenderScript(string script)
+        {
+            m_Script = script;
+        }
+
+        public override void Render(System.Web.UI.HtmlTextWriter writer, Page page)
+        {
+            writer.Write("<script>{0}</script>", m_Script);
+        }
+    }
+
+    /// <summary>Puts a two-state button (Edit / Editing) in its alternate state or back.</summary>
+    public class CmdSetInternalButtonAlternateState : Command
+    {
+        private readonly string m_ButtonId;
+        private readonly bool m_Alternate;
+
+        public CmdSetInternalButtonAlternateState(string viewId, string buttonId, bool alternate)
+        {
+            m_ButtonId = buttonId;
+            m_Alternate = alternate;
+        }
+
+        public override void Apply(VisualApplet applet)
+        {
+            applet.SetControlAttribute(m_ButtonId, "alternate", m_Alternate);
+        }
+    }
+
+    /// <summary>The base of the commands that swap a page's content.</summary>
+    public class CmdSwapContentBase : Command
+    {
+        public string ContainerId { get; protected set; }
+        public string Url { get; protected set; }
+    }
+
+    /// <summary>Swaps the user control of a container.</summary>
+    public class CmdSwapView : CmdSwapContentBase
+    {
+        public CmdSwapView(string containerId, string url)
+        {
+            ContainerId = containerId;
+            Url = url;
+        }
+    }
+
+    /// <summary>Client script helpers.</summary>
+    public static class ControlUtils
+    {
+        /// <summary>A script that binds a variable to the element with the given id.</summary>
+        public static string GetFindControlScript(string variableName, string clientId)
+        {
+            return string.Format("var {0} = document.getElementById('{1}');", variableName, clientId);
         }
     }
 }

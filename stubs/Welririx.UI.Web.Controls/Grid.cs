@@ -1,6 +1,8 @@
 // Part of the replacement of the platform, written from its callers.
 using System;
+using System.Collections;
 using System.Collections.Specialized;
+using Welririx.Core.Business;
 using System.Data;
 using System.Linq;
 using System.Web;
@@ -42,10 +44,43 @@ namespace Welririx.UI.Web.Controls
         public string EditHandler { get; set; }
         public string NewHandler { get; set; }
 
+        /// <summary>
+        /// A bind path to a component collection ("FeeTypes", "FeeType.FeeTypeVersions"); the rows
+        /// are built from its components, the columns' Bind being their properties.
+        /// </summary>
+        public string DataSource { get; set; }
+
         private bool m_CanAdd = true, m_CanEdit = true, m_CanDelete = true;
-        public bool CanAdd { get { return m_CanAdd; } set { m_CanAdd = value; } }
-        public bool CanEdit { get { return m_CanEdit; } set { m_CanEdit = value; } }
-        public bool CanDelete { get { return m_CanDelete; } set { m_CanDelete = value; } }
+        public bool CanAdd { get { return Right("CanAdd", m_CanAdd); } set { m_CanAdd = value; KeepRight("CanAdd", value); } }
+        public bool CanEdit { get { return Right("CanEdit", m_CanEdit); } set { m_CanEdit = value; KeepRight("CanEdit", value); } }
+        public bool CanDelete { get { return Right("CanDelete", m_CanDelete); } set { m_CanDelete = value; KeepRight("CanDelete", value); } }
+
+        private bool Right(string name, bool fallback)
+        {
+            return Convert.ToBoolean(GetAttribute(name, fallback));
+        }
+
+        private void KeepRight(string name, bool value)
+        {
+            if (Applet != null) Applet.SetControlAttribute(ID, name, value);
+        }
+
+        /// <summary>Builds the rows from the data source's components.</summary>
+        private void LoadFromDataSource(GridState state)
+        {
+            var rows = Applet.GetComponentProperty(DataSource) as IEnumerable;
+            var data = new DataTable();
+            var binds = Controls.OfType<GridColumn>().Select(c => c.Bind).Where(b => b != null)
+                .Concat(new[] { KeyColumn }).Where(b => b != null).Distinct().ToList();
+            foreach (string bind in binds)
+                data.Columns.Add(bind, typeof(object));
+            if (rows != null)
+                foreach (IComponent component in rows.OfType<IComponent>())
+                    data.Rows.Add(binds.Select(b => component.GetProperty(b) ?? DBNull.Value).ToArray());
+            object[] selected = state.SelectedKeys.ToArray();
+            state.AddData(data, false);
+            state.SelectedKeys.AddRange(selected);
+        }
         public int AddAccessID { get; set; }
         public int EditAccessID { get; set; }
         public int DeleteAccessID { get; set; }
@@ -89,12 +124,12 @@ namespace Welririx.UI.Web.Controls
         }
 
         /// <summary>
-        /// A row button posts "sel:key", "del:key" or "edit:key"; the edit handler gets the key.
+        /// A row button posts "sel:key", "del:key" or "edit:key"; the edit handler gets the row's key.
         /// </summary>
-        public override string PrepareEvent(string argument)
+        public override object PrepareEvent(string argument)
         {
             GridState state = State;
-            if (argument.StartsWith("edit:")) return argument.Substring(5);
+            if (argument.StartsWith("edit:")) return state.FindKey(argument.Substring(5));
             if (argument.Length < 4) return null;
             object key = state.FindKey(argument.Substring(4));
             if (key == null) return null;
@@ -111,8 +146,11 @@ namespace Welririx.UI.Web.Controls
         {
             if (!IsShown) return;
             GridState state = State;
+            if (!string.IsNullOrEmpty(DataSource))
+                LoadFromDataSource(state);
             GridColumn[] columns = Controls.OfType<GridColumn>().ToArray();
-            writer.Write("<div class=\"wx-grid\" id=\"{0}\">", ID);
+            writer.Write("<div class=\"wx-grid\" id=\"{0}\"><div class=\"wx-title\"></div>", ID);
+            writer.Write("<script>document.getElementById('{0}').setTitle = function (t) {{ this.firstChild.textContent = t; }};</script>", ID);
             if (!string.IsNullOrEmpty(AddHandler) && CanAdd)
                 writer.Write("<button type=\"submit\" name=\"__event\" value=\"{0}|{1}|\">Add</button>", ID, AddHandler);
             if (!string.IsNullOrEmpty(NewHandler) && CanAdd)

@@ -59,6 +59,13 @@ namespace Welririx.UI.Web.Controls
             return AddData(data, false);
         }
 
+        /// <summary>Asks the grid to show its rows anew; a grid with a data source rebuilds them.</summary>
+        public Result Refresh(bool clearSelection)
+        {
+            if (clearSelection) SelectedKeys.Clear();
+            return Result.Success;
+        }
+
         /// <summary>Removes the rows whose keys are in DeletedKeys.</summary>
         public void DropDeletedRows()
         {

@@ -68,6 +68,8 @@ namespace Welririx.UI.Web.Controls
             base.OnLoad(e);
             if (Applet == null) return;
             Result result = Applet.RunRetrieveStateSettings();
+            foreach (WxControl control in WxControls(this))
+                control.RegisterDefault();
             string evt = Request.Form["__event"];
             if (evt != null)
             {
@@ -75,9 +77,12 @@ namespace Welririx.UI.Web.Controls
                     control.ReadPosted(Request.Form);
                 result += Dispatch(evt);
             }
-            else if (!Applet.IsLoaded)
+            else
             {
-                result += Applet.RunInitialLoad();
+                // Each view of the applet runs InitialLoad on its first showing.
+                string view = FindControl("phView") != null ? Applet.ViewUrl : AppRelativeVirtualPath;
+                if (Applet.LoadedViews.Add(view))
+                    result += Applet.RunInitialLoad();
             }
             if (!result.IsSuccess && !string.IsNullOrEmpty(result.Description))
                 Applet.OpenMessageBox(result.Description);
@@ -102,7 +107,7 @@ namespace Welririx.UI.Web.Controls
             }
             Applet.VContext.SourceID = source;
             WxControl control = FindWxControl(source);
-            string handlerArgument = control != null ? control.PrepareEvent(argument) : (argument.Length > 0 ? argument : null);
+            object handlerArgument = control != null ? control.PrepareEvent(argument) : (argument.Length > 0 ? argument : null);
             if (handler.Length == 0) return Result.Success;
             Result result = handlerArgument == null ? Applet.InvokeHandler(handler) : Applet.InvokeHandler(handler, handlerArgument);
             // Rows the handler deleted leave the grid, unless it reloaded the grid itself.
@@ -119,16 +124,20 @@ namespace Welririx.UI.Web.Controls
             if (Applet == null || Applet.IsClosed || Form == null) return;
             var writer = new StringWriter();
             var html = new HtmlTextWriter(writer);
+            // Controls that post on change (check boxes, drop-down boxes) use this.
+            html.Write("<script>function wxPost(el, v) { var i = document.createElement('input'); i.type = 'hidden';"
+                + " i.name = '__event'; i.value = v; el.form.appendChild(i); el.form.submit(); }</script>");
             foreach (Command command in Applet.Commands)
                 command.Render(html, this);
             // A modal child stays shown over its parent until it closes.
-            Applet.Commands.RemoveAll(c => !(c is CmdOpenModalWindow) || ((CmdOpenModalWindow)c).Child.IsClosed);
+            Applet.Commands.RemoveAll(c => !(c is CmdOpenModalWindow) || !((CmdOpenModalWindow)c).IsOpen);
             Form.Controls.Add(new LiteralControl(writer.ToString()));
         }
 
         protected override void OnUnload(EventArgs e)
         {
             base.OnUnload(e);
+            Welririx.Core.Business.ComponentTransaction.RollBackAll();
             if (Applet == null) return;
             Applet.ValidationMessages.Clear();
             Applet.Page = null;
@@ -136,6 +145,14 @@ namespace Welririx.UI.Web.Controls
 
         protected override void Render(HtmlTextWriter writer)
         {
+            if (Applet != null && Applet.ModalJustClosed)
+            {
+                // The applet's own modal page closed: its main page shows again.
+                Applet.ModalJustClosed = false;
+                writer.Write("<html><body><script>window.parent.location.href = {0};</script></body></html>",
+                    HttpUtility.JavaScriptStringEncode(AppletManager.ViewAddress(Applet), true));
+                return;
+            }
             if (Applet != null && Applet.IsClosed)
             {
                 // A closed modal view reloads its parent's page; any other goes back to the start.
@@ -165,6 +182,8 @@ namespace Welririx.UI.Web.Controls
                 Applet.ExplicitValues.Remove(control.ID);
             }
             container.Show(url);
+            foreach (WxControl control in WxControls(container))
+                control.RegisterDefault();
         }
 
         private static IEnumerable<WxControl> WxControls(Control parent)

@@ -19,7 +19,7 @@ namespace Welririx.UI.Web.Controls
         public string Bind { get; set; }
         public string Label { get; set; }
 
-        protected VisualApplet Applet
+        protected internal VisualApplet Applet
         {
             get { return Page is Page ? ((Page)Page).Applet : null; }
         }
@@ -36,11 +36,16 @@ namespace Welririx.UI.Web.Controls
             return Applet.VContext.ControlValues[ID];
         }
 
+        /// <summary>Puts the control's markup default into the control values when it has none yet.</summary>
+        public virtual void RegisterDefault()
+        {
+        }
+
         /// <summary>
         /// Prepares the control for an event it raised; returns the argument for the handler, or
         /// null when the handler takes none.
         /// </summary>
-        public virtual string PrepareEvent(string argument)
+        public virtual object PrepareEvent(string argument)
         {
             return argument.Length > 0 ? argument : null;
         }
@@ -51,10 +56,28 @@ namespace Welririx.UI.Web.Controls
             if (Applet == null || form[ID] == null || !IsEnabled) return;
             object value = ConvertPosted(form[ID]);
             Applet.VContext.ControlValues[ID] = value;
+            Applet.ExplicitValues.Remove(ID);
+            WriteBound(value);
+        }
+
+        /// <summary>Writes a value into the bound component.</summary>
+        protected void WriteBound(object value)
+        {
             IComponent component;
             string property;
             if (ResolveBind(out component, out property))
                 component.SetProperty(property, value);
+        }
+
+        /// <summary>Hiding a control lasts while its applet shows it.</summary>
+        public override bool Visible
+        {
+            get { return base.Visible && IsShown; }
+            set
+            {
+                base.Visible = value;
+                if (Applet != null) Applet.SetControlAttribute(ID, "IsVisible", value);
+            }
         }
 
         protected virtual object ConvertPosted(string text)
@@ -78,7 +101,7 @@ namespace Welririx.UI.Web.Controls
         {
             Dictionary<string, object> attributes;
             object value;
-            if (Applet != null && Applet.ControlAttributes.TryGetValue(ID, out attributes) && attributes.TryGetValue(name, out value))
+            if (Applet != null && ID != null && Applet.ControlAttributes.TryGetValue(ID, out attributes) && attributes.TryGetValue(name, out value))
                 return value;
             return fallback;
         }
@@ -182,6 +205,9 @@ namespace Welririx.UI.Web.Controls
     public class Button : WxControl
     {
         public string Text { get; set; }
+
+        /// <summary>The text in the button's alternate state.</summary>
+        public string AlternateText { get; set; }
         public string Handler { get; set; }
 
         public override void ReadPosted(NameValueCollection form)
@@ -192,7 +218,8 @@ namespace Welririx.UI.Web.Controls
         {
             if (!IsShown) return;
             writer.Write("<button type=\"submit\" id=\"{0}\" name=\"__event\" value=\"{0}|{1}|\"{2}>{3}</button> ",
-                ID, Handler, IsEnabled ? "" : " disabled", HttpUtility.HtmlEncode(Text));
+                ID, Handler, IsEnabled ? "" : " disabled",
+                HttpUtility.HtmlEncode(Convert.ToBoolean(GetAttribute("alternate", false)) && AlternateText != null ? AlternateText : Text));
         }
     }
 

@@ -75,7 +75,12 @@ namespace Welririx.UI.Web
         /// </summary>
         public static string ViewAddress(VisualApplet applet)
         {
-            string url = applet.ViewUrl ?? "";
+            return ViewAddress(applet, applet.ViewUrl);
+        }
+
+        public static string ViewAddress(VisualApplet applet, string url)
+        {
+            url = url ?? "";
             if (url.EndsWith(".ascx", StringComparison.OrdinalIgnoreCase))
                 url = "~/View.aspx";
             return VirtualPathUtility.ToAbsolute(url, HttpRuntime.AppDomainAppVirtualPath ?? "/")

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Welririx.Core;
+using Welririx.Core.Business;
 using Welririx.UI.Web.Controls;
 using Welririx.UI.Web.Events;
 
@@ -13,7 +14,34 @@ namespace Welririx.UI.Web
     public enum PageValidationMode
     {
         None,
-        Strict
+        Strict,
+        Display
+    }
+
+    /// <summary>
+    /// What an applet knows of a child applet it holds: its moniker and instance, and the
+    /// component property the child shows, if any.
+    /// </summary>
+    public class VisualDelegate
+    {
+        public VisualDelegate(VisualApplet applet, string bind)
+        {
+            Applet = applet;
+            Bind = bind;
+        }
+
+        public VisualApplet Applet { get; private set; }
+        public string Bind { get; private set; }
+
+        public string AppletID
+        {
+            get { return Applet.AppletMoniker + ":" + Applet.VContext.InstanceId; }
+        }
+
+        public string Moniker
+        {
+            get { return Applet.AppletMoniker; }
+        }
     }
 
     /// <summary>
@@ -40,6 +68,15 @@ namespace Welririx.UI.Web
         public int ModalHeight { get; protected set; }
         public bool IsClosed { get; private set; }
         public bool IsLoaded { get; set; }
+
+        /// <summary>The views (page urls) that have had their first showing.</summary>
+        public HashSet<string> LoadedViews { get; } = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+
+        /// <summary>The applet's own modal page while it is open over its main view.</summary>
+        public string ModalUrl { get; private set; }
+
+        /// <summary>Set when the applet's own modal page has just closed.</summary>
+        public bool ModalJustClosed { get; set; }
         public bool IsClean { get; set; }
         public PageValidationMode PageValidationMode { get; set; }
 
@@ -61,6 +98,28 @@ namespace Welririx.UI.Web
 
         /// <summary>Controls whose value the applet set, which wins over their bound component.</summary>
         public HashSet<string> ExplicitValues { get; } = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+
+        /// <summary>The child applets this applet holds.</summary>
+        public List<VisualDelegate> ChildDelegates { get; } = new List<VisualDelegate>();
+
+        private readonly Dictionary<string, List<string[]>> m_AddedItems = new Dictionary<string, List<string[]>>();
+        private readonly Dictionary<string, HashSet<string>> m_RemovedItems = new Dictionary<string, HashSet<string>>();
+
+        /// <summary>Items (id, value, text) the applet added to a drop-down box.</summary>
+        public List<string[]> AddedItems(string controlId)
+        {
+            List<string[]> items;
+            if (!m_AddedItems.TryGetValue(controlId, out items)) m_AddedItems[controlId] = items = new List<string[]>();
+            return items;
+        }
+
+        /// <summary>Values the applet removed from a drop-down box.</summary>
+        public HashSet<string> RemovedItems(string controlId)
+        {
+            HashSet<string> items;
+            if (!m_RemovedItems.TryGetValue(controlId, out items)) m_RemovedItems[controlId] = items = new HashSet<string>();
+            return items;
+        }
 
         /// <summary>Validation messages to show beside controls on the next showing.</summary>
         public Dictionary<string, string> ValidationMessages { get; } = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
@@ -152,6 +211,35 @@ namespace Welririx.UI.Web
             return Result.Success;
         }
 
+        public Result SwapView(string containerId, string controlUrl, out CmdSwapView command)
+        {
+            command = new CmdSwapView(containerId, controlUrl);
+            return SwapView(containerId, controlUrl);
+        }
+
+        /// <summary>The agency's extensions of the page; this installation has none.</summary>
+        protected virtual Result GetAgencyPageExtension(CmdSwapContentBase command, out AgencyPageExtensionColl coll, out string linkedControlName)
+        {
+            coll = null;
+            linkedControlName = command == null ? null : command.Url;
+            return Result.Success;
+        }
+
+        protected Result GetAgencyPageExtension(CmdSwapContentBase command, string product, string applet,
+            out AgencyPageExtensionColl coll, out string linkedControlName)
+        {
+            coll = null;
+            linkedControlName = command == null ? null : command.Url;
+            return ServerApplication.GetPageExtensionCollection(product, applet, linkedControlName, ref coll);
+        }
+
+        protected virtual Result GetAgencyPageExtension(out AgencyPageExtensionColl coll, out string linkedPageName)
+        {
+            coll = null;
+            linkedPageName = ViewUrl;
+            return Result.Success;
+        }
+
         public Result SetViewTabTitle(string title)
         {
             ViewTitle = title;
@@ -163,14 +251,61 @@ namespace Welririx.UI.Web
         /// </summary>
         public Result OpenModalWindow(string url, int width, int height, string title)
         {
-            ViewUrl = url;
             ViewTitle = title;
-            IsModal = true;
             ModalWidth = width;
             ModalHeight = height;
+            if (ViewUrl != null && !IsModal)
+            {
+                // A second view of an applet that shows already: a modal page over its main view.
+                ModalUrl = url;
+                LoadedViews.Remove(url);
+                return AddCommand(new CmdOpenModalWindow(this));
+            }
+            ViewUrl = url;
+            IsModal = true;
             if (ParentApplet != null)
                 ParentApplet.AddCommand(new CmdOpenModalWindow(this));
             return Result.Success;
+        }
+
+        /// <summary>
+        /// Hands the values to the parent's callback, or, when the first value names a public
+        /// method of the parent, calls that method with the rest; then closes the view. When the
+        /// applet's own modal page is open, only that page closes, and the method named is the
+        /// applet's own.
+        /// </summary>
+        public Result CloseModalView(params object[] returnValues)
+        {
+            Result result = Result.Success;
+            if (returnValues == null) returnValues = new object[0];
+            string method = returnValues.Length > 0 ? returnValues[0] as string : null;
+            VisualApplet target = ModalUrl != null ? this : ParentApplet;
+            if (target != null && method != null && target.HasPublicMethod(method))
+                result += target.InvokeHandler(method, returnValues.Skip(1).ToArray());
+            else if (ModalUrl == null && ParentDelegate != null)
+                result += ParentDelegate(returnValues);
+            if (ModalUrl != null)
+            {
+                ModalUrl = null;
+                ModalJustClosed = true;
+                return result;
+            }
+            result += CloseView();
+            return result;
+        }
+
+        /// <summary>
+        /// Calls a public method of the parent applet by name.
+        /// </summary>
+        public Result CallParentDelegate(string methodName, params object[] args)
+        {
+            if (ParentApplet == null) return Result.Success;
+            return ParentApplet.InvokeHandler(methodName, args);
+        }
+
+        internal bool HasPublicMethod(string name)
+        {
+            return GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance).Any(m => m.Name == name);
         }
 
         /// <summary>
@@ -180,6 +315,8 @@ namespace Welririx.UI.Web
         {
             if (IsClosed) return Result.Success;
             IsClosed = true;
+            if (ParentApplet != null)
+                ParentApplet.ChildDelegates.RemoveAll(d => d.Applet == this);
             SaveStateSettings(true);
             CleanUpStateSettings();
             AppletManager.Remove(this);
@@ -199,6 +336,52 @@ namespace Welririx.UI.Web
         #endregion
 
         #region Controls
+
+        public T GetStateValue<T>(string key)
+        {
+            return ConvertValue<T>(GetStateValue(key));
+        }
+
+        /// <summary>The value at a bind path: a CompList id, then a property path.</summary>
+        public object GetComponentProperty(string bind)
+        {
+            int dot = bind.IndexOf('.');
+            var component = CompList.GetByID(dot < 0 ? bind : bind.Substring(0, dot)) as IComponent;
+            return component == null || dot < 0 ? component : component.GetProperty(bind.Substring(dot + 1));
+        }
+
+        public Result EnableControl(string id, bool enabled)
+        {
+            return SetControlAttribute(id, "enabled", enabled);
+        }
+
+        public Result SetValidationMessage(string id, string message)
+        {
+            ValidationMessages[id] = message;
+            return Result.Success;
+        }
+
+        /// <summary>True when no control has a validation message pending.</summary>
+        public bool ValidatePageControls()
+        {
+            return ValidationMessages.Count == 0;
+        }
+
+        /// <summary>Asks every contained child applet to validate.</summary>
+        public Result ValidateChildApplets()
+        {
+            Result result = Result.Success;
+            foreach (VisualDelegate child in ChildDelegates)
+                if (child.Applet is ContainedVisualApplet)
+                    result += ((ContainedVisualApplet)child.Applet).OnValidate();
+            return result;
+        }
+
+        /// <summary>The value of the first control whose id contains the part; "" when none.</summary>
+        public object GetControlValContaining(string idPart)
+        {
+            return GetControlValueContaining(idPart) ?? "";
+        }
 
         public object GetControlValue(string id)
         {
@@ -239,9 +422,14 @@ namespace Welririx.UI.Web
             return SetControlValue(FindControlId(idPart) ?? idPart, value);
         }
 
+        /// <summary>
+        /// The id of a control of the page; null when the page shown has no such control. An
+        /// applet run without a page gets the id back.
+        /// </summary>
         public string GetDecoratedName(string id)
         {
-            return id;
+            if (m_Page == null || m_Page.Form == null) return id;
+            return m_Page.FindWxControl(id) != null || VContext.ControlValues.ContainsKey(id) ? id : null;
         }
 
         public Result SetControlAttribute(string id, string attribute, object value)
@@ -329,7 +517,14 @@ namespace Welririx.UI.Web
             if (!result.IsSuccess) return result;
             child.ParentApplet = this;
             child.ParentDelegate = callback;
+            ChildDelegates.Add(new VisualDelegate(child, null));
             return child.CallInitView(initViewArgs);
+        }
+
+        /// <summary>Calls a public method of a child applet by name.</summary>
+        public Result CallChildApplet(VisualDelegate child, string methodName, params object[] args)
+        {
+            return child.Applet.InvokeHandler(methodName, args);
         }
 
         internal Result CallInitView(object[] args)

@@ -21,6 +21,11 @@ namespace Welririx.UI.Web
         }
 
         public string InstanceId { get; private set; }
+
+        public string ViewID
+        {
+            get { return InstanceId; }
+        }
         public string SourceID { get; set; }
         public Hashtable ControlValues { get; private set; }
         public ViewSession Session { get; private set; }

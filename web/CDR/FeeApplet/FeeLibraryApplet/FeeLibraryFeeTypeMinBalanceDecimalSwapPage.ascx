@@ -1,0 +1,2 @@
+<%@ Control Language="C#" %>
+<wx:EditBox ID="ebMinimumBalance" runat="server" Label="Amount" Bind="FeeTypeVersion.MinimumBalance" />

@@ -1,0 +1,2 @@
+<%@ Control Language="C#" %>
+<wx:EditBox ID="ebQuantity" runat="server" Label="Quantity" Bind="FeeTypeVersion.Quantity" />

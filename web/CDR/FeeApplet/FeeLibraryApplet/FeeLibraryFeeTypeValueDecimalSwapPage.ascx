@@ -1,0 +1,2 @@
+<%@ Control Language="C#" %>
+<wx:EditBox ID="ebAmount" runat="server" Label="Amount" Bind="FeeTypeVersion.Amount" />
