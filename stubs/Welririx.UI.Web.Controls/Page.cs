@@ -157,7 +157,9 @@ namespace Welririx.UI.Web.Controls
             {
                 // A closed modal view reloads its parent's page; any other goes back to the start.
                 bool toParent = Applet.ParentApplet != null && !Applet.ParentApplet.IsClosed;
-                string target = toParent ? AppletManager.ViewAddress(Applet.ParentApplet) : ResolveUrl("~/Default.aspx");
+                // A child opened from its parent's own modal page goes back to that page.
+                string target = !toParent ? ResolveUrl("~/Default.aspx")
+                    : AppletManager.ViewAddress(Applet.ParentApplet, Applet.ParentApplet.ModalUrl ?? Applet.ParentApplet.ViewUrl);
                 writer.Write("<html><body><script>window.{0}.location.href = {1};</script></body></html>",
                     toParent ? "parent" : "top", HttpUtility.JavaScriptStringEncode(target, true));
                 return;
