@@ -92,9 +92,7 @@ namespace Welririx.CDR
                 result = base.InitialLoad();
                 if (result.IsSuccess)
                 {
-                    // The control ID is looked up as "ddbProductFAmily", while the other handlers
-                    // read "ddbProductFamily".
-                    DropDownBox ddbProductFamilyRule = (DropDownBox)FindControl(GetDecoratedName("ddbProductFAmily"));
+                    DropDownBox ddbProductFamilyRule = (DropDownBox)FindControl(GetDecoratedName("ddbProductFamily"));
                     if (ddbProductFamilyRule != null)
                     {
                         DropDownItem item;
@@ -289,7 +287,7 @@ namespace Welririx.CDR
                         case "Project": CompName = "Welririx.CDR.Project.ProjectApplication"; break;
                         // Component type names are chosen per family and must match the registered
                         // business components exactly, including case.
-                        case "UsePermits": CompName = "Welririx.CDR.USe.UseApplication"; break;
+                        case "UsePermits": CompName = "Welririx.CDR.Use.UseApplication"; break;
                     }
                 }
 

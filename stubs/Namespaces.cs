@@ -21,3 +21,11 @@ namespace Welririx.UI.Web.Factory { internal static class NamespaceMarker { } }
 namespace Welririx.Web { internal static class NamespaceMarker { } }
 namespace Welririx.Web.Page { internal static class NamespaceMarker { } }
 namespace Welririx.Web.Controls { internal static class NamespaceMarker { } }
+namespace Welririx.Core.ServerExtensions { internal static class NamespaceMarker { } }
+namespace Welririx.Interfaces { internal static class NamespaceMarker { } }
+namespace Welririx.UI.Web.Attributes { internal static class NamespaceMarker { } }
+namespace Welririx.Core.RDM { internal static class NamespaceMarker { } }
+namespace Welririx.Core.Security { internal static class NamespaceMarker { } }
+namespace Welririx.Security { internal static class NamespaceMarker { } }
+namespace Welririx.Core.Cache { internal static class NamespaceMarker { } }
+namespace Welririx.Touchscape { internal static class NamespaceMarker { } }

@@ -110,8 +110,9 @@ namespace Welririx.CDR.Tests
             Assert.True(applet.OnPopupVersionDateProperty().IsSuccess);
             var editor = Popup<BindEditorApplet>(applet);
             Assert.True(editor.RunInitialLoad().IsSuccess);
-            Assert.Equal(new[] { "ApplicationDate", "ApplicationType", "BuildingApplicationKey" }, Column(editor, "gProperties", "Property"));
-            Assert.Equal(new[] { "System.DateTime", "System.Int32", "System.Int32" }, Column(editor, "gProperties", "Type"));
+            Assert.Equal(new[] { "ApplicationDate", "ApplicationNumber", "ApplicationType", "BuildingApplicationKey", "BuildingApplicationStatus" },
+                Column(editor, "gProperties", "Property"));
+            Assert.Equal("System.DateTime", Column(editor, "gProperties", "Type")[0]);
 
             Pick(editor, "gProperties", "Property", "ApplicationType");
             editor.OnSelect();

@@ -15,8 +15,17 @@
 <li><a href="Default.aspx?open=Welririx.CDR.FeeLibraryProjectApplet">Fee Library: Project</a></li>
 <li><a href="Default.aspx?open=Welririx.CDR.FeeLibraryTradeLicenseApplet">Fee Library: Trade License</a></li>
 <li><a href="Default.aspx?open=Welririx.CDR.FeeLibraryUseApplet">Fee Library: Use</a></li>
+<li><a href="Default.aspx?open=Welririx.CDR.PlanTrackingLookupApplet">Plan Tracking Lookup</a></li>
 <li><a href="TaskManager.aspx?task=Welririx.CDR.CreateCdrJournalRunTaskManagerApplet">Create CDR Journal Run</a> (task settings)</li>
 </ul>
+</form>
+<h3>Screens shown for one record (as a family viewer would host them)</h3>
+<form method="get" action="Default.aspx">
+<select name="open">
+<option value="Welririx.CDR.PlanTrackingApplet">Plan Tracking (application key)</option>
+</select>
+<input name="key" value="2" size="6" />
+<button type="submit">Open</button>
 </form>
 </body>
 </html>

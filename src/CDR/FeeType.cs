@@ -37,7 +37,7 @@ namespace Welririx.CDR
         /// Reads the fee type of FeeCode and FeeDescription (those given) in CDRProductFamily
         /// (unless None); NoDataFound, leaving the values as set, when there is none.
         /// </summary>
-        Result LoadByID();
+        new Result LoadByID();
     }
 
     /// <summary>
@@ -184,7 +184,7 @@ namespace Welririx.CDR
             return result;
         }
 
-        public Result LoadByID()
+        public override Result LoadByID()
         {
             if (FeeCode.Length == 0 && FeeDescription.Length == 0)
                 return Result.NoDataFound;

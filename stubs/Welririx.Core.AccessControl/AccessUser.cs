@@ -16,6 +16,11 @@ namespace Welririx.Core.AccessControl
         bool HasPurchasedServerLicense(string license);
         bool HaveAccRight(string right);
 
+        /// <summary>Whether the user holds the right at a path given in parts.</summary>
+        bool HasAccess(params string[] path);
+
+        bool HasAccess(System.Collections.Generic.IList<string> path);
+
         /// <summary>The id of the access item a path "Group/…/Item" names; 0 when unknown.</summary>
         int GetAccessId(string accessPath, ref Result result);
 
@@ -91,6 +96,20 @@ namespace Welririx.Core.AccessControl
         /// True when "AccessRights" lists "*", the id, the item's path, or the path of a group
         /// the item is in ("CDR/Building" holds every right under it).
         /// </summary>
+        /// <summary>The right at the path of the parts, or one of its enclosing groups.</summary>
+        public bool HasAccess(params string[] path)
+        {
+            for (int count = path.Length; count > 0; count--)
+                if (HaveAccRight(string.Join("/", path, 0, count)))
+                    return true;
+            return false;
+        }
+
+        public bool HasAccess(System.Collections.Generic.IList<string> path)
+        {
+            return HasAccess(path.ToArray());
+        }
+
         public bool HasAccess(int accessId)
         {
             if (HaveAccRight(accessId.ToString()))

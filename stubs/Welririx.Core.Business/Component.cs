@@ -19,6 +19,7 @@ namespace Welririx.Core.Business
     public class Component : IComponent
     {
         private readonly Dictionary<string, object> m_Values = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+        private Dictionary<string, object> m_Saved;
         private readonly string m_Moniker;
         private MetaTable m_Table;
 
@@ -221,6 +222,37 @@ namespace Welririx.Core.Business
             return property != null && property.GetIndexParameters().Length == 0 ? property : null;
         }
 
+        /// <summary>
+        /// Whether a column (named by COMMONID or by its database name, e.g. "CURRENTLOC") holds
+        /// another value than when the row was last read or saved; for a row never read, whether
+        /// it holds a value at all. Throws when the table has no such column.
+        /// </summary>
+        public virtual bool IsDirty(string column)
+        {
+            MetaColumn meta = Table.FindColumn(column) ??
+                Table.Columns.FirstOrDefault(c => string.Equals(c.Name, column, StringComparison.OrdinalIgnoreCase));
+            if (meta == null)
+                throw new ArgumentException(Table + " has no column " + column + ".");
+            object saved = null;
+            if (m_Saved != null)
+                m_Saved.TryGetValue(meta.CommonId, out saved);
+            return !Equals(Value(meta), saved);
+        }
+
+        /// <summary>A column's value as the row was last read or saved; null for a row never read.</summary>
+        protected object SavedValue(string commonId)
+        {
+            object saved = null;
+            if (m_Saved != null)
+                m_Saved.TryGetValue(commonId, out saved);
+            return saved;
+        }
+
+        private void MarkSaved()
+        {
+            m_Saved = new Dictionary<string, object>(m_Values, StringComparer.OrdinalIgnoreCase);
+        }
+
         #endregion
 
         #region Database
@@ -236,6 +268,37 @@ namespace Welririx.Core.Business
         public virtual Result LoadByKey()
         {
             return Guard(() => LoadWhere(Table.PrimaryKey, PrimaryKey) ? Result.Success : Result.NoDataFound);
+        }
+
+        /// <summary>
+        /// Reads the first row (in key order) whose columns equal every non-key column set so far
+        /// (e.g. an application number); NoDataFound, leaving the values as set, when there is none
+        /// or nothing is set.
+        /// </summary>
+        public virtual Result LoadByID()
+        {
+            return Guard(() =>
+            {
+                List<MetaColumn> set = Table.Columns.Where(c => !c.IsPrimaryKey && Value(c) != null).ToList();
+                if (set.Count == 0)
+                    return Result.NoDataFound;
+                SqlQuery query = new SqlQuery(Table);
+                string sql = "SELECT " + SelectList(Table) + query.From + " WHERE " +
+                             string.Join(" AND ", set.Select(c => "t0." + c.SqlName + " = " + query.Parameter(c, Value(c)))) +
+                             (Table.PrimaryKey != null ? " ORDER BY t0." + Table.PrimaryKey.SqlName : "") + " LIMIT 1";
+                bool found = DataTransaction.Run(Provider, command =>
+                {
+                    query.Prepare(command, sql);
+                    using (NpgsqlDataReader reader = command.ExecuteReader())
+                    {
+                        if (!reader.Read())
+                            return false;
+                        Fill(reader);
+                        return true;
+                    }
+                });
+                return found ? Result.Success : Result.NoDataFound;
+            });
         }
 
         /// <summary>
@@ -260,6 +323,7 @@ namespace Welririx.Core.Business
                 });
                 if (Table.PrimaryKey != null)
                     Store(Table.PrimaryKey, key);
+                MarkSaved();
                 return Result.Success;
             });
         }
@@ -280,7 +344,10 @@ namespace Welririx.Core.Business
                     return Result.Success;
                 string sql = "UPDATE " + Table.SqlName + " SET " + string.Join(", ", sets) +
                              " WHERE " + Table.PrimaryKey.SqlName + " = " + query.Parameter(Table.PrimaryKey, PrimaryKey);
-                return Execute(query, sql) > 0 ? Result.Success : Result.NoDataFound;
+                if (Execute(query, sql) == 0)
+                    return Result.NoDataFound;
+                MarkSaved();
+                return Result.Success;
             });
         }
 
@@ -306,6 +373,7 @@ namespace Welririx.Core.Business
         public virtual Result Clear()
         {
             m_Values.Clear();
+            m_Saved = null;
             return Result.Success;
         }
 
@@ -383,6 +451,7 @@ namespace Welririx.Core.Business
             m_Values.Clear();
             for (int i = 0; i < Table.Columns.Count; i++)
                 m_Values[Table.Columns[i].CommonId] = record.IsDBNull(i) ? null : record.GetValue(i);
+            MarkSaved();
         }
 
         internal static string SelectList(MetaTable table)

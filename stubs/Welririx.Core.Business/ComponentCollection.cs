@@ -201,6 +201,11 @@ namespace Welririx.Core.Business
             return Load();
         }
 
+        Result IComponent.LoadByID()
+        {
+            return Load();
+        }
+
         /// <summary>Adds the elements that have no key yet.</summary>
         Result IComponent.Add()
         {

@@ -20,7 +20,7 @@ namespace Welririx.Core.Business
         /// Reads the event named by ProductFamilyName, BusinessObjectName and Name; NoDataFound,
         /// leaving the values as set, when there is none.
         /// </summary>
-        Result LoadByID();
+        new Result LoadByID();
     }
 
     /// <summary>
@@ -45,7 +45,7 @@ namespace Welririx.Core.Business
         /// Reads the handler named HandlerDisplayName among the handlers of Event (by its
         /// EventKey); NoDataFound, leaving the values as set, when there is none or Event is none.
         /// </summary>
-        Result LoadByID();
+        new Result LoadByID();
     }
 
     /// <summary>

@@ -18,6 +18,9 @@ namespace Welririx.Core.Business
         Result SetProperty(string name, object value);
         Result Load();
         Result LoadByKey();
+
+        /// <summary>Reads the row that the identifying values set so far name (e.g. ApplicationNumber).</summary>
+        Result LoadByID();
         Result Add();
         Result Update();
         Result Delete();

@@ -29,5 +29,8 @@ namespace Welririx.Core
     public static class NullDefault
     {
         public const string StringDefault = "";
+
+        /// <summary>A date never set: DateTime.MinValue, what an empty date column reads as.</summary>
+        public static readonly DateTime DateTimeDefault = DateTime.MinValue;
     }
 }

@@ -70,7 +70,7 @@ namespace Welririx.Core
             return result;
         }
 
-        public Result LoadByID()
+        public override Result LoadByID()
         {
             int eventKey = Event.EventKey;
             if (eventKey <= m_NoEvent || HandlerDisplayName.Length == 0)

@@ -39,6 +39,12 @@ namespace Welririx.Core
         {
         }
 
+        /// <summary>A result carrying an exception; its message is the description.</summary>
+        public Result(long code, ResultSeverity severity, Exception exception)
+            : this(null, code, severity, exception == null ? "" : exception.Message, exception)
+        {
+        }
+
         public Result(object sender, long code, ResultSeverity severity, string description)
             : this(sender, code, severity, description, null)
         {
@@ -111,5 +117,19 @@ namespace Welririx.Core
         {
             return Description;
         }
+    }
+
+    /// <summary>
+    /// An exception carrying a failed Result (thrown where a property cannot return one).
+    /// </summary>
+    public class ResultException : Exception
+    {
+        public ResultException(Result result)
+            : base(result == null ? "" : result.Description, result == null ? null : result.Exception)
+        {
+            Result = result;
+        }
+
+        public Result Result { get; private set; }
     }
 }

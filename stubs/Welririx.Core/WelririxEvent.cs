@@ -68,7 +68,7 @@ namespace Welririx.Core
             return LoadByKey();
         }
 
-        public Result LoadByID()
+        public override Result LoadByID()
         {
             ComponentCollection<WelririxEvent> found = new ComponentCollection<WelririxEvent>(UserInfo);
             found.SetProperty("ProductFamilyName", ProductFamilyName);

@@ -33,7 +33,7 @@ namespace Welririx.Resources.RateTable
         /// Reads the rate code named RateCode (of RateCodeType when one is set); NoDataFound,
         /// leaving the values as set, when there is none.
         /// </summary>
-        Result LoadByID();
+        new Result LoadByID();
     }
 
     public class RateCode : Component, IRateCode
@@ -56,7 +56,7 @@ namespace Welririx.Resources.RateTable
             set { Set("RateCodeType", value); }
         }
 
-        public Result LoadByID()
+        public override Result LoadByID()
         {
             string code = Get<string>("RateCode");
             if (string.IsNullOrEmpty(code))

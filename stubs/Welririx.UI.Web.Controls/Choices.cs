@@ -77,6 +77,13 @@ namespace Welririx.UI.Web.Controls
     {
         public string ChangeHandler { get; set; }
 
+        /// <summary>The chosen item's value.</summary>
+        public string SelectedValue
+        {
+            get { return Format(GetValue()); }
+            set { if (Applet != null) Applet.SetControlValue(ID, value); }
+        }
+
         /// <summary>Without a value, the box shows its first item.</summary>
         public override void RegisterDefault()
         {

@@ -10,6 +10,17 @@ namespace Welririx.UI.Web.Controls
     /// </summary>
     public class UserControlContainer : WxControl
     {
+        /// <summary>The contained child applet this container shows, if any.</summary>
+        public VisualApplet HostedApplet
+        {
+            get
+            {
+                var page = Page as Page;
+                VisualApplet hosted;
+                return page != null && page.Applet != null && page.Applet.HostedApplets.TryGetValue(ID, out hosted) ? hosted : null;
+            }
+        }
+
         /// <summary>Shows the user control at the url in place of the one before.</summary>
         public void Show(string url)
         {

@@ -1,8 +1,7 @@
 // Part of the replacement of the platform, written from its callers.
 using System;
-using System.Collections;
+using System.Collections.Generic;
 using System.Collections.Specialized;
-using Welririx.Core.Business;
 using System.Data;
 using System.Linq;
 using System.Web;
@@ -12,17 +11,63 @@ using Welririx.Core;
 namespace Welririx.UI.Web.Controls
 {
     /// <summary>
-    /// A column of a grid: the data column named by Bind, shown under Header.
+    /// A column of a grid: the data column or row property named by Bind, shown under Header.
+    /// An editable column takes input in added and changed rows; a column with a ZoomRule shows
+    /// its value as a link that calls that applet handler with it. Changes an applet makes to a
+    /// shown column last while the grid is shown.
     /// </summary>
     public class GridColumn : Control
     {
-        public string Bind { get; set; }
+        private string m_Bind;
+
+        public string Bind
+        {
+            get { return m_Bind; }
+            set
+            {
+                m_Bind = value;
+                GridColumn kept = Kept();
+                if (kept != null) kept.m_Bind = value;
+            }
+        }
+
         public string Header { get; set; }
+        public bool Editable { get; set; }
+        public string Moniker { get; set; }
+
+        private string m_ZoomRule;
+
+        public string ZoomRule
+        {
+            get { return m_ZoomRule; }
+            set
+            {
+                m_ZoomRule = value;
+                GridColumn kept = Kept();
+                if (kept != null) kept.m_ZoomRule = value;
+            }
+        }
+
+        /// <summary>The column as the grid's state keeps it.</summary>
+        private GridColumn Kept()
+        {
+            var grid = Parent as Grid;
+            if (grid == null || grid.Applet == null) return null;
+            GridColumn kept = grid.State.Columns.FirstOrDefault(c => c.ID == ID);
+            return kept == this ? null : kept;
+        }
+
+        internal GridColumn Copy()
+        {
+            return new GridColumn { ID = ID, m_Bind = m_Bind, Header = Header, Editable = Editable, Moniker = Moniker, m_ZoomRule = m_ZoomRule };
+        }
     }
 
     /// <summary>
-    /// A grid of rows with selection; its value is a GridState. Select, add and delete call
-    /// the applet handlers named by SelectHandler, AddHandler and DeleteHandler.
+    /// A grid of rows with selection; its value is a GridState. Select, add, edit and delete
+    /// call the applet handlers named by SelectHandler, AddHandler, EditHandler and
+    /// DeleteHandler; without them, a grid with editable columns saves added and changed rows
+    /// through the applet's AddGridRows and UpdateGridRows, and deletes through DeleteGridRows.
     /// </summary>
     public class Grid : WxControl
     {
@@ -38,6 +83,7 @@ namespace Welririx.UI.Web.Controls
                 if (Applet != null) State.KeyColumn = value;
             }
         }
+
         public string SelectHandler { get; set; }
         public string AddHandler { get; set; }
         public string DeleteHandler { get; set; }
@@ -54,6 +100,9 @@ namespace Welririx.UI.Web.Controls
         public bool CanAdd { get { return Right("CanAdd", m_CanAdd); } set { m_CanAdd = value; KeepRight("CanAdd", value); } }
         public bool CanEdit { get { return Right("CanEdit", m_CanEdit); } set { m_CanEdit = value; KeepRight("CanEdit", value); } }
         public bool CanDelete { get { return Right("CanDelete", m_CanDelete); } set { m_CanDelete = value; KeepRight("CanDelete", value); } }
+        public int AddAccessID { get; set; }
+        public int EditAccessID { get; set; }
+        public int DeleteAccessID { get; set; }
 
         private bool Right(string name, bool fallback)
         {
@@ -65,27 +114,7 @@ namespace Welririx.UI.Web.Controls
             if (Applet != null) Applet.SetControlAttribute(ID, name, value);
         }
 
-        /// <summary>Builds the rows from the data source's components.</summary>
-        private void LoadFromDataSource(GridState state)
-        {
-            var rows = Applet.GetComponentProperty(DataSource) as IEnumerable;
-            var data = new DataTable();
-            var binds = Controls.OfType<GridColumn>().Select(c => c.Bind).Where(b => b != null)
-                .Concat(new[] { KeyColumn }).Where(b => b != null).Distinct().ToList();
-            foreach (string bind in binds)
-                data.Columns.Add(bind, typeof(object));
-            if (rows != null)
-                foreach (IComponent component in rows.OfType<IComponent>())
-                    data.Rows.Add(binds.Select(b => component.GetProperty(b) ?? DBNull.Value).ToArray());
-            object[] selected = state.SelectedKeys.ToArray();
-            state.AddData(data, false);
-            state.SelectedKeys.AddRange(selected);
-        }
-        public int AddAccessID { get; set; }
-        public int EditAccessID { get; set; }
-        public int DeleteAccessID { get; set; }
-
-        /// <summary>The grid's state, kept in the applet's control values.</summary>
+        /// <summary>The grid's state, kept in the applet's control values with its columns.</summary>
         public GridState State
         {
             get
@@ -93,10 +122,17 @@ namespace Welririx.UI.Web.Controls
                 var state = Applet.VContext.ControlValues[ID] as GridState;
                 if (state == null)
                     Applet.VContext.ControlValues[ID] = state = new GridState(ID);
-                if (KeyColumn != null)
-                    state.KeyColumn = KeyColumn;
+                if (state.Columns.Count == 0)
+                    state.Columns.AddRange(Controls.OfType<GridColumn>().Select(c => c.Copy()));
+                if (KeyColumn != null) state.KeyColumn = KeyColumn;
+                if (DataSource != null) state.DataSource = DataSource;
                 return state;
             }
+        }
+
+        private bool IsEditable
+        {
+            get { return State.Columns.Any(c => c.Editable); }
         }
 
         public Result AddData(DataTable data)
@@ -109,7 +145,7 @@ namespace Welririx.UI.Web.Controls
             return State;
         }
 
-        /// <summary>The rows ticked in the page become the selection.</summary>
+        /// <summary>The rows ticked in the page become the selection; typed cells the added and changed rows.</summary>
         public override void ReadPosted(NameValueCollection form)
         {
             if (Applet == null) return;
@@ -121,15 +157,43 @@ namespace Welririx.UI.Web.Controls
                 if (key != null) state.SelectedKeys.Add(key);
             }
             state.DeletedKeys.Clear();
+            state.AcceptEdits();
+            if (!IsEditable) return;
+            List<GridColumn> editable = state.Columns.Where(c => c.Editable).ToList();
+            var added = editable.ToDictionary(c => c.ID, c => (object)form[ID + "$new$" + c.ID]);
+            if (added.Values.Any(v => !string.IsNullOrEmpty(v as string)))
+                state.AddedRows.Add(new GridState.GridRow(state, null, added));
+            foreach (DataRow row in state.Data.Rows)
+            {
+                string key = Format(state.RowKey(row));
+                var values = state.Columns.ToDictionary(c => c.ID, c => row.Table.Columns.Contains(state.DataColumnOf(c.ID)) ? row[state.DataColumnOf(c.ID)] : null);
+                bool changed = false;
+                foreach (GridColumn column in editable)
+                {
+                    string posted = form[ID + "$" + key + "$" + column.ID];
+                    if (posted == null || posted == Format(values[column.ID])) continue;
+                    values[column.ID] = posted;
+                    changed = true;
+                }
+                if (changed)
+                    state.UpdatedRows.Add(new GridState.GridRow(state, state.RowKey(row), values));
+            }
         }
 
         /// <summary>
-        /// A row button posts "sel:key", "del:key" or "edit:key"; the edit handler gets the row's key.
+        /// A row button posts "sel:key", "del:key", "edit:key" or "zoom:key:column"; the edit
+        /// handler gets the row's key, the zoom rule the cell's value.
         /// </summary>
         public override object PrepareEvent(string argument)
         {
             GridState state = State;
             if (argument.StartsWith("edit:")) return state.FindKey(argument.Substring(5));
+            if (argument.StartsWith("zoom:"))
+            {
+                string[] parts = argument.Split(':');
+                DataRow row = state.FindRow(state.FindKey(parts[1]));
+                return row == null ? null : new GridState.GridRow(state, row).Cells[parts[2]].Value;
+            }
             if (argument.Length < 4) return null;
             object key = state.FindKey(argument.Substring(4));
             if (key == null) return null;
@@ -146,15 +210,19 @@ namespace Welririx.UI.Web.Controls
         {
             if (!IsShown) return;
             GridState state = State;
-            if (!string.IsNullOrEmpty(DataSource))
-                LoadFromDataSource(state);
-            GridColumn[] columns = Controls.OfType<GridColumn>().ToArray();
+            state.Fill(Applet);
+            List<GridColumn> columns = state.Columns;
+            bool editable = IsEditable;
             writer.Write("<div class=\"wx-grid\" id=\"{0}\"><div class=\"wx-title\"></div>", ID);
             writer.Write("<script>document.getElementById('{0}').setTitle = function (t) {{ this.firstChild.textContent = t; }};</script>", ID);
             if (!string.IsNullOrEmpty(AddHandler) && CanAdd)
                 writer.Write("<button type=\"submit\" name=\"__event\" value=\"{0}|{1}|\">Add</button>", ID, AddHandler);
             if (!string.IsNullOrEmpty(NewHandler) && CanAdd)
                 writer.Write("<button type=\"submit\" name=\"__event\" value=\"{0}|{1}|\">New</button>", ID, NewHandler);
+            if (editable && (CanAdd || CanEdit))
+                writer.Write("<button type=\"submit\" name=\"__event\" value=\"{0}|__save|\">Save rows</button>", ID);
+            foreach (var message in Applet.ValidationMessages.Where(m => m.Key == ID || m.Key.StartsWith(ID + "!")))
+                writer.Write(" <span class=\"wx-message\">{0}</span>", HttpUtility.HtmlEncode(message.Value));
             writer.Write("<table><tr><th></th>");
             foreach (GridColumn column in columns)
                 writer.Write("<th>{0}</th>", HttpUtility.HtmlEncode(column.Header ?? column.Bind));
@@ -162,23 +230,38 @@ namespace Welririx.UI.Web.Controls
             foreach (DataRow row in state.Data.Rows)
             {
                 string key = Format(state.RowKey(row));
+                string keyArg = HttpUtility.HtmlAttributeEncode(key);
                 bool selected = state.SelectedKeys.Cast<object>().Any(k => Format(k) == key);
-                writer.Write("<tr><td><input type=\"checkbox\" name=\"{0}$sel\" value=\"{1}\"{2}/></td>",
-                    ID, HttpUtility.HtmlAttributeEncode(key), selected ? " checked" : "");
+                writer.Write("<tr><td><input type=\"checkbox\" name=\"{0}$sel\" value=\"{1}\"{2}{3}/></td>", ID, keyArg,
+                    selected ? " checked" : "", string.IsNullOrEmpty(SelectHandler) ? "" : " onclick=\"wxPost(this, '" + ID + "|" + SelectHandler + "|')\"");
                 foreach (GridColumn column in columns)
-                    writer.Write("<td>{0}</td>", HttpUtility.HtmlEncode(
-                        column.Bind != null && state.Data.Columns.Contains(column.Bind) ? Format(row[column.Bind]) : ""));
+                {
+                    string dataColumn = state.DataColumnOf(column.ID);
+                    string text = row.Table.Columns.Contains(dataColumn) ? Format(row[dataColumn]) : "";
+                    if (editable && column.Editable && CanEdit)
+                        writer.Write("<td><input name=\"{0}${1}${2}\" value=\"{3}\"/></td>", ID, keyArg, column.ID, HttpUtility.HtmlAttributeEncode(text));
+                    else if (!string.IsNullOrEmpty(column.ZoomRule) && text.Length > 0)
+                        writer.Write("<td><button type=\"submit\" class=\"wx-menu\" name=\"__event\" value=\"{0}|{1}|zoom:{2}:{3}\">{4}</button></td>",
+                            ID, column.ZoomRule, keyArg, column.ID, HttpUtility.HtmlEncode(text));
+                    else
+                        writer.Write("<td>{0}</td>", HttpUtility.HtmlEncode(text));
+                }
                 writer.Write("<td>");
                 if (!string.IsNullOrEmpty(SelectHandler))
-                    writer.Write("<button type=\"submit\" name=\"__event\" value=\"{0}|{1}|sel:{2}\">Select</button>",
-                        ID, SelectHandler, HttpUtility.HtmlAttributeEncode(key));
+                    writer.Write("<button type=\"submit\" name=\"__event\" value=\"{0}|{1}|sel:{2}\">Select</button>", ID, SelectHandler, keyArg);
                 if (!string.IsNullOrEmpty(EditHandler) && CanEdit)
-                    writer.Write("<button type=\"submit\" name=\"__event\" value=\"{0}|{1}|edit:{2}\">Edit</button>",
-                        ID, EditHandler, HttpUtility.HtmlAttributeEncode(key));
-                if (!string.IsNullOrEmpty(DeleteHandler) && CanDelete)
+                    writer.Write("<button type=\"submit\" name=\"__event\" value=\"{0}|{1}|edit:{2}\">Edit</button>", ID, EditHandler, keyArg);
+                if ((!string.IsNullOrEmpty(DeleteHandler) || editable) && CanDelete)
                     writer.Write("<button type=\"submit\" name=\"__event\" value=\"{0}|{1}|del:{2}\" onclick=\"return confirm('Delete?')\">Delete</button>",
-                        ID, DeleteHandler, HttpUtility.HtmlAttributeEncode(key));
+                        ID, DeleteHandler ?? "__delete", keyArg);
                 writer.Write("</td></tr>");
+            }
+            if (editable && CanAdd)
+            {
+                writer.Write("<tr><td>+</td>");
+                foreach (GridColumn column in columns)
+                    writer.Write(column.Editable ? "<td><input name=\"{0}$new${1}\"/></td>" : "<td></td>", ID, column.ID);
+                writer.Write("<td></td></tr>");
             }
             writer.Write("</table></div>");
         }

@@ -5,12 +5,13 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using Welririx.Core;
+using Welririx.Core.Business;
 
 namespace Welririx.UI.Web.Controls
 {
     /// <summary>
-    /// The value of a grid: its rows, key column, and the rows the user selected or deleted.
-    /// Keys are the key column's values as the rows hold them.
+    /// The value of a grid: its columns and rows, key column, the rows the user selected,
+    /// added, changed or deleted. Keys are the key column's values as the rows hold them.
     /// </summary>
     public class GridState
     {
@@ -18,26 +19,82 @@ namespace Welririx.UI.Web.Controls
         {
             GridID = gridId;
             Data = new DataTable();
+            Columns = new List<GridColumn>();
             SelectedKeys = new ArrayList();
             DeletedKeys = new ArrayList();
+            AddedRows = new List<GridRow>();
+            UpdatedRows = new List<GridRow>();
+            RowComponents = new Dictionary<string, IComponent>();
             GridCommand = new GridCommand(this);
         }
 
         public string GridID { get; private set; }
+        public string ID { get { return GridID; } }
         public DataTable Data { get; private set; }
         public string KeyColumn { get; set; }
+
+        /// <summary>A bind path to the component collection the rows come from, if any.</summary>
+        public string DataSource { get; set; }
+
+        /// <summary>The grid's columns: id and Bind (a data column, or a property of a row's component).</summary>
+        public List<GridColumn> Columns { get; private set; }
         public ArrayList SelectedKeys { get; private set; }
         public ArrayList DeletedKeys { get; private set; }
+        public List<GridRow> AddedRows { get; private set; }
+        public List<GridRow> UpdatedRows { get; private set; }
         public GridCommand GridCommand { get; private set; }
+
+        /// <summary>The component behind each row of a data source, by key text.</summary>
+        public Dictionary<string, IComponent> RowComponents { get; private set; }
 
         public object SelectedKey
         {
             get { return SelectedKeys.Count > 0 ? SelectedKeys[0] : null; }
         }
 
-        public List<GridRow> SelectedRows
+        public GridRowList SelectedRows
         {
-            get { return SelectedKeys.Cast<object>().Select(FindRow).Where(r => r != null).Select(r => new GridRow(this, r)).ToList(); }
+            get
+            {
+                var rows = new GridRowList(this);
+                rows.AddRange(SelectedKeys.Cast<object>().Select(FindRow).Where(r => r != null).Select(r => new GridRow(this, r)));
+                return rows;
+            }
+        }
+
+        /// <summary>Rebuilds the rows from the data source's components.</summary>
+        public void Fill(VisualApplet applet)
+        {
+            if (string.IsNullOrEmpty(DataSource)) return;
+            var rows = applet.GetComponentProperty(DataSource) as IEnumerable;
+            var data = new DataTable();
+            var binds = Columns.Select(c => c.Bind).Concat(new[] { KeyColumn }).Where(b => b != null).Distinct().ToList();
+            foreach (string bind in binds)
+                data.Columns.Add(bind, typeof(object));
+            RowComponents.Clear();
+            if (rows != null)
+                foreach (IComponent component in rows.OfType<IComponent>())
+                {
+                    DataRow row = data.Rows.Add(binds.Select(b => ValueAt(component, b)).ToArray());
+                    RowComponents[Convert.ToString(RowKey(row))] = component;
+                }
+            object[] selected = SelectedKeys.ToArray();
+            Data = data;
+            SelectedKeys.Clear();
+            SelectedKeys.AddRange(selected);
+        }
+
+        /// <summary>A row component's value at a bind path; empty when the path does not fit it.</summary>
+        private static object ValueAt(IComponent component, string bind)
+        {
+            try
+            {
+                return component.GetProperty(bind) ?? DBNull.Value;
+            }
+            catch (ArgumentException)
+            {
+                return DBNull.Value;
+            }
         }
 
         /// <summary>Replaces the rows, or appends to them.</summary>
@@ -66,6 +123,21 @@ namespace Welririx.UI.Web.Controls
             return Result.Success;
         }
 
+        public Result ClearSelections()
+        {
+            SelectedKeys.Clear();
+            return Result.Success;
+        }
+
+        /// <summary>The added and changed rows are taken as saved.</summary>
+        public Result AcceptEdits()
+        {
+            // New lists, so a handler may accept while it walks the rows.
+            AddedRows = new List<GridRow>();
+            UpdatedRows = new List<GridRow>();
+            return Result.Success;
+        }
+
         /// <summary>Removes the rows whose keys are in DeletedKeys.</summary>
         public void DropDeletedRows()
         {
@@ -84,48 +156,89 @@ namespace Welririx.UI.Web.Controls
             return row == null ? null : RowKey(row);
         }
 
-        private DataRow FindRow(object key)
+        internal DataRow FindRow(object key)
         {
             return Data.Rows.Cast<DataRow>().FirstOrDefault(r => Equals(RowKey(r), key) || Convert.ToString(RowKey(r)) == Convert.ToString(key));
         }
 
         public object RowKey(DataRow row)
         {
-            string column = KeyColumn != null && Data.Columns.Contains(KeyColumn) ? KeyColumn : Data.Columns[0].ColumnName;
+            string column = KeyColumn != null && row.Table.Columns.Contains(KeyColumn) ? KeyColumn : row.Table.Columns[0].ColumnName;
             return row[column];
         }
 
-        /// <summary>One row of the grid.</summary>
+        /// <summary>The data column of a grid column: its Bind, or the id itself.</summary>
+        internal string DataColumnOf(string columnId)
+        {
+            GridColumn column = Columns.FirstOrDefault(c => c.ID == columnId);
+            return column != null && column.Bind != null ? column.Bind : columnId;
+        }
+
+        /// <summary>The selected rows; clearing them clears the selection.</summary>
+        public class GridRowList : List<GridRow>
+        {
+            private readonly GridState m_State;
+
+            internal GridRowList(GridState state)
+            {
+                m_State = state;
+            }
+
+            public new void Clear()
+            {
+                base.Clear();
+                m_State.SelectedKeys.Clear();
+            }
+        }
+
+        /// <summary>One row of the grid: a shown row, or one the user added or changed.</summary>
         public class GridRow
         {
             internal GridRow(GridState state, DataRow row)
             {
                 Row = row;
-                Cells = new GridCellCollection(row);
+                Key = state.RowKey(row);
+                Cells = new GridCellCollection(state, id => row.Table.Columns.Contains(state.DataColumnOf(id)) ? row[state.DataColumnOf(id)] : null);
+            }
+
+            internal GridRow(GridState state, object key, IDictionary<string, object> values)
+            {
+                Key = key;
+                Cells = new GridCellCollection(state, id => values.ContainsKey(id) ? values[id] : null);
             }
 
             public DataRow Row { get; private set; }
+            public object Key { get; private set; }
             public GridCellCollection Cells { get; private set; }
         }
 
         /// <summary>The cells of a row, by column id.</summary>
         public class GridCellCollection : IEnumerable
         {
-            private readonly DataRow m_Row;
+            private readonly GridState m_State;
+            private readonly Func<string, object> m_Value;
 
-            internal GridCellCollection(DataRow row)
+            internal GridCellCollection(GridState state, Func<string, object> value)
             {
-                m_Row = row;
+                m_State = state;
+                m_Value = value;
             }
 
             public GridCell this[string columnId]
             {
-                get { return new GridCell(new GridColumn { ID = columnId, Bind = columnId }, m_Row[columnId]); }
+                get
+                {
+                    GridColumn column = m_State.Columns.FirstOrDefault(c => c.ID == columnId)
+                        ?? new GridColumn { ID = columnId, Bind = columnId };
+                    return new GridCell(column, m_Value(columnId));
+                }
             }
 
             public IEnumerator GetEnumerator()
             {
-                return m_Row.Table.Columns.Cast<DataColumn>().Select(c => this[c.ColumnName]).GetEnumerator();
+                IEnumerable<string> ids = m_State.Columns.Count > 0 ? m_State.Columns.Select(c => c.ID)
+                    : m_State.Data.Columns.Cast<DataColumn>().Select(c => c.ColumnName);
+                return ids.Select(id => this[id]).GetEnumerator();
             }
         }
 
@@ -135,7 +248,7 @@ namespace Welririx.UI.Web.Controls
             internal GridCell(GridColumn column, object value)
             {
                 Column = column;
-                Value = value;
+                Value = value is DBNull ? null : value;
             }
 
             public GridColumn Column { get; private set; }

@@ -39,7 +39,11 @@ namespace Welririx.UI.Web.Controls
             if (open != null)
             {
                 VisualApplet opened;
-                Result opening = AppletManager.Open(open, out opened);
+                int key;
+                // "&key=<n>" opens a contained applet for that record, as a host would.
+                Result opening = int.TryParse(Request.QueryString["key"], out key)
+                    ? AppletManager.OpenContained(open, key, out opened)
+                    : AppletManager.Open(open, out opened);
                 if (opening.IsSuccess)
                 {
                     Response.Redirect(AppletManager.ViewAddress(opened), false);
@@ -51,11 +55,12 @@ namespace Welririx.UI.Web.Controls
             if (Applet == null) return;
             Applet.Page = this;
             Applet.VContext.Page = this;
-            // Swapped user controls come back before posted values are read.
-            foreach (var view in Applet.ContainerViews)
+            // Swapped user controls and contained applets come back before posted values are read.
+            ShowViews(Applet);
+            foreach (var hosted in Applet.HostedApplets)
             {
-                var container = FindWxControl(view.Key) as UserControlContainer;
-                if (container != null) container.Show(view.Value);
+                ShowHosted(hosted.Key, hosted.Value);
+                ShowViews(hosted.Value);
             }
             // A user control view is shown inside the platform's view page.
             Control holder = FindControl("phView");
@@ -109,7 +114,10 @@ namespace Welririx.UI.Web.Controls
             WxControl control = FindWxControl(source);
             object handlerArgument = control != null ? control.PrepareEvent(argument) : (argument.Length > 0 ? argument : null);
             if (handler.Length == 0) return Result.Success;
-            Result result = handlerArgument == null ? Applet.InvokeHandler(handler) : Applet.InvokeHandler(handler, handlerArgument);
+            VisualApplet target = control != null ? control.Applet : Applet;
+            if (handler == "__save" || handler == "__delete")
+                return target.SaveGridChanges(((Grid)control).State);
+            Result result = handlerArgument == null ? target.InvokeHandler(handler) : target.InvokeHandler(handler, handlerArgument);
             // Rows the handler deleted leave the grid, unless it reloaded the grid itself.
             if (control is Grid && result.IsSuccess)
                 ((Grid)control).State.DropDeletedRows();
@@ -129,6 +137,15 @@ namespace Welririx.UI.Web.Controls
                 + " i.name = '__event'; i.value = v; el.form.appendChild(i); el.form.submit(); }</script>");
             foreach (Command command in Applet.Commands)
                 command.Render(html, this);
+            // A contained child has its first showing; its commands show with the host's.
+            foreach (VisualApplet hosted in Applet.HostedApplets.Values.ToList())
+            {
+                if (hosted.LoadedViews.Add(hosted.ViewUrl ?? ""))
+                    hosted.RunInitialLoad();
+                foreach (Command command in hosted.Commands)
+                    command.Render(html, this);
+                hosted.Commands.RemoveAll(c => !(c is CmdOpenModalWindow) || !((CmdOpenModalWindow)c).IsOpen);
+            }
             // A modal child stays shown over its parent until it closes.
             Applet.Commands.RemoveAll(c => !(c is CmdOpenModalWindow) || !((CmdOpenModalWindow)c).IsOpen);
             Form.Controls.Add(new LiteralControl(writer.ToString()));
@@ -139,8 +156,11 @@ namespace Welririx.UI.Web.Controls
             base.OnUnload(e);
             Welririx.Core.Business.ComponentTransaction.RollBackAll();
             if (Applet == null) return;
-            Applet.ValidationMessages.Clear();
-            Applet.Page = null;
+            foreach (VisualApplet applet in Applet.HostedApplets.Values.Concat(new[] { Applet }))
+            {
+                applet.ValidationMessages.Clear();
+                applet.Page = null;
+            }
         }
 
         protected override void Render(HtmlTextWriter writer)
@@ -165,6 +185,43 @@ namespace Welririx.UI.Web.Controls
                 return;
             }
             base.Render(writer);
+        }
+
+        private void ShowViews(VisualApplet applet)
+        {
+            foreach (var view in applet.ContainerViews)
+            {
+                var container = FindWxControl(view.Key) as UserControlContainer;
+                if (container != null) container.Show(view.Value);
+            }
+        }
+
+        /// <summary>Shows a contained child applet's view in a container of this page.</summary>
+        internal void ShowHosted(string containerId, VisualApplet child)
+        {
+            var container = FindWxControl(containerId) as UserControlContainer;
+            if (container == null) return;
+            child.Page = this;
+            container.Show(child.ViewUrl);
+            foreach (WxControl control in WxControls(container))
+                control.RegisterDefault();
+        }
+
+        /// <summary>Any control of the page with the id.</summary>
+        public Control FindById(string id)
+        {
+            return FindById(this, id);
+        }
+
+        private static Control FindById(Control parent, string id)
+        {
+            foreach (Control child in parent.Controls)
+            {
+                if (child.ID == id) return child;
+                Control found = FindById(child, id);
+                if (found != null) return found;
+            }
+            return null;
         }
 
         public WxControl FindWxControl(string id)

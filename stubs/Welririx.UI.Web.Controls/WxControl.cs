@@ -19,9 +19,19 @@ namespace Welririx.UI.Web.Controls
         public string Bind { get; set; }
         public string Label { get; set; }
 
+        /// <summary>The applet the control belongs to: a contained child's inside its container.</summary>
         protected internal VisualApplet Applet
         {
-            get { return Page is Page ? ((Page)Page).Applet : null; }
+            get
+            {
+                if (!(Page is Page)) return null;
+                for (Control parent = Parent; parent != null; parent = parent.Parent)
+                {
+                    var container = parent as UserControlContainer;
+                    if (container != null && container.HostedApplet != null) return container.HostedApplet;
+                }
+                return ((Page)Page).Applet;
+            }
         }
 
         /// <summary>The control's current value.</summary>
@@ -80,8 +90,21 @@ namespace Welririx.UI.Web.Controls
             }
         }
 
+        /// <summary>"int" or "decimal" when the control's value is a number.</summary>
+        public string ValueType { get; set; }
+
         protected virtual object ConvertPosted(string text)
         {
+            if (ValueType == "int")
+            {
+                int number;
+                return int.TryParse(text, out number) ? (object)number : 0;
+            }
+            if (ValueType == "decimal")
+            {
+                decimal number;
+                return decimal.TryParse(text, NumberStyles.Number, CultureInfo.InvariantCulture, out number) ? (object)number : 0m;
+            }
             return text;
         }
 
@@ -116,7 +139,7 @@ namespace Welririx.UI.Web.Controls
 
         protected bool IsEnabled
         {
-            get { return Convert.ToBoolean(GetAttribute("enabled", Enabled)); }
+            get { return Convert.ToBoolean(GetAttribute("InfoViewerEnable", GetAttribute("enabled", Enabled))); }
         }
 
         protected bool IsShown

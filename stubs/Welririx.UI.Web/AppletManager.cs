@@ -1,9 +1,12 @@
 // Part of the replacement of the platform, written from its callers.
+using System.Runtime.CompilerServices;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Web;
 using Welririx.Core;
+
+[assembly: InternalsVisibleTo("Welririx.CDR.Tests")]
 
 namespace Welririx.UI.Web
 {
@@ -58,6 +61,19 @@ namespace Welririx.UI.Web
             return result;
         }
 
+        /// <summary>
+        /// Creates a contained applet with no host and shows its view for the record with the key.
+        /// </summary>
+        public static Result OpenContained(string moniker, int key, out VisualApplet applet)
+        {
+            Result result = Create(moniker, out applet);
+            var contained = applet as ContainedVisualApplet;
+            if (!result.IsSuccess) return result;
+            if (contained == null)
+                return new Result(-1L, ResultSeverity.Error, "The applet " + moniker + " is not a contained one");
+            return result + contained.InitViewEx(key, new Welririx.UI.Web.Controls.UserControlContainer { ID = "phView" });
+        }
+
         public static VisualApplet Get(string instanceId)
         {
             VisualApplet applet;
@@ -80,6 +96,9 @@ namespace Welririx.UI.Web
 
         public static string ViewAddress(VisualApplet applet, string url)
         {
+            // A contained applet is shown by the page of its host.
+            if (applet.HostApplet != null && url == applet.ViewUrl)
+                return ViewAddress(applet.HostApplet);
             url = url ?? "";
             if (url.EndsWith(".ascx", StringComparison.OrdinalIgnoreCase))
                 url = "~/View.aspx";

@@ -22,10 +22,15 @@ namespace Welririx.UI.Web
         /// <summary>
         /// Shows the applet's view inside its host for the record with the given key.
         /// </summary>
-        public Result InitViewEx(object key, string id)
+        public virtual Result InitViewEx(object key, string id)
         {
             ContainerKey = key;
             return SetViewPage(PageUrl);
+        }
+
+        public virtual Result InitViewEx(object key, Welririx.UI.Web.Controls.UserControlContainer container)
+        {
+            return InitViewEx(key, container == null ? null : container.ID);
         }
 
         public virtual Result OnValidate()

@@ -99,6 +99,48 @@ namespace Welririx.UI.Web
         /// <summary>Controls whose value the applet set, which wins over their bound component.</summary>
         public HashSet<string> ExplicitValues { get; } = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
 
+        /// <summary>Contained child applets shown in this applet's containers, by container id.</summary>
+        public Dictionary<string, VisualApplet> HostedApplets { get; } = new Dictionary<string, VisualApplet>();
+
+        /// <summary>The applet whose page shows this one in a container.</summary>
+        public VisualApplet HostApplet { get; private set; }
+
+        /// <summary>
+        /// Creates a contained child applet and shows it in a container of this applet's page,
+        /// for the record whose key is at the bind path.
+        /// </summary>
+        public Result AddChildAppletEx(string parentId, string appletMoniker, string containerId, string keyBind)
+        {
+            VisualApplet child;
+            Result result = AppletManager.Create(appletMoniker, out child);
+            var contained = child as ContainedVisualApplet;
+            if (!result.IsSuccess || contained == null) return result;
+            child.ParentApplet = this;
+            child.HostApplet = this;
+            ChildDelegates.Add(new VisualDelegate(child, keyBind));
+            HostedApplets[containerId] = child;
+            result += contained.InitViewEx(GetComponentProperty(keyBind), containerId);
+            if (m_Page != null && m_Page.Form != null)
+                m_Page.ShowHosted(containerId, child);
+            return result;
+        }
+
+        /// <summary>The child applet of the given moniker; null when there is none.</summary>
+        public VisualDelegate FindChild(string appletMoniker)
+        {
+            return ChildDelegates.FirstOrDefault(d => d.Moniker == appletMoniker);
+        }
+
+        /// <summary>Closes and forgets a child applet.</summary>
+        public Result RemoveChild(string appletId)
+        {
+            VisualDelegate child = ChildDelegates.FirstOrDefault(d => d.AppletID == appletId);
+            if (child == null) return Result.Success;
+            foreach (string container in HostedApplets.Where(h => h.Value == child.Applet).Select(h => h.Key).ToList())
+                HostedApplets.Remove(container);
+            return child.Applet.CloseView();
+        }
+
         /// <summary>The child applets this applet holds.</summary>
         public List<VisualDelegate> ChildDelegates { get; } = new List<VisualDelegate>();
 
@@ -429,7 +471,7 @@ namespace Welririx.UI.Web
         public string GetDecoratedName(string id)
         {
             if (m_Page == null || m_Page.Form == null) return id;
-            return m_Page.FindWxControl(id) != null || VContext.ControlValues.ContainsKey(id) ? id : null;
+            return m_Page.FindById(id) != null || VContext.ControlValues.ContainsKey(id) ? id : null;
         }
 
         public Result SetControlAttribute(string id, string attribute, object value)
@@ -441,9 +483,9 @@ namespace Welririx.UI.Web
             return Result.Success;
         }
 
-        public object FindControl(string id)
+        public System.Web.UI.Control FindControl(string id)
         {
-            return Page == null ? null : Page.FindWxControl(id);
+            return m_Page == null || id == null ? null : m_Page.FindById(id);
         }
 
         public T FindControl<T>(string id) where T : class
@@ -525,6 +567,65 @@ namespace Welririx.UI.Web
         public Result CallChildApplet(VisualDelegate child, string methodName, params object[] args)
         {
             return child.Applet.InvokeHandler(methodName, args);
+        }
+
+        /// <summary>Saves a grid's deleted, added and changed rows.</summary>
+        internal Result SaveGridChanges(GridState state)
+        {
+            Result result = Result.Success;
+            if (state.DeletedKeys.Count > 0) result += DeleteGridRows(state);
+            if (state.AddedRows.Count > 0) result += AddGridRows(state);
+            if (state.UpdatedRows.Count > 0) result += UpdateGridRows(state);
+            return result;
+        }
+
+        /// <summary>Deletes the components of a data-source grid's deleted rows.</summary>
+        protected virtual Result DeleteGridRows(GridState state)
+        {
+            Result result = Result.Success;
+            foreach (object key in state.DeletedKeys)
+            {
+                IComponent component;
+                if (state.RowComponents.TryGetValue(Convert.ToString(key), out component))
+                    result += component.Delete();
+            }
+            if (result.IsSuccess) state.DropDeletedRows();
+            return result;
+        }
+
+        /// <summary>Adds a component of the data source's kind for each added row.</summary>
+        protected virtual Result AddGridRows(GridState state)
+        {
+            Result result = Result.Success;
+            var collection = GetComponentProperty(state.DataSource ?? "") as IComponentCollection;
+            if (collection == null) return result;
+            string moniker = collection.MonikerName.EndsWith("Collection")
+                ? collection.MonikerName.Substring(0, collection.MonikerName.Length - "Collection".Length) : collection.MonikerName;
+            foreach (GridState.GridRow row in state.AddedRows)
+            {
+                IComponent component = NewComponent(moniker);
+                foreach (GridState.GridCell cell in row.Cells)
+                    if (cell.Column.Editable) component.SetProperty(cell.Column.Bind, cell.Value);
+                result += component.Add();
+            }
+            if (result.IsSuccess) state.AcceptEdits();
+            return result;
+        }
+
+        /// <summary>Updates the components of the changed rows.</summary>
+        protected virtual Result UpdateGridRows(GridState state)
+        {
+            Result result = Result.Success;
+            foreach (GridState.GridRow row in state.UpdatedRows)
+            {
+                IComponent component;
+                if (!state.RowComponents.TryGetValue(Convert.ToString(row.Key), out component)) continue;
+                foreach (GridState.GridCell cell in row.Cells)
+                    if (cell.Column.Editable) component.SetProperty(cell.Column.Bind, cell.Value);
+                result += component.Update();
+            }
+            if (result.IsSuccess) state.AcceptEdits();
+            return result;
         }
 
         internal Result CallInitView(object[] args)

@@ -83,6 +83,17 @@ namespace Welririx.UI.Web
             m_Items[id] = component;
         }
 
+        /// <summary>Creates the component of the moniker and keeps it under the id.</summary>
+        public void Add(string moniker, string id)
+        {
+            m_Items[id] = ComponentFactory.Create(moniker, Welririx.Core.AccessControl.AccessUser.Current);
+        }
+
+        public T GetById<T>(string id)
+        {
+            return (T)GetByID(id);
+        }
+
         public object GetByID(string id)
         {
             object item;

@@ -1,0 +1,4 @@
+// Namespaces of the product that its files import without using a type of them; each needs
+// one type to exist for the using line to compile.
+namespace CDRCommon { internal static class NamespaceMarker { } }
+namespace Welririx.CDR.Common { internal static class NamespaceMarker { } }
