@@ -1745,7 +1745,7 @@ namespace Welririx.CDR
 
         public Result OnApplicantCheckIn()
         {
-            return OpenPlanCopyInOutChangeApplet(PlanCopyInOutChangeType.ApplicantList);
+            return OpenPlanCopyInOutChangeApplet(PlanCopyInOutChangeType.ApplicantCheckIn);
         }
 
         public Result OnApplicantChange()
@@ -1760,7 +1760,7 @@ namespace Welririx.CDR
 
         public Result OnOutsourceCheckIn()
         {
-            return OpenPlanCopyInOutChangeApplet(PlanCopyInOutChangeType.OutsourceList);
+            return OpenPlanCopyInOutChangeApplet(PlanCopyInOutChangeType.OutsourceCheckIn);
         }
 
         public Result OnOutsourceChange()
@@ -1775,7 +1775,7 @@ namespace Welririx.CDR
 
         public Result OnReviewerCheckIn()
         {
-            return OpenPlanCopyInOutChangeApplet(PlanCopyInOutChangeType.ReviewerList);
+            return OpenPlanCopyInOutChangeApplet(PlanCopyInOutChangeType.ReviewerCheckIn);
         }
 
         public Result OnReviewerChange()

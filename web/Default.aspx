@@ -27,5 +27,11 @@
 <input name="key" value="2" size="6" />
 <button type="submit">Open</button>
 </form>
+<form method="get" action="Default.aspx">
+<input type="hidden" name="open" value="Welririx.CDR.AssignedPlanCopyApplet" />
+Assigned Plan Copies: application key <input name="key" value="2" size="6" />
+review key <input name="ReviewKey" value="2" size="6" />
+<button type="submit">Open</button>
+</form>
 </body>
 </html>

@@ -34,9 +34,7 @@ namespace Welririx.CDR
     }
 
     /// <summary>
-    /// The nine check in, check out and change actions of PlanCopyInOutChangeApplet. The assigned
-    /// plan copy screen names the check-ins ApplicantList, OutsourceList and ReviewerList: they are
-    /// the same actions.
+    /// The nine check in, check out and change actions of PlanCopyInOutChangeApplet.
     /// </summary>
     public enum PlanCopyInOutChangeType
     {
@@ -48,10 +46,7 @@ namespace Welririx.CDR
         OutsourceChange = 5,
         ReviewerCheckIn = 6,
         ReviewerCheckOut = 7,
-        ReviewerChange = 8,
-        ApplicantList = ApplicantCheckIn,
-        OutsourceList = OutsourceCheckIn,
-        ReviewerList = ReviewerCheckIn
+        ReviewerChange = 8
     }
 
     /// <summary>The stored names of the plan copy enums (ToString of a shared value may give another alias under Mono).</summary>

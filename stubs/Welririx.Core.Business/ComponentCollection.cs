@@ -93,6 +93,12 @@ namespace Welririx.Core.Business
             m_Items.Add(component);
         }
 
+        /// <summary>Drops a component deleted elsewhere from the loaded rows.</summary>
+        public bool Forget(IComponent component)
+        {
+            return RemoveFromList(component);
+        }
+
         /// <summary>
         /// Takes a component out of the list without deleting its row; false when it is not there.
         /// </summary>

@@ -31,6 +31,12 @@ namespace Welririx.UI.Web.Controls
 
         private string m_OpenError;
 
+        private static object ToValue(string text)
+        {
+            int number;
+            return int.TryParse(text, out number) ? (object)number : text;
+        }
+
         protected override void OnInit(EventArgs e)
         {
             base.OnInit(e);
@@ -42,7 +48,8 @@ namespace Welririx.UI.Web.Controls
                 int key;
                 // "&key=<n>" opens a contained applet for that record, as a host would.
                 Result opening = int.TryParse(Request.QueryString["key"], out key)
-                    ? AppletManager.OpenContained(open, key, out opened)
+                    ? AppletManager.OpenContained(open, key, out opened, Request.QueryString.AllKeys
+                        .Where(k => k != "open" && k != "key").Select(k => new KeyValuePair<string, object>(k, ToValue(Request.QueryString[k]))).ToArray())
                     : AppletManager.Open(open, out opened);
                 if (opening.IsSuccess)
                 {

@@ -62,16 +62,20 @@ namespace Welririx.UI.Web
         }
 
         /// <summary>
-        /// Creates a contained applet with no host and shows its view for the record with the key.
+        /// Opens a viewer host with the record values and shows the contained applet in it for the
+        /// record with the key; the contained applet comes back.
         /// </summary>
-        public static Result OpenContained(string moniker, int key, out VisualApplet applet)
+        public static Result OpenContained(string moniker, int key, out VisualApplet applet, params KeyValuePair<string, object>[] values)
         {
-            Result result = Create(moniker, out applet);
-            var contained = applet as ContainedVisualApplet;
+            VisualApplet host;
+            applet = null;
+            Result result = Create(typeof(ViewerHostApplet).FullName, out host);
             if (!result.IsSuccess) return result;
-            if (contained == null)
-                return new Result(-1L, ResultSeverity.Error, "The applet " + moniker + " is not a contained one");
-            return result + contained.InitViewEx(key, new Welririx.UI.Web.Controls.UserControlContainer { ID = "phView" });
+            foreach (var value in values)
+                ((ViewerHostApplet)host).Values[value.Key] = value.Value;
+            result += ((ViewerHostApplet)host).Host(moniker, key);
+            applet = host.HostedApplets.Count > 0 ? host.HostedApplets["uccHost"] : null;
+            return result;
         }
 
         public static VisualApplet Get(string instanceId)

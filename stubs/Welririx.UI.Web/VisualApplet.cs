@@ -111,6 +111,11 @@ namespace Welririx.UI.Web
         /// </summary>
         public Result AddChildAppletEx(string parentId, string appletMoniker, string containerId, string keyBind)
         {
+            return AddChildApplet(appletMoniker, containerId, keyBind, GetComponentProperty(keyBind));
+        }
+
+        internal Result AddChildApplet(string appletMoniker, string containerId, string keyBind, object key)
+        {
             VisualApplet child;
             Result result = AppletManager.Create(appletMoniker, out child);
             var contained = child as ContainedVisualApplet;
@@ -119,7 +124,7 @@ namespace Welririx.UI.Web
             child.HostApplet = this;
             ChildDelegates.Add(new VisualDelegate(child, keyBind));
             HostedApplets[containerId] = child;
-            result += contained.InitViewEx(GetComponentProperty(keyBind), containerId);
+            result += contained.InitViewEx(key, containerId);
             if (m_Page != null && m_Page.Form != null)
                 m_Page.ShowHosted(containerId, child);
             return result;
@@ -167,7 +172,25 @@ namespace Welririx.UI.Web
         public Dictionary<string, string> ValidationMessages { get; } = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
         public VisualApplet ParentApplet { get; internal set; }
-        public EventDelegate ParentDelegate { get; internal set; }
+        /// <summary>The callback the parent handed over when it opened this applet.</summary>
+        public EventDelegate ParentCallback { get; internal set; }
+
+        /// <summary>The parent applet as a delegate: its id and properties.</summary>
+        public VisualDelegate ParentDelegate
+        {
+            get { return ParentApplet == null ? null : new VisualDelegate(ParentApplet, null); }
+        }
+
+        /// <summary>A public property of the applet behind a delegate; a viewer host's record value.</summary>
+        public object GetDelegateProperty(VisualDelegate applet, string name)
+        {
+            if (applet == null) return null;
+            PropertyInfo property = applet.Applet.GetType().GetProperty(name, BindingFlags.Public | BindingFlags.Instance);
+            if (property != null) return property.GetValue(applet.Applet, null);
+            var host = applet.Applet as ViewerHostApplet;
+            object value;
+            return host != null && host.Values.TryGetValue(name, out value) ? value : null;
+        }
 
         /// <summary>The commands queued for the page since it last rendered.</summary>
         public List<Command> Commands
@@ -324,8 +347,8 @@ namespace Welririx.UI.Web
             VisualApplet target = ModalUrl != null ? this : ParentApplet;
             if (target != null && method != null && target.HasPublicMethod(method))
                 result += target.InvokeHandler(method, returnValues.Skip(1).ToArray());
-            else if (ModalUrl == null && ParentDelegate != null)
-                result += ParentDelegate(returnValues);
+            else if (ModalUrl == null && ParentCallback != null)
+                result += ParentCallback(returnValues);
             if (ModalUrl != null)
             {
                 ModalUrl = null;
@@ -558,7 +581,7 @@ namespace Welririx.UI.Web
             Result result = AppletManager.Create(appletMoniker, out child);
             if (!result.IsSuccess) return result;
             child.ParentApplet = this;
-            child.ParentDelegate = callback;
+            child.ParentCallback = callback;
             ChildDelegates.Add(new VisualDelegate(child, null));
             return child.CallInitView(initViewArgs);
         }
@@ -586,8 +609,11 @@ namespace Welririx.UI.Web
             foreach (object key in state.DeletedKeys)
             {
                 IComponent component;
-                if (state.RowComponents.TryGetValue(Convert.ToString(key), out component))
-                    result += component.Delete();
+                if (!state.RowComponents.TryGetValue(Convert.ToString(key), out component)) continue;
+                Result deleted = component.Delete();
+                var collection = GetComponentProperty(state.DataSource ?? "") as ComponentCollection;
+                if (deleted.IsSuccess && collection != null) collection.Forget(component);
+                result += deleted;
             }
             if (result.IsSuccess) state.DropDeletedRows();
             return result;

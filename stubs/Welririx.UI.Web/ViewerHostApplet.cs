@@ -1,0 +1,25 @@
+// Part of the replacement of the platform, written from its callers.
+// Plain stand-in of the family viewers that host a contained applet for one record: it shows
+// the contained applet in its container and answers its record values (e.g. ReviewKey).
+using System.Collections.Generic;
+using Welririx.Core;
+
+namespace Welririx.UI.Web
+{
+    public class ViewerHostApplet : VisualApplet
+    {
+        public Dictionary<string, object> Values { get; } = new Dictionary<string, object>();
+
+        protected override string PageUrl
+        {
+            get { return "~/ViewerHost.aspx"; }
+        }
+
+        /// <summary>Shows the contained applet for the record with the key.</summary>
+        public Result Host(string appletMoniker, int key)
+        {
+            Result result = SetViewPage(PageUrl);
+            return result + AddChildApplet(appletMoniker, "uccHost", null, key);
+        }
+    }
+}
