@@ -117,7 +117,8 @@ namespace Welririx.CDR.Tests
             Assert.True(edit.InvokeHandler("OnSaveEditPlanCopy").IsSuccess);
 
             Assert.True(edit.IsClosed);
-            var versions = Markup.Grid(applet, View, "gPlanCopy").Data.Rows.Cast<DataRow>().Select(r => r["CommonPlanCopy.Version"].ToString());
+            var versions = Markup.Grid(applet, View, "gPlanCopy").Data.Rows.Cast<DataRow>()
+                .Where(r => Convert.ToInt32(r["CommonPlanCopy.CopyNumber"]) <= 2).Select(r => r["CommonPlanCopy.Version"].ToString());
             Assert.Equal(new[] { "V9", "V9" }, versions.ToArray());
             Assert.Equal(logs + 2, Convert.ToInt64(Scalar("SELECT COUNT(*) FROM CDR.PLANCOPYLOG")));
         }

@@ -16,6 +16,7 @@
 <li><a href="Default.aspx?open=Welririx.CDR.FeeLibraryTradeLicenseApplet">Fee Library: Trade License</a></li>
 <li><a href="Default.aspx?open=Welririx.CDR.FeeLibraryUseApplet">Fee Library: Use</a></li>
 <li><a href="Default.aspx?open=Welririx.CDR.PlanTrackingLookupApplet">Plan Tracking Lookup</a></li>
+<li><a href="Default.aspx?open=Welririx.CDR.PlanCopyLocationLookupApplet">Plan Copy Location Lookup</a></li>
 <li><a href="TaskManager.aspx?task=Welririx.CDR.CreateCdrJournalRunTaskManagerApplet">Create CDR Journal Run</a> (task settings)</li>
 </ul>
 </form>

@@ -201,10 +201,12 @@ namespace Welririx.UI.Web.Controls
                 Cells = new GridCellCollection(state, id => row.Table.Columns.Contains(state.DataColumnOf(id)) ? row[state.DataColumnOf(id)] : null);
             }
 
+            /// <summary>An added (key null) or changed row; an added row's cells are those the user filled.</summary>
             internal GridRow(GridState state, object key, IDictionary<string, object> values)
             {
                 Key = key;
-                Cells = new GridCellCollection(state, id => values.ContainsKey(id) ? values[id] : null);
+                Cells = new GridCellCollection(state, id => values.ContainsKey(id) ? values[id] : null,
+                    key == null ? values.Where(v => !string.IsNullOrEmpty(Convert.ToString(v.Value))).Select(v => v.Key).ToList() : null);
             }
 
             public DataRow Row { get; private set; }
@@ -217,11 +219,13 @@ namespace Welririx.UI.Web.Controls
         {
             private readonly GridState m_State;
             private readonly Func<string, object> m_Value;
+            private readonly List<string> m_Filled;
 
-            internal GridCellCollection(GridState state, Func<string, object> value)
+            internal GridCellCollection(GridState state, Func<string, object> value, List<string> filled = null)
             {
                 m_State = state;
                 m_Value = value;
+                m_Filled = filled;
             }
 
             public GridCell this[string columnId]
@@ -236,8 +240,8 @@ namespace Welririx.UI.Web.Controls
 
             public IEnumerator GetEnumerator()
             {
-                IEnumerable<string> ids = m_State.Columns.Count > 0 ? m_State.Columns.Select(c => c.ID)
-                    : m_State.Data.Columns.Cast<DataColumn>().Select(c => c.ColumnName);
+                IEnumerable<string> ids = m_Filled ?? (m_State.Columns.Count > 0 ? m_State.Columns.Select(c => c.ID)
+                    : m_State.Data.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
                 return ids.Select(id => this[id]).GetEnumerator();
             }
         }

@@ -131,10 +131,15 @@ namespace Welririx.UI.Web.Controls
 
         private bool m_Enabled = true;
 
+        /// <summary>Set in markup, the first state; set by an applet, the state while the view is shown.</summary>
         public bool Enabled
         {
             get { return m_Enabled; }
-            set { m_Enabled = value; }
+            set
+            {
+                m_Enabled = value;
+                if (Applet != null) Applet.SetControlAttribute(ID, "enabled", value);
+            }
         }
 
         protected bool IsEnabled
@@ -172,21 +177,42 @@ namespace Welririx.UI.Web.Controls
         /// <summary>The applet handler of the box's popup button, if it has one.</summary>
         public string PopupHandler { get; set; }
 
+        private bool m_ShowPopupWhenDisabled;
+
+        /// <summary>The popup button stays usable while the box is disabled; lasts while the view is shown.</summary>
+        public bool ShowPopupWhenDisabled
+        {
+            get { return Convert.ToBoolean(GetAttribute("ShowPopupWhenDisabled", m_ShowPopupWhenDisabled)); }
+            set
+            {
+                m_ShowPopupWhenDisabled = value;
+                if (Applet != null) Applet.SetControlAttribute(ID, "ShowPopupWhenDisabled", value);
+            }
+        }
+
+        /// <summary>A hidden box holds a value the page posts back, such as a picked key.</summary>
+        public bool Hidden { get; set; }
+
         protected virtual string InputType
         {
-            get { return "text"; }
+            get { return Hidden ? "hidden" : "text"; }
         }
 
         protected override void Render(HtmlTextWriter writer)
         {
             if (!IsShown) return;
+            if (Hidden)
+            {
+                writer.Write("<input type=\"hidden\" id=\"{0}\" name=\"{0}\" value=\"{1}\"/>", ID, Encode(GetValue()));
+                return;
+            }
             writer.Write("<span class=\"wx-field\">");
             RenderLabel(writer);
             writer.Write("<input type=\"{0}\" id=\"{1}\" name=\"{1}\" value=\"{2}\"{3}/>",
                 InputType, ID, Encode(GetValue()), IsEnabled ? "" : " disabled");
             if (!string.IsNullOrEmpty(PopupHandler))
                 writer.Write("<button type=\"submit\" name=\"__event\" value=\"{0}|{1}|\"{2}>...</button>",
-                    ID, PopupHandler, IsEnabled ? "" : " disabled");
+                    ID, PopupHandler, IsEnabled || ShowPopupWhenDisabled ? "" : " disabled");
             string message;
             if (Applet != null && Applet.ValidationMessages.TryGetValue(ID, out message))
                 writer.Write(" <span class=\"wx-message\">{0}</span>", HttpUtility.HtmlEncode(message));
