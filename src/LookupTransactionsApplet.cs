@@ -661,7 +661,7 @@ namespace Welririx.CDR
                     }
                 }
 
-                res = CallChildApplet("Welririx.CDR.TransactionViewerApplet", null, rowId, tranNo, source);
+                res = CallChildApplet("Welririx.CDR.TransactionViewerApplet", null, rowId);
             }
 
             return res;

@@ -31,7 +31,6 @@ namespace Welririx.Core.Cache { internal static class NamespaceMarker { } }
 namespace Welririx.Touchscape { internal static class NamespaceMarker { } }
 namespace Welririx.Core.Data.Connection { internal static class NamespaceMarker { } }
 namespace Welririx.Core.Util.TableParser { internal static class NamespaceMarker { } }
-namespace Welririx.Core.Data.Paging { internal static class NamespaceMarker { } }
 namespace Welririx.Framework { internal static class NamespaceMarker { } }
 namespace Welririx.Core.Converters { internal static class NamespaceMarker { } }
 namespace Welririx.A4W { internal static class NamespaceMarker { } }

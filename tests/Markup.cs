@@ -31,7 +31,7 @@ namespace Welririx.CDR.Tests
                 applet.SetControlValue(gridId, state = new GridState(gridId));
             string tag = grid.Value.Substring(0, grid.Value.IndexOf('>'));
             state.KeyColumn = Attribute(tag, "KeyColumn");
-            state.DataSource = Attribute(tag, "DataSource");
+            state.SourceBind = Attribute(tag, "DataSource");
             if (state.Columns.Count == 0)
                 foreach (Match column in Regex.Matches(grid.Groups[1].Value, "<wx:GridColumn[^>]*>"))
                     state.Columns.Add(new GridColumn

@@ -73,8 +73,18 @@ namespace Welririx.UI.Web.Controls
     /// A drop-down box; its value is the chosen item's Value. A change calls ChangeHandler.
     /// Items added by the applet stay with it.
     /// </summary>
-    public class DropDownBox : WxControl
+    public class DropDownBox : WxControl, ISearchableControl
     {
+        /// <summary>"SearchCombo_", unless the id has it already.</summary>
+        public string SearchPrefix
+        {
+            get { return ID != null && ID.StartsWith("SearchCombo_") ? "" : "SearchCombo_"; }
+        }
+
+        /// <summary>The enumeration a search box's values come from, and its table qualifier.</summary>
+        public string EnumType { get; set; }
+        public string TableQualifier { get; set; }
+
         public string ChangeHandler { get; set; }
 
         /// <summary>The chosen item's value.</summary>
@@ -103,7 +113,7 @@ namespace Welririx.UI.Web.Controls
             IEnumerable<DropDownItem> added = Applet == null ? Enumerable.Empty<DropDownItem>()
                 : Applet.AddedItems(ID).Select(i => new DropDownItem { ID = i[0], Value = i[1], Text = i[2] });
             return Controls.OfType<DropDownItem>().Concat(added)
-                .Where(i => Applet == null || !Applet.RemovedItems(ID).Contains(i.Value));
+                .Where(i => Applet == null || !(Applet.RemovedItems(ID).Contains(i.Value) || Applet.RemovedItems(ID).Contains(i.Text)));
         }
 
         protected override void Render(HtmlTextWriter writer)

@@ -10,6 +10,13 @@ using Welririx.Core;
 
 namespace Welririx.UI.Web.Controls
 {
+    /// <summary>What a grid column shows.</summary>
+    public enum DataType
+    {
+        Text,
+        DropDown
+    }
+
     /// <summary>
     /// A column of a grid: the data column or row property named by Bind, shown under Header.
     /// An editable column takes input in added and changed rows; a column with a ZoomRule shows
@@ -33,6 +40,11 @@ namespace Welririx.UI.Web.Controls
 
         public string Header { get; set; }
         public bool Editable { get; set; }
+
+        /// <summary>The query column to sort by when the user sorts on this column.</summary>
+        public string SortProviderAs { get; set; }
+
+        public DataType DataType { get; set; }
         public string Moniker { get; set; }
 
         private string m_ZoomRule;
@@ -59,7 +71,8 @@ namespace Welririx.UI.Web.Controls
 
         internal GridColumn Copy()
         {
-            return new GridColumn { ID = ID, m_Bind = m_Bind, Header = Header, Editable = Editable, Moniker = Moniker, m_ZoomRule = m_ZoomRule };
+            return new GridColumn { ID = ID, m_Bind = m_Bind, Header = Header, Editable = Editable, Moniker = Moniker, m_ZoomRule = m_ZoomRule,
+                SortProviderAs = SortProviderAs, DataType = DataType };
         }
     }
 
@@ -125,7 +138,7 @@ namespace Welririx.UI.Web.Controls
                 if (state.Columns.Count == 0)
                     state.Columns.AddRange(Controls.OfType<GridColumn>().Select(c => c.Copy()));
                 if (KeyColumn != null) state.KeyColumn = KeyColumn;
-                if (DataSource != null) state.DataSource = DataSource;
+                if (DataSource != null) state.SourceBind = DataSource;
                 return state;
             }
         }
@@ -180,6 +193,23 @@ namespace Welririx.UI.Web.Controls
             }
         }
 
+        /// <summary>Sorts ("sort:field") or pages ("page:n") the rows of a pager.</summary>
+        internal Result Turn(string argument)
+        {
+            var pager = State.DataSource as Welririx.Core.Data.Paging.DataViewPager;
+            if (pager == null) return Result.Success;
+            try
+            {
+                if (argument.StartsWith("sort:")) pager.Sort(argument.Substring(5));
+                else pager.LoadPage(Math.Max(0, int.Parse(argument.Substring(5))), pager.MaxRecords);
+                return Result.Success;
+            }
+            catch (ResultException ex)
+            {
+                return ex.Result;
+            }
+        }
+
         /// <summary>
         /// A row button posts "sel:key", "del:key", "edit:key" or "zoom:key:column"; the edit
         /// handler gets the row's key, the zoom rule the cell's value.
@@ -223,9 +253,19 @@ namespace Welririx.UI.Web.Controls
                 writer.Write("<button type=\"submit\" name=\"__event\" value=\"{0}|__save|\">Save rows</button>", ID);
             foreach (var message in Applet.ValidationMessages.Where(m => m.Key == ID || m.Key.StartsWith(ID + "!")))
                 writer.Write(" <span class=\"wx-message\">{0}</span>", HttpUtility.HtmlEncode(message.Value));
+            var pager = state.DataSource as Welririx.Core.Data.Paging.DataViewPager;
+            if (pager != null)
+                writer.Write("<div class=\"wx-pager\">{0} rows <button type=\"submit\" name=\"__event\" value=\"{1}|__page|page:{2}\"{3}>&lt;</button>"
+                    + " page {4} <button type=\"submit\" name=\"__event\" value=\"{1}|__page|page:{5}\"{6}>&gt;</button></div>",
+                    pager.RecordCount, ID, pager.PageIndex - 1, pager.PageIndex > 0 ? "" : " disabled", pager.PageIndex + 1,
+                    pager.PageIndex + 1, (pager.PageIndex + 1) * pager.MaxRecords < pager.RecordCount ? "" : " disabled");
             writer.Write("<table><tr><th></th>");
             foreach (GridColumn column in columns)
-                writer.Write("<th>{0}</th>", HttpUtility.HtmlEncode(column.Header ?? column.Bind));
+                if (pager != null && column.SortProviderAs != null)
+                    writer.Write("<th><button type=\"submit\" class=\"wx-menu\" name=\"__event\" value=\"{0}|__sort|sort:{1}\">{2}</button></th>",
+                        ID, HttpUtility.HtmlAttributeEncode(column.SortProviderAs), HttpUtility.HtmlEncode(column.Header ?? column.Bind));
+                else
+                    writer.Write("<th>{0}</th>", HttpUtility.HtmlEncode(column.Header ?? column.Bind));
             writer.Write("<th></th></tr>");
             foreach (DataRow row in state.Data.Rows)
             {

@@ -34,7 +34,31 @@ namespace Welririx.UI.Web.Controls
         public string KeyColumn { get; set; }
 
         /// <summary>A bind path to the component collection the rows come from, if any.</summary>
-        public string DataSource { get; set; }
+        public string SourceBind { get; set; }
+
+        /// <summary>What the rows were loaded from: a table or a pager over a query.</summary>
+        public object DataSource { get; set; }
+
+        /// <summary>The index of the column the rows are sorted by, and the direction.</summary>
+        public int SortColumn { get; set; }
+
+        private bool m_SortAscending = true;
+
+        public bool SortAscending
+        {
+            get { return m_SortAscending; }
+            set { m_SortAscending = value; }
+        }
+
+        /// <summary>Shows the page of rows a pager loaded; later pages and sorts go through it.</summary>
+        public Result AddData(Welririx.Core.Data.Paging.DataViewPager pager)
+        {
+            DataSource = pager;
+            Data = pager.Table;
+            SelectedKeys.Clear();
+            DeletedKeys.Clear();
+            return Result.Success;
+        }
 
         /// <summary>The grid's columns: id and Bind (a data column, or a property of a row's component).</summary>
         public List<GridColumn> Columns { get; private set; }
@@ -65,8 +89,8 @@ namespace Welririx.UI.Web.Controls
         /// <summary>Rebuilds the rows from the data source's components.</summary>
         public void Fill(VisualApplet applet)
         {
-            if (string.IsNullOrEmpty(DataSource)) return;
-            var rows = applet.GetComponentProperty(DataSource) as IEnumerable;
+            if (string.IsNullOrEmpty(SourceBind)) return;
+            var rows = applet.GetComponentProperty(SourceBind) as IEnumerable;
             var data = new DataTable();
             var binds = Columns.Select(c => c.Bind).Concat(new[] { KeyColumn }).Where(b => b != null).Distinct().ToList();
             foreach (string bind in binds)
@@ -226,6 +250,11 @@ namespace Welririx.UI.Web.Controls
                 m_State = state;
                 m_Value = value;
                 m_Filled = filled;
+            }
+
+            public GridCell GetByInternalColumnID(string columnId)
+            {
+                return this[columnId];
             }
 
             public GridCell this[string columnId]

@@ -24,6 +24,18 @@ namespace Welririx.UI.Web.Controls
             return new Page { Applet = applet };
         }
 
+        /// <summary>The posted values of the request, by control id.</summary>
+        public System.Collections.Specialized.NameValueCollection DataValues
+        {
+            get { return Request.Form; }
+        }
+
+        /// <summary>The moniker of the applet the page shows.</summary>
+        public string PrimaryAppletMoniker
+        {
+            get { return Applet == null ? "" : Applet.AppletMoniker; }
+        }
+
         public Result AddCommand(Command command)
         {
             return Applet == null ? Result.Success : Applet.AddCommand(command);
@@ -62,7 +74,10 @@ namespace Welririx.UI.Web.Controls
             if (Applet == null) return;
             Applet.Page = this;
             Applet.VContext.Page = this;
-            // Swapped user controls and contained applets come back before posted values are read.
+            // Swapped user controls, tab contents and contained applets come back before posted
+            // values are read.
+            foreach (TabPage tab in WxControls(this).OfType<TabPage>().ToList())
+                if (tab.ContentUrl != null) tab.Show(tab.ContentUrl);
             ShowViews(Applet);
             foreach (var hosted in Applet.HostedApplets)
             {
@@ -124,6 +139,8 @@ namespace Welririx.UI.Web.Controls
             VisualApplet target = control != null ? control.Applet : Applet;
             if (handler == "__save" || handler == "__delete")
                 return target.SaveGridChanges(((Grid)control).State);
+            if (handler == "__sort" || handler == "__page")
+                return ((Grid)control).Turn(argument);
             Result result = handlerArgument == null ? target.InvokeHandler(handler) : target.InvokeHandler(handler, handlerArgument);
             // Rows the handler deleted leave the grid, unless it reloaded the grid itself.
             if (control is Grid && result.IsSuccess)
@@ -137,6 +154,15 @@ namespace Welririx.UI.Web.Controls
             if (m_OpenError != null && Form != null)
                 Form.Controls.AddAt(0, new LiteralControl("<p class=\"wx-message\">" + HttpUtility.HtmlEncode(m_OpenError) + "</p>"));
             if (Applet == null || Applet.IsClosed || Form == null) return;
+            // A tab pane's current tab is filled and chosen on its first showing.
+            foreach (TabPane pane in WxControls(this).OfType<TabPane>().ToList())
+            {
+                TabPage current = pane.Controls.OfType<TabPage>().FirstOrDefault(t => t.ID == pane.CurrentTab);
+                if (current == null || current.ContentUrl != null || string.IsNullOrEmpty(current.Method)) continue;
+                pane.PrepareEvent("tab:" + current.ID);
+                if (!string.IsNullOrEmpty(current.SelectHandler))
+                    pane.Applet.InvokeHandler(current.SelectHandler);
+            }
             var writer = new StringWriter();
             var html = new HtmlTextWriter(writer);
             // Controls that post on change (check boxes, drop-down boxes) use this.
@@ -231,9 +257,11 @@ namespace Welririx.UI.Web.Controls
             return null;
         }
 
+        /// <summary>The platform control with the id, or whose client id ends in "_" and its id.</summary>
         public WxControl FindWxControl(string id)
         {
-            return WxControls(this).FirstOrDefault(c => c.ID == id);
+            return WxControls(this).FirstOrDefault(c => c.ID == id)
+                ?? WxControls(this).FirstOrDefault(c => c.ID != null && id != null && id.EndsWith("_" + c.ID));
         }
 
         /// <summary>Swaps a container's user control; the controls of the old one lose their values.</summary>

@@ -171,9 +171,37 @@ namespace Welririx.UI.Web.Controls
         }
     }
 
-    /// <summary>A text box.</summary>
-    public class EditBox : WxControl
+    /// <summary>A control of a search screen: its id gets the prefix that tells its kind.</summary>
+    public interface ISearchableControl
     {
+        string SearchPrefix { get; }
+    }
+
+    /// <summary>A text box; as a search criterion its ids start with "SearchEdit_".</summary>
+    public class EditBox : WxControl, ISearchableControl
+    {
+        public enum TextFormats
+        {
+            Text,
+            Number,
+            Date,
+            DateTime
+        }
+
+        public TextFormats FormatType { get; set; }
+
+        /// <summary>The box's text.</summary>
+        public string Text
+        {
+            get { return Format(GetValue()); }
+        }
+
+        /// <summary>"SearchEdit_", unless the id has it already.</summary>
+        public virtual string SearchPrefix
+        {
+            get { return ID != null && ID.StartsWith("SearchEdit_") ? "" : "SearchEdit_"; }
+        }
+
         /// <summary>The applet handler of the box's popup button, if it has one.</summary>
         public string PopupHandler { get; set; }
 

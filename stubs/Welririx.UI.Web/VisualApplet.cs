@@ -398,6 +398,29 @@ namespace Welririx.UI.Web
             return CloseView();
         }
 
+        /// <summary>Empties the values of the page's controls.</summary>
+        public virtual Result DefaultClearRule()
+        {
+            foreach (string id in VContext.ControlValues.Keys.Cast<object>().Select(k => k.ToString()).ToList())
+                if (VContext.ControlValues[id] is string) VContext.ControlValues[id] = "";
+            return Result.Success;
+        }
+
+        /// <summary>Whether posted values are copied into the components as well as the controls.</summary>
+        public bool GetCopyFlag(bool copyToComponents)
+        {
+            return copyToComponents;
+        }
+
+        /// <summary>The enumeration behind a drop-down search box: its table qualifier and type name.</summary>
+        public Result GetCommonValue(string controlId, out string tableQualifier, out string valueTypeName)
+        {
+            var box = FindControl(controlId) as DropDownBox;
+            tableQualifier = box == null ? "" : box.TableQualifier ?? "";
+            valueTypeName = box == null ? "" : box.EnumType ?? "";
+            return box == null ? Result.NoDataFound : Result.Success;
+        }
+
         #endregion
 
         #region Controls
@@ -611,7 +634,7 @@ namespace Welririx.UI.Web
                 IComponent component;
                 if (!state.RowComponents.TryGetValue(Convert.ToString(key), out component)) continue;
                 Result deleted = component.Delete();
-                var collection = GetComponentProperty(state.DataSource ?? "") as ComponentCollection;
+                var collection = GetComponentProperty(state.SourceBind ?? "") as ComponentCollection;
                 if (deleted.IsSuccess && collection != null) collection.Forget(component);
                 result += deleted;
             }
@@ -623,7 +646,7 @@ namespace Welririx.UI.Web
         protected virtual Result AddGridRows(GridState state)
         {
             Result result = Result.Success;
-            var collection = GetComponentProperty(state.DataSource ?? "") as IComponentCollection;
+            var collection = GetComponentProperty(state.SourceBind ?? "") as IComponentCollection;
             if (collection == null) return result;
             string moniker = collection.MonikerName.EndsWith("Collection")
                 ? collection.MonikerName.Substring(0, collection.MonikerName.Length - "Collection".Length) : collection.MonikerName;

@@ -1,0 +1,2 @@
+<%@ Control Language="C#" %>
+<wx:UserControlContainer ID="uccContactInfoSwap" runat="server" />
