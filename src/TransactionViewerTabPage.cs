@@ -8,7 +8,6 @@ using Welririx.UI.Web;
 using Welririx.Core.Data;
 using Welririx.CDR.Common;
 using Welririx.CDR.Accounting;
-using Welririx.UI.Web.Applet;
 
 namespace Welririx.CDR
 {

@@ -34,3 +34,8 @@ namespace Welririx.Core.Util.TableParser { internal static class NamespaceMarker
 namespace Welririx.Framework { internal static class NamespaceMarker { } }
 namespace Welririx.Core.Converters { internal static class NamespaceMarker { } }
 namespace Welririx.A4W { internal static class NamespaceMarker { } }
+namespace Welririx.Data { internal static class NamespaceMarker { } }
+namespace Welririx.Common.Data { internal static class NamespaceMarker { } }
+namespace Welririx.Common.DataAccessLib { internal static class NamespaceMarker { } }
+namespace Welririx.Common.Search { internal static class NamespaceMarker { } }
+namespace Welririx.UI.Controls { internal static class NamespaceMarker { } }

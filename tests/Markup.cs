@@ -38,7 +38,9 @@ namespace Welririx.CDR.Tests
                     {
                         ID = Attribute(column.Value, "ID"),
                         Bind = Attribute(column.Value, "Bind"),
-                        Editable = Attribute(column.Value, "Editable") == "true"
+                        Editable = Attribute(column.Value, "Editable") == "true",
+                        SortProviderAs = Attribute(column.Value, "SortProviderAs"),
+                        DataType = Attribute(column.Value, "DataType") == "DropDown" ? DataType.DropDown : DataType.Text
                     });
             state.Fill(applet);
             return state;

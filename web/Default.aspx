@@ -17,6 +17,7 @@
 <li><a href="Default.aspx?open=Welririx.CDR.FeeLibraryUseApplet">Fee Library: Use</a></li>
 <li><a href="Default.aspx?open=Welririx.CDR.PlanTrackingLookupApplet">Plan Tracking Lookup</a></li>
 <li><a href="Default.aspx?open=Welririx.CDR.PlanCopyLocationLookupApplet">Plan Copy Location Lookup</a></li>
+<li><a href="Default.aspx?open=Welririx.CDR.LookupTransactionsApplet">Lookup Transactions</a></li>
 <li><a href="TaskManager.aspx?task=Welririx.CDR.CreateCdrJournalRunTaskManagerApplet">Create CDR Journal Run</a> (task settings)</li>
 </ul>
 </form>

@@ -20,6 +20,9 @@ namespace Welririx.CDR
         /// <summary>The family application behind it, loaded; null for another family or none.</summary>
         IComponent FamilyApplication { get; }
 
+        /// <summary>The family application's number (e.g. BLD-24-0001); "" when there is none.</summary>
+        string ApplicationNumber { get; }
+
         /// <summary>Reads the first application the criteria match; NoDataFound when none does.</summary>
         Result Load(DBOperativeCollection wheres);
     }
@@ -62,6 +65,15 @@ namespace Welririx.CDR
                 application.SetProperty(Metadata.FindTable(moniker).PrimaryKey.CommonId, CDRProductFamilyApplicationKey);
                 Result result = application.LoadByKey();
                 return result.IsSuccess && !result.IsNoDataFound ? application : null;
+            }
+        }
+
+        public string ApplicationNumber
+        {
+            get
+            {
+                IFamilyApplication application = FamilyApplication as IFamilyApplication;
+                return application == null ? "" : application.ApplicationNumber;
             }
         }
 

@@ -2,3 +2,6 @@
 // one type to exist for the using line to compile.
 namespace CDRCommon { internal static class NamespaceMarker { } }
 namespace Welririx.CDR.Common { internal static class NamespaceMarker { } }
+namespace Welririx.CDR.Fee { internal static class NamespaceMarker { } }
+namespace Welririx.CDR.Accounting { internal static class NamespaceMarker { } }
+namespace Welririx.CDR.DataAccessLib { internal static class NamespaceMarker { } }

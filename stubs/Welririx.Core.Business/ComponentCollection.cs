@@ -126,7 +126,7 @@ namespace Welririx.Core.Business
         /// Replaces the list by the rows that match the filters and the criteria, in key order;
         /// NoDataFound (a success) when there are none.
         /// </summary>
-        public Result Load(DBOperativeCollection wheres)
+        public virtual Result Load(DBOperativeCollection wheres)
         {
             m_Items.Clear();
             try

@@ -24,6 +24,12 @@ namespace Welririx.Core.Data
             get { return PlatformVendor.PostgreSQL; }
         }
 
+        /// <summary>How SQL text for this database is written.</summary>
+        public SqlDialect Dialect
+        {
+            get { return SqlDialect.PostgreSQL; }
+        }
+
         /// <summary>
         /// The connection string; read from the environment or Web.config unless set here.
         /// </summary>
@@ -53,6 +59,30 @@ namespace Welririx.Core.Data
             NpgsqlConnection connection = new NpgsqlConnection(ConnectionString);
             connection.Open();
             return connection;
+        }
+    }
+
+    /// <summary>
+    /// The spelling of SQL details that differ between databases.
+    /// </summary>
+    public class SqlDialect
+    {
+        public static readonly SqlDialect PostgreSQL = new SqlDialect("@");
+
+        private readonly string m_ParameterPrefix;
+
+        private SqlDialect(string parameterPrefix)
+        {
+            m_ParameterPrefix = parameterPrefix;
+        }
+
+        /// <summary>
+        /// The marker of a named parameter in SQL text ("ebAPNO" gives "@ebAPNO"); a DBParameter
+        /// of the bare name binds it.
+        /// </summary>
+        public string CreateParameterName(string name)
+        {
+            return m_ParameterPrefix + name;
         }
     }
 }

@@ -21,6 +21,13 @@ namespace Welririx.Core
             string text = CastToString(value);
             return text.Length == 0 ? 0 : Convert.ToInt32(value, CultureInfo.InvariantCulture);
         }
+
+        /// <summary>The value as a long number; null, DBNull and "" give 0.</summary>
+        public static long CastToLong(object value)
+        {
+            string text = CastToString(value);
+            return text.Length == 0 ? 0 : Convert.ToInt64(value, CultureInfo.InvariantCulture);
+        }
     }
 
     /// <summary>

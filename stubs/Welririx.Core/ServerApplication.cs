@@ -2,11 +2,12 @@
 using System;
 using Welririx.Core.AccessControl;
 using Welririx.Core.Business;
+using Welririx.Core.Configuration;
 
 namespace Welririx.Core
 {
     /// <summary>
-    /// The application's services: component creation, dates and localized strings.
+    /// The application's services: component creation, dates, localized strings and enumeration texts.
     /// </summary>
     public static class ServerApplication
     {
@@ -15,6 +16,14 @@ namespace Welririx.Core
         public static StringTable Strings
         {
             get { return m_Strings; }
+        }
+
+        private static readonly EnumerationsConfig m_EnumerationsConfig = new EnumerationsConfig();
+
+        /// <summary>The display texts of enumerations.</summary>
+        public static EnumerationsConfig EnumerationsConfig
+        {
+            get { return m_EnumerationsConfig; }
         }
 
         public static T NewComponent<T>()

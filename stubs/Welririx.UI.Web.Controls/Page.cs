@@ -24,10 +24,14 @@ namespace Welririx.UI.Web.Controls
             return new Page { Applet = applet };
         }
 
-        /// <summary>The posted values of the request, by control id.</summary>
+        /// <summary>The posted values of a postback, by control id; null on a first showing.</summary>
         public System.Collections.Specialized.NameValueCollection DataValues
         {
-            get { return Request.Form; }
+            get
+            {
+                HttpContext context = HttpContext.Current;
+                return context == null || context.Request.HttpMethod != "POST" ? null : context.Request.Form;
+            }
         }
 
         /// <summary>The moniker of the applet the page shows.</summary>
@@ -94,9 +98,9 @@ namespace Welririx.UI.Web.Controls
         {
             base.OnLoad(e);
             if (Applet == null) return;
-            Result result = Applet.RunRetrieveStateSettings();
             foreach (WxControl control in WxControls(this))
                 control.RegisterDefault();
+            Result result = Applet.RunRetrieveStateSettings();
             string evt = Request.Form["__event"];
             if (evt != null)
             {
@@ -262,6 +266,12 @@ namespace Welririx.UI.Web.Controls
         {
             return WxControls(this).FirstOrDefault(c => c.ID == id)
                 ?? WxControls(this).FirstOrDefault(c => c.ID != null && id != null && id.EndsWith("_" + c.ID));
+        }
+
+        /// <summary>The platform control whose id ends in "_" and the given id.</summary>
+        public WxControl FindWxControlEndingIn(string id)
+        {
+            return WxControls(this).FirstOrDefault(c => c.ID != null && c.ID.EndsWith("_" + id));
         }
 
         /// <summary>Swaps a container's user control; the controls of the old one lose their values.</summary>

@@ -14,6 +14,12 @@ namespace Welririx.UI.Web.Controls
     /// </summary>
     public class TabPane : WxControl
     {
+        /// <summary>Only tab pages are children of a pane.</summary>
+        protected override void AddParsedSubObject(object obj)
+        {
+            if (obj is TabPage) base.AddParsedSubObject(obj);
+        }
+
         public string CurrentTab
         {
             get { return Convert.ToString(GetAttribute("current", Controls.OfType<TabPage>().Select(t => t.ID).FirstOrDefault())); }

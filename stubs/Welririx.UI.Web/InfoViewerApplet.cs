@@ -1,6 +1,8 @@
 // Part of the replacement of the platform, written from its callers.
 using System;
+using System.Collections.Generic;
 using System.Data;
+using System.Linq;
 using Welririx.Core;
 using Welririx.Core.Business;
 using Welririx.Core.Data;
@@ -10,7 +12,7 @@ namespace Welririx.UI.Web
 {
     /// <summary>
     /// A viewer of one record of a business object, with tabs and next and previous buttons that
-    /// step through the records of its table in key order.
+    /// step through the rows of the list it was opened from.
     /// </summary>
     public abstract class InfoViewerApplet : VisualApplet
     {
@@ -52,28 +54,36 @@ namespace Welririx.UI.Web
             return Result.Success;
         }
 
-        /// <summary>The Next button: the next record of the table, or an empty key after the last.</summary>
+        /// <summary>The Next button: the key of the next row of the opener's list; empty after the last.</summary>
         public Result OnInfoNext()
         {
-            return InfoNextButtonClicked(Neighbour(">", "MIN"), false);
+            object key = Neighbour(1);
+            if (!"".Equals(key)) InfoKey = key;
+            return InfoNextButtonClicked(key, false);
         }
 
         /// <summary>The Previous button.</summary>
         public Result OnInfoPrevious()
         {
-            return InfoPreviousButtonClicked(Neighbour("<", "MAX"), false);
+            object key = Neighbour(-1);
+            if (!"".Equals(key)) InfoKey = key;
+            return InfoPreviousButtonClicked(key, false);
         }
 
-        private object Neighbour(string comparison, string aggregate)
+        /// <summary>The key of the row next to the shown one in the opener's grid that lists it.</summary>
+        private object Neighbour(int step)
         {
-            MetaTable table = Metadata.FindTable(InfoMoniker);
-            if (table == null || table.PrimaryKey == null) return "";
-            DataSet ds;
-            Result result = DataServices.ExecSQL(CurrentUser.GetProvider(),
-                "SELECT " + aggregate + "(" + table.PrimaryKey.SqlName + ") FROM " + table.SqlName + " WHERE " + table.PrimaryKey.SqlName + " " + comparison + " @key",
-                new[] { new DBParameter("key", Convert.ToInt64(InfoKey)) }, out ds);
-            object next = result.IsSuccess ? ds.Tables[0].Rows[0][0] : null;
-            return next == null || next is DBNull ? (object)"" : next;
+            if (ParentApplet == null || InfoKey == null) return "";
+            string shown = Convert.ToString(InfoKey);
+            foreach (GridState grid in ParentApplet.VContext.ControlValues.Values.OfType<GridState>())
+            {
+                List<DataRow> rows = grid.Data.Rows.Cast<DataRow>().ToList();
+                int index = rows.FindIndex(r => Convert.ToString(grid.RowKey(r)) == shown);
+                if (index < 0) continue;
+                index += step;
+                return index >= 0 && index < rows.Count ? grid.RowKey(rows[index]) : "";
+            }
+            return "";
         }
 
         /// <summary>Loads a user control into a tab page.</summary>

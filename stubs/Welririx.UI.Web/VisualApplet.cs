@@ -511,13 +511,16 @@ namespace Welririx.UI.Web
         }
 
         /// <summary>
-        /// The id of a control of the page; null when the page shown has no such control. An
-        /// applet run without a page gets the id back.
+        /// The id of a control of the page, with its search prefix if it has one; null when the
+        /// page shown has no such control. An applet run without a page gets the id back.
         /// </summary>
         public string GetDecoratedName(string id)
         {
             if (m_Page == null || m_Page.Form == null) return id;
-            return m_Page.FindById(id) != null || VContext.ControlValues.ContainsKey(id) ? id : null;
+            if (m_Page.FindById(id) != null || VContext.ControlValues.ContainsKey(id)) return id;
+            // A search control's id carries its prefix ("SearchCombo_ddb_FAMILY").
+            WxControl prefixed = m_Page.FindWxControlEndingIn(id);
+            return prefixed == null ? null : prefixed.ID;
         }
 
         public Result SetControlAttribute(string id, string attribute, object value)

@@ -1,6 +1,5 @@
 <%@ Control Language="C#" %>
 <wx:Grid ID="gdSearch" runat="server" KeyColumn="ROWNUMBER">
-<wx:GridColumn ID="ROWNUMBER" runat="server" Bind="ROWNUMBER" Header="Transaction" ZoomRule="OnTransactionInfoViewer" />
 <wx:GridColumn ID="TRANDATE" runat="server" Bind="TRANDATE" Header="Date" SortProviderAs="TRANDATE" />
 <wx:GridColumn ID="FAMILY" runat="server" Bind="FAMILYTEXT" Header="Family" DataType="DropDown" SortProviderAs="FAMILY" />
 <wx:GridColumn ID="APKEY" runat="server" Bind="APKEYTEXT" Header="Application" DataType="DropDown" SortProviderAs="APKEY" />
@@ -12,4 +11,5 @@
 <wx:GridColumn ID="STATUS" runat="server" Bind="STATUSTEXT" Header="Status" DataType="DropDown" SortProviderAs="STATUS" />
 <wx:GridColumn ID="EMPID" runat="server" Bind="EMPID" Header="Taken By" SortProviderAs="EMPID" />
 <wx:GridColumn ID="ESCROWNO" runat="server" Bind="ESCROWNO" Header="Escrow No" SortProviderAs="ESCROWNO" />
+<wx:GridColumn ID="ROWNUMBER" runat="server" Bind="ROWNUMBER" Header="Transaction" ZoomRule="OnTransactionInfoViewer" />
 </wx:Grid>

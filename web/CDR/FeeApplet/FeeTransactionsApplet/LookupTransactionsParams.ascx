@@ -5,6 +5,19 @@
 <wx:DropDownBox ID="SearchCombo_ddb_FAMILY" runat="server" Label="Family">
 <wx:DropDownItem runat="server" Value="None" Text="" />
 </wx:DropDownBox>
+<wx:DropDownBox ID="SearchCombo_ddb_STATUS" runat="server" Label="Status" EnumType="PaymentStatus" TableQualifier="CDR">
+<wx:DropDownItem runat="server" Value="None" Text="" />
+<wx:DropDownItem runat="server" Value="Pending" Text="Pending" />
+<wx:DropDownItem runat="server" Value="Confirmed" Text="Confirmed" />
+<wx:DropDownItem runat="server" Value="Voided" Text="Voided" />
+</wx:DropDownBox>
+<wx:DropDownBox ID="SearchCombo_ddb_ESCROWTYPE" runat="server" Label="Escrow Type" EnumType="EscrowTransactionType" TableQualifier="Resources">
+<wx:DropDownItem runat="server" Value="None" Text="" />
+<wx:DropDownItem runat="server" Value="Deposit" Text="Deposit" />
+<wx:DropDownItem runat="server" Value="Payment" Text="Payment" />
+<wx:DropDownItem runat="server" Value="Refund" Text="Refund" />
+<wx:DropDownItem runat="server" Value="Adjustment" Text="Adjustment" />
+</wx:DropDownBox><br />
 <wx:EditBox ID="SearchEdit_eb_APNO" runat="server" Label="Application No" PopupHandler="OnAPNumberPopup" />
 <wx:EditBox ID="SearchEdit_eb_ESCROWNO" runat="server" Label="Escrow Account" PopupHandler="OnEscrowAccountPopup" /><br />
 <wx:EditBox ID="SearchEdit_eb_NAME" runat="server" Label="Last Name" />

@@ -1,0 +1,2 @@
+<%@ Control Language="C#" %>
+<span class="wx-field">Comments: <wx:Label ID="lbComments" runat="server" Bind="EscrowTransaction.Comments" /></span><br />

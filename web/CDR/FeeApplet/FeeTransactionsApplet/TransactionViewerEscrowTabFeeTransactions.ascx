@@ -1,0 +1,2 @@
+<%@ Control Language="C#" %>
+<p>Escrow transactions have no fee transactions.</p>
