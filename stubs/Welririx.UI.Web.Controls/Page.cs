@@ -290,7 +290,7 @@ namespace Welririx.UI.Web.Controls
                 control.RegisterDefault();
         }
 
-        private static IEnumerable<WxControl> WxControls(Control parent)
+        internal static IEnumerable<WxControl> WxControls(Control parent)
         {
             foreach (Control child in parent.Controls)
             {

@@ -87,6 +87,8 @@ namespace Welririx.UI.Web.Controls
         {
             Applet.SetControlAttribute(ID, "content", url);
             Show(url);
+            foreach (WxControl control in Welririx.UI.Web.Controls.Page.WxControls(this))
+                control.RegisterDefault();
             return Result.Success;
         }
 

@@ -473,7 +473,15 @@ namespace Welririx.UI.Web
 
         public object GetControlValue(string id)
         {
-            return VContext.ControlValues[id];
+            return VContext.ControlValues[KnownId(id)];
+        }
+
+        /// <summary>The id as the control values know it: a search control's with its prefix.</summary>
+        private string KnownId(string id)
+        {
+            if (id == null || VContext.ControlValues.ContainsKey(id)) return id;
+            return VContext.ControlValues.Keys.Cast<object>().Select(k => k.ToString())
+                .FirstOrDefault(k => k.EndsWith("_" + id)) ?? id;
         }
 
         public T GetControlValue<T>(string id)
@@ -483,6 +491,7 @@ namespace Welririx.UI.Web
 
         public Result SetControlValue(string id, object value)
         {
+            id = KnownId(id);
             VContext.ControlValues[id] = value;
             ExplicitValues.Add(id);
             return Result.Success;
