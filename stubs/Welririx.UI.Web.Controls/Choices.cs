@@ -102,6 +102,11 @@ namespace Welririx.UI.Web.Controls
                 Applet.VContext.ControlValues[ID] = first.Value;
         }
 
+        public void AddItem(DropDownItem item)
+        {
+            Items.Add(item);
+        }
+
         /// <summary>The items of the markup and those the applet added.</summary>
         public DropDownItemList Items
         {

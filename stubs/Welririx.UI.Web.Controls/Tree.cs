@@ -191,6 +191,25 @@ namespace Welririx.UI.Web.Controls
         }
     }
 
+    /// <summary>Tells that a node has no children to load.</summary>
+    public class CmdNoMoreTreeNodes : Command
+    {
+        private readonly string m_TreeId;
+        private readonly string m_NodeId;
+
+        public CmdNoMoreTreeNodes(string treeId, string nodeId)
+        {
+            m_TreeId = treeId;
+            m_NodeId = nodeId;
+        }
+
+        public override void Apply(VisualApplet applet)
+        {
+            TreeNodeWeb node = TreeSelectionState.Of(applet, m_TreeId).Nodes.FirstOrDefault(n => n.NodeId == m_NodeId);
+            if (node != null) node.MightHaveChildren = false;
+        }
+    }
+
     /// <summary>Gives a node its context menu entries.</summary>
     public class CmdAddTreeContextMenuCommands : Command
     {

@@ -194,7 +194,11 @@ namespace Welririx.UI.Web.Controls
         public string Text
         {
             get { return Format(GetValue()); }
+            set { if (Applet != null) Applet.SetControlValue(ID, value); }
         }
+
+        /// <summary>The business object the box's popup looks up.</summary>
+        public string Moniker { get; set; }
 
         /// <summary>"SearchEdit_", unless the id has it already.</summary>
         public virtual string SearchPrefix
@@ -263,6 +267,24 @@ namespace Welririx.UI.Web.Controls
                 return date;
             return null;
         }
+    }
+
+    /// <summary>A comments box: a text area bound like an edit box.</summary>
+    public class HTMLComments : WxControl
+    {
+        protected override void Render(HtmlTextWriter writer)
+        {
+            if (!IsShown) return;
+            writer.Write("<span class=\"wx-field\">");
+            RenderLabel(writer);
+            writer.Write("<textarea id=\"{0}\" name=\"{0}\" rows=\"3\" cols=\"50\"{1}>{2}</textarea></span>",
+                ID, IsEnabled ? "" : " disabled", HttpUtility.HtmlEncode(Format(GetValue())));
+        }
+    }
+
+    /// <summary>The asset of a work order or service request, shown as text.</summary>
+    public class AssetControl : Label
+    {
     }
 
     /// <summary>A text shown as it is.</summary>

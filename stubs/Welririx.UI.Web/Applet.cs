@@ -89,6 +89,13 @@ namespace Welririx.UI.Web
             return ServerApplication.Strings.LoadLocalString(resId);
         }
 
+        /// <summary>Replaces the text when the string is found; NoDataFound otherwise.</summary>
+        public Result LoadLocalString(ref string text, string resId)
+        {
+            Result result = ServerApplication.Strings.LoadLocalString(ref text, resId);
+            return result.IsSuccess ? result : Result.NoDataFound;
+        }
+
         public string LoadLocalString(string resId, Type scope)
         {
             return ServerApplication.Strings.LoadLocalString(resId);

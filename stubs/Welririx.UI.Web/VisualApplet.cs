@@ -217,6 +217,18 @@ namespace Welririx.UI.Web
             return Result.Success;
         }
 
+        /// <summary>The first showing of a view with the id of the control that shows it.</summary>
+        protected virtual Result InitialLoad(string id)
+        {
+            return InitialLoad();
+        }
+
+        /// <summary>Leaves the screen for the start page.</summary>
+        public Result ReturnToHomePage()
+        {
+            return CloseView();
+        }
+
         protected virtual Result RetrieveStateSettings()
         {
             return Result.Success;
@@ -339,6 +351,12 @@ namespace Welririx.UI.Web
         /// applet's own modal page is open, only that page closes, and the method named is the
         /// applet's own.
         /// </summary>
+        /// <summary>Closes the view, handing the parent whether it ended with OK, then the values.</summary>
+        public Result CloseModalView(bool ok, params object[] returnValues)
+        {
+            return CloseModalView(new object[] { ok }.Concat(returnValues ?? new object[0]).ToArray());
+        }
+
         public Result CloseModalView(params object[] returnValues)
         {
             Result result = Result.Success;
