@@ -405,7 +405,7 @@ namespace Welririx.CDR
                 #region Other User specific code
                 if (r.IsSuccess)
                 {
-                    DropDownBox _ddbox = (DropDownBox)FindControl(GetDecoratedName("ddbProductFAmily"));
+                    DropDownBox _ddbox = (DropDownBox)FindControl(GetDecoratedName("ddbProductFamily"));
                     EnumerationUtil enumUtil = (EnumerationUtil)ServerApplication.EnumerationsConfig.GetEnumerationUtil(typeof(CDRProductFamily));
 
                     if (_ddbox != null)

@@ -39,3 +39,15 @@ namespace Welririx.Common.Data { internal static class NamespaceMarker { } }
 namespace Welririx.Common.DataAccessLib { internal static class NamespaceMarker { } }
 namespace Welririx.Common.Search { internal static class NamespaceMarker { } }
 namespace Welririx.UI.Controls { internal static class NamespaceMarker { } }
+namespace Welririx.Core.Collection { internal static class NamespaceMarker { } }
+namespace Welririx.Core.Utilities { internal static class NamespaceMarker { } }
+namespace Welririx.Core.Settings { internal static class NamespaceMarker { } }
+namespace Welririx.UI.Web.Templates { internal static class NamespaceMarker { } }
+namespace Welririx.UI.Web.Mapping { internal static class NamespaceMarker { } }
+namespace Welririx.UI.Web.HTML { internal static class NamespaceMarker { } }
+namespace Welririx.UI.Web.Data { internal static class NamespaceMarker { } }
+namespace Welririx.UI.Web.Config { internal static class NamespaceMarker { } }
+namespace Welririx.UI.Delegates { internal static class NamespaceMarker { } }
+namespace Welririx.UI.Security { internal static class NamespaceMarker { } }
+namespace Welririx.TSAjax { internal static class NamespaceMarker { } }
+namespace Welririx.Security.Authentication { internal static class NamespaceMarker { } }

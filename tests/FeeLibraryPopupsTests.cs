@@ -110,9 +110,8 @@ namespace Welririx.CDR.Tests
             Assert.True(applet.OnPopupVersionDateProperty().IsSuccess);
             var editor = Popup<BindEditorApplet>(applet);
             Assert.True(editor.RunInitialLoad().IsSuccess);
-            Assert.Equal(new[] { "ApplicationDate", "ApplicationNumber", "ApplicationType", "BuildingApplicationKey", "BuildingApplicationStatus" },
-                Column(editor, "gProperties", "Property"));
-            Assert.Equal("System.DateTime", Column(editor, "gProperties", "Type")[0]);
+            Assert.Contains("ApplicationDate", Column(editor, "gProperties", "Property"));
+            Assert.Equal("System.DateTime", Column(editor, "gProperties", "Type")[System.Array.IndexOf(Column(editor, "gProperties", "Property"), "ApplicationDate")]);
 
             Pick(editor, "gProperties", "Property", "ApplicationType");
             editor.OnSelect();

@@ -37,9 +37,11 @@ namespace Welririx.CDR.Tests
         }
 
         /// <summary>Gives an applet the page its markup declares, with the declared controls.</summary>
-        internal static T AttachPage<T>(VisualApplet applet) where T : Welririx.UI.Web.Controls.Page, new()
+        internal static T AttachPage<T>(VisualApplet applet, params Control[] controls) where T : Welririx.UI.Web.Controls.Page, new()
         {
             var page = new T();
+            foreach (Control control in controls)
+                page.Controls.Add(control);
             foreach (FieldInfo field in typeof(T).GetFields(BindingFlags.NonPublic | BindingFlags.Instance)
                 .Where(f => typeof(Control).IsAssignableFrom(f.FieldType)))
             {

@@ -18,6 +18,7 @@
 <li><a href="Default.aspx?open=Welririx.CDR.PlanTrackingLookupApplet">Plan Tracking Lookup</a></li>
 <li><a href="Default.aspx?open=Welririx.CDR.PlanCopyLocationLookupApplet">Plan Copy Location Lookup</a></li>
 <li><a href="Default.aspx?open=Welririx.CDR.LookupTransactionsApplet">Lookup Transactions</a></li>
+<li><a href="Default.aspx?open=Welririx.CDR.ProjectHierarchyMainBrowserApplet">Project Hierarchy</a></li>
 <li><a href="TaskManager.aspx?task=Welririx.CDR.CreateCdrJournalRunTaskManagerApplet">Create CDR Journal Run</a> (task settings)</li>
 </ul>
 </form>
@@ -25,6 +26,7 @@
 <form method="get" action="Default.aspx">
 <select name="open">
 <option value="Welririx.CDR.PlanTrackingApplet">Plan Tracking (application key)</option>
+<option value="Welririx.CDR.RelatedApplicationsGridApplet">Related Applications (application key)</option>
 </select>
 <input name="key" value="2" size="6" />
 <button type="submit">Open</button>

@@ -5,8 +5,8 @@ using Welririx.Core.Data;
 namespace Welririx.CDR
 {
     /// <summary>
-    /// The common application (CDR.APPLICATION): one row for each family application (building,
-    /// planning, project, use), naming its family and its key there. Plan copies belong to it.
+    /// The common application (CDR.APPLICATION): one row for each family application, naming its
+    /// family and its key there. Plan copies and related links belong to it.
     /// Key 1 is "no application".
     /// </summary>
     public interface IApplication : IComponent
@@ -25,6 +25,13 @@ namespace Welririx.CDR
 
         /// <summary>Reads the first application the criteria match; NoDataFound when none does.</summary>
         Result Load(DBOperativeCollection wheres);
+
+        /// <summary>
+        /// Moves the application on after a change of its links (e.g. a new related link). This
+        /// installation defines no process states, so the step checks that the application exists:
+        /// Success when it does, NoDataFound for no application (key 1 or less, or no row).
+        /// </summary>
+        Result ProcessNextState();
     }
 
     public class Application : Component, IApplication
@@ -77,7 +84,7 @@ namespace Welririx.CDR
             }
         }
 
-        /// <summary>The moniker of a family's application component; null for families without plan copies.</summary>
+        /// <summary>The moniker of a family's application component; null for no family.</summary>
         public static string FamilyApplicationMoniker(CDRProductFamily family)
         {
             switch (family)
@@ -86,6 +93,9 @@ namespace Welririx.CDR
                 case CDRProductFamily.Planning: return "Welririx.CDR.Planning.PlanningApplication";
                 case CDRProductFamily.Project: return "Welririx.CDR.Project.ProjectApplication";
                 case CDRProductFamily.Use: return "Welririx.CDR.Use.UseApplication";
+                case CDRProductFamily.CodeEnforcement: return "Welririx.CDR.CodeEnforcement.Case";
+                case CDRProductFamily.BusinessLicense: return "Welririx.CDR.BusinessLicense.LicenseApplication";
+                case CDRProductFamily.TradeLicense: return "Welririx.CDR.TradeLicense.TradeLicense";
                 default: return null;
             }
         }
@@ -97,6 +107,13 @@ namespace Welririx.CDR
             if (result.HasFailed || result.IsNoDataFound)
                 return result;
             ApplicationKey = found[0].ApplicationKey;
+            return LoadByKey();
+        }
+
+        public Result ProcessNextState()
+        {
+            if (ApplicationKey <= None)
+                return Result.NoDataFound;
             return LoadByKey();
         }
     }

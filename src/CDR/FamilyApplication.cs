@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using Welririx.Core;
 using Welririx.Core.Business;
 using Welririx.Core.Data;
+using Welririx.AssetManagement;
+using Welririx.Property;
 using Welririx.Resources;
 
 namespace Welririx.CDR
@@ -10,15 +12,48 @@ namespace Welririx.CDR
     /// <summary>
     /// A family's application (CDR_BUILDING.BUILDINGAPPLICATION, …): number (LoadByID finds it),
     /// type, status, and the common application (CDR.APPLICATION) that names it. Each family's class
-    /// adds its key and status under the family's names.
+    /// adds its key and status under the family's names. The detail fields and the site keys are
+    /// what the project hierarchy panels show.
     /// </summary>
     public interface IFamilyApplication : IComponent
     {
+        /// <summary>The family's number (ApplicationNumber; CaseNumber, LicenseNumber for cases and licenses).</summary>
         string ApplicationNumber { get; set; }
         DateTime ApplicationDate { get; }
 
         /// <summary>The common application of this one, loaded; an empty one when there is none.</summary>
         IApplication Application { get; }
+
+        CDRProductFamily CDRProductFamily { get; }
+        string ApplicationName { get; }
+        string Description { get; }
+        string Priority { get; }
+        string CurrentMilestone { get; }
+        string Location { get; }
+        string OccupancyType { get; }
+        string WorkType { get; }
+
+        /// <summary>The code of its type (e.g. NEW); "" without a type.</summary>
+        string TypeCode { get; }
+
+        /// <summary>The code of its status; "" without one.</summary>
+        string StatusCode { get; }
+
+        /// <summary>No expiry: DateTime.MinValue (01/01/0001).</summary>
+        DateTime ExpireDateTime { get; }
+
+        AssetLink Asset { get; }
+        ParcelLink Parcel { get; }
+        PropertyLink Property { get; }
+        AddressLink Address { get; }
+        decimal LinearFromFeet { get; }
+        decimal LinearToFeet { get; }
+
+        /// <summary>With its key set: that row; else the row of its number. NoDataFound when none.</summary>
+        new Result Load();
+
+        /// <summary>The first application (in key order) the criteria match; NoDataFound when none does.</summary>
+        Result Load(DBOperativeCollection wheres);
     }
 
     public abstract class FamilyApplication : LinkedComponent, IFamilyApplication
@@ -31,6 +66,18 @@ namespace Welririx.CDR
         /// <summary>The COMMONID of the status reference column (e.g. BuildingApplicationStatus).</summary>
         protected abstract string StatusColumn { get; }
 
+        /// <summary>The COMMONID of the number column (ApplicationNumber, CaseNumber, LicenseNumber).</summary>
+        protected virtual string NumberColumn
+        {
+            get { return "ApplicationNumber"; }
+        }
+
+        /// <summary>The COMMONID of the type reference column, which is also the code column of the type table.</summary>
+        protected virtual string TypeColumn
+        {
+            get { return "ApplicationType"; }
+        }
+
         /// <summary>The family's application type interface (e.g. Building.IApplicationType).</summary>
         protected abstract Type ApplicationTypeInterface { get; }
 
@@ -40,7 +87,7 @@ namespace Welririx.CDR
             {
                 return m_Kept ?? (m_Kept = new Dictionary<string, Type>(StringComparer.OrdinalIgnoreCase)
                 {
-                    { "ApplicationType", ApplicationTypeInterface },
+                    { TypeColumn, ApplicationTypeInterface },
                     { StatusColumn, typeof(ICodeDescription) }
                 });
             }
@@ -54,13 +101,119 @@ namespace Welririx.CDR
 
         public string ApplicationNumber
         {
-            get { return Get<string>("ApplicationNumber") ?? ""; }
-            set { Set("ApplicationNumber", value); }
+            get { return Get<string>(NumberColumn) ?? ""; }
+            set { Set(NumberColumn, value); }
         }
 
         public DateTime ApplicationDate
         {
             get { return GetDate("ApplicationDate"); }
+        }
+
+        public CDRProductFamily CDRProductFamily
+        {
+            get { return Family; }
+        }
+
+        public string ApplicationName
+        {
+            get { return Get<string>("ApplicationName") ?? ""; }
+        }
+
+        public string Description
+        {
+            get { return Get<string>("Description") ?? ""; }
+        }
+
+        public string Priority
+        {
+            get { return Get<string>("Priority") ?? ""; }
+        }
+
+        public string CurrentMilestone
+        {
+            get { return Get<string>("CurrentMilestone") ?? ""; }
+        }
+
+        public string Location
+        {
+            get { return Get<string>("Location") ?? ""; }
+        }
+
+        public string OccupancyType
+        {
+            get { return Get<string>("OccupancyType") ?? ""; }
+        }
+
+        public string WorkType
+        {
+            get { return Get<string>("WorkType") ?? ""; }
+        }
+
+        /// <summary>The category (business and trade licenses) or group (cases).</summary>
+        protected string Category
+        {
+            get { return Get<string>("Category") ?? ""; }
+        }
+
+        public string TypeCode
+        {
+            get { return Kept<IComponent>(TypeColumn).GetProperty<string>(TypeColumn) ?? ""; }
+        }
+
+        public string StatusCode
+        {
+            get { return Status.Code; }
+        }
+
+        public DateTime ExpireDateTime
+        {
+            get { return GetDate("ExpireDateTime"); }
+        }
+
+        public AssetLink Asset
+        {
+            get { return new AssetLink(Get<int>("AssetKey")); }
+        }
+
+        public ParcelLink Parcel
+        {
+            get { return new ParcelLink(Get<int>("ParcelKey")); }
+        }
+
+        public PropertyLink Property
+        {
+            get { return new PropertyLink(Get<int>("PropertyKey")); }
+        }
+
+        public AddressLink Address
+        {
+            get { return new AddressLink(Get<int>("AddressKey")); }
+        }
+
+        public decimal LinearFromFeet
+        {
+            get { return Get<decimal>("LinearFromFeet"); }
+        }
+
+        public decimal LinearToFeet
+        {
+            get { return Get<decimal>("LinearToFeet"); }
+        }
+
+        public override Result Load()
+        {
+            return Key > 0 ? LoadByKey() : LoadByID();
+        }
+
+        public Result Load(DBOperativeCollection wheres)
+        {
+            ComponentCollection found = new ComponentCollection(MonikerName, UserInfo);
+            Result result = found.Load(wheres);
+            if (result.HasFailed || result.IsNoDataFound)
+                return result;
+            Key = Convert.ToInt32(found[0].PrimaryKey);
+            return LoadByKey();
         }
 
         protected ICodeDescription Status

@@ -5,3 +5,8 @@ namespace Welririx.CDR.Common { internal static class NamespaceMarker { } }
 namespace Welririx.CDR.Fee { internal static class NamespaceMarker { } }
 namespace Welririx.CDR.Accounting { internal static class NamespaceMarker { } }
 namespace Welririx.CDR.DataAccessLib { internal static class NamespaceMarker { } }
+namespace CDR { internal static class NamespaceMarker { } }
+namespace Touchscape { internal static class NamespaceMarker { } }
+namespace Welririx.CDR.Settings { internal static class NamespaceMarker { } }
+namespace Touchscape.CdrApplications { internal static class NamespaceMarker { } }
+namespace Touchscape.Ajax { internal static class NamespaceMarker { } }

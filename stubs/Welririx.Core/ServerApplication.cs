@@ -26,6 +26,16 @@ namespace Welririx.Core
             get { return m_EnumerationsConfig; }
         }
 
+        /// <summary>
+        /// A service by its interface: an instance of the non-abstract loaded class implementing it
+        /// (found as ComponentFactory finds component classes); default (null) when none does.
+        /// </summary>
+        public static T Resolve<T>()
+        {
+            object service = ComponentFactory.Create(typeof(T), AccessUser.Current);
+            return service is T ? (T)service : default(T);
+        }
+
         public static T NewComponent<T>()
         {
             return (T)ComponentFactory.Create(typeof(T), AccessUser.Current);

@@ -94,12 +94,12 @@ namespace Welririx.UI.Web.Controls
             set { if (Applet != null) Applet.SetControlValue(ID, value); }
         }
 
-        /// <summary>Without a value, the box shows its first item.</summary>
+        /// <summary>Without a value, the box shows its first item; an empty box has the value "".</summary>
         public override void RegisterDefault()
         {
             DropDownItem first = AllItems().FirstOrDefault();
-            if (!Applet.VContext.ControlValues.ContainsKey(ID) && string.IsNullOrEmpty(Bind) && first != null)
-                Applet.VContext.ControlValues[ID] = first.Value;
+            if (!Applet.VContext.ControlValues.ContainsKey(ID) && string.IsNullOrEmpty(Bind))
+                Applet.VContext.ControlValues[ID] = first == null ? "" : first.Value;
         }
 
         public void AddItem(DropDownItem item)

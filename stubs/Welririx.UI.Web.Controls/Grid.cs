@@ -99,6 +99,13 @@ namespace Welririx.UI.Web.Controls
 
         public string SelectHandler { get; set; }
         public string AddHandler { get; set; }
+
+        /// <summary>The caption over the grid; lasts while the grid is shown.</summary>
+        public string Title
+        {
+            get { return Convert.ToString(GetAttribute("Title", null)); }
+            set { if (Applet != null) Applet.SetControlAttribute(ID, "Title", value); }
+        }
         public string DeleteHandler { get; set; }
         public string EditHandler { get; set; }
         public string NewHandler { get; set; }
@@ -243,7 +250,7 @@ namespace Welririx.UI.Web.Controls
             state.Fill(Applet);
             List<GridColumn> columns = state.Columns;
             bool editable = IsEditable;
-            writer.Write("<div class=\"wx-grid\" id=\"{0}\"><div class=\"wx-title\"></div>", ID);
+            writer.Write("<div class=\"wx-grid\" id=\"{0}\"><div class=\"wx-title\">{1}</div>", ID, HttpUtility.HtmlEncode(Title));
             writer.Write("<script>document.getElementById('{0}').setTitle = function (t) {{ this.firstChild.textContent = t; }};</script>", ID);
             if (!string.IsNullOrEmpty(AddHandler) && CanAdd)
                 writer.Write("<button type=\"submit\" name=\"__event\" value=\"{0}|{1}|\">Add</button>", ID, AddHandler);

@@ -96,6 +96,14 @@ namespace Welririx.UI.Web
             return result.IsSuccess ? result : Result.NoDataFound;
         }
 
+        /// <summary>The string with the arguments in its {0} places; NoDataFound when there is none.</summary>
+        public Result LoadLocalString(ref string text, string resId, params object[] args)
+        {
+            Result result = LoadLocalString(ref text, resId);
+            if (result.IsSuccess && !result.IsNoDataFound) text = string.Format(text, args);
+            return result;
+        }
+
         public string LoadLocalString(string resId, Type scope)
         {
             return ServerApplication.Strings.LoadLocalString(resId);

@@ -9,6 +9,11 @@ namespace Welririx.UI.Web
     /// </summary>
     public abstract class ChildVisualApplet : VisualApplet
     {
+        /// <summary>Opens the view for a record; without an override, as InitView() does.</summary>
+        public virtual Result InitView(object key)
+        {
+            return InitView();
+        }
     }
 
     /// <summary>

@@ -2,6 +2,7 @@
 // Plain stand-in of the family viewers that host a contained applet for one record: it shows
 // the contained applet in its container and answers its record values (e.g. ReviewKey).
 using System.Collections.Generic;
+using System.Linq;
 using Welririx.Core;
 
 namespace Welririx.UI.Web
@@ -9,6 +10,21 @@ namespace Welririx.UI.Web
     public class ViewerHostApplet : VisualApplet
     {
         public Dictionary<string, object> Values { get; } = new Dictionary<string, object>();
+
+        /// <summary>
+        /// The viewer's settings of its related applications grid: links to every family may be
+        /// added, changed and deleted.
+        /// </summary>
+        public Welririx.CDR.RelatedApplications RelatedGridSettings
+        {
+            get
+            {
+                var families = new[] { Welririx.CDR.CDRProductFamily.Building, Welririx.CDR.CDRProductFamily.BusinessLicense,
+                    Welririx.CDR.CDRProductFamily.CodeEnforcement, Welririx.CDR.CDRProductFamily.Planning, Welririx.CDR.CDRProductFamily.Project,
+                    Welririx.CDR.CDRProductFamily.TradeLicense, Welririx.CDR.CDRProductFamily.Use };
+                return new Welririx.CDR.RelatedApplications { Families = families.Select(f => new Welririx.CDR.FamilyStruct(f, true, true, true)).ToArray() };
+            }
+        }
 
         protected override string PageUrl
         {
@@ -19,7 +35,7 @@ namespace Welririx.UI.Web
         public Result Host(string appletMoniker, int key)
         {
             Result result = SetViewPage(PageUrl);
-            return result + AddChildApplet(appletMoniker, "uccHost", null, key);
+            return result + AddChildApplet(appletMoniker, "uccHost", null, key, true);
         }
     }
 }

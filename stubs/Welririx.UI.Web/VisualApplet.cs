@@ -89,7 +89,8 @@ namespace Welririx.UI.Web
             set
             {
                 m_Page = value;
-                if (value != null) value.Applet = this;
+                // A page showing a contained child stays its host's page.
+                if (value != null && value.Applet == null) value.Applet = this;
             }
         }
 
@@ -111,10 +112,11 @@ namespace Welririx.UI.Web
         /// </summary>
         public Result AddChildAppletEx(string parentId, string appletMoniker, string containerId, string keyBind)
         {
-            return AddChildApplet(appletMoniker, containerId, keyBind, GetComponentProperty(keyBind));
+            return AddChildApplet(appletMoniker, containerId, keyBind, GetComponentProperty(keyBind), false);
         }
 
-        internal Result AddChildApplet(string appletMoniker, string containerId, string keyBind, object key)
+        /// <summary>Creates a contained child for the key, handing it the container's id or the container.</summary>
+        internal Result AddChildApplet(string appletMoniker, string containerId, string keyBind, object key, bool byContainer)
         {
             VisualApplet child;
             Result result = AppletManager.Create(appletMoniker, out child);
@@ -124,7 +126,8 @@ namespace Welririx.UI.Web
             child.HostApplet = this;
             ChildDelegates.Add(new VisualDelegate(child, keyBind));
             HostedApplets[containerId] = child;
-            result += contained.InitViewEx(key, containerId);
+            result += byContainer ? contained.InitViewEx(key, new UserControlContainer { ID = containerId })
+                                  : contained.InitViewEx(key, containerId);
             if (m_Page != null && m_Page.Form != null)
                 m_Page.ShowHosted(containerId, child);
             return result;
@@ -734,9 +737,11 @@ namespace Welririx.UI.Web
 
         private static int Score(ParameterInfo[] parameters, object[] args)
         {
+            // An exact type beats a base type or interface, which beats object.
             int score = 0;
             for (int i = 0; i < args.Length; i++)
-                if (args[i] != null && parameters[i].ParameterType == args[i].GetType()) score++;
+                if (args[i] != null)
+                    score += parameters[i].ParameterType == args[i].GetType() ? 3 : parameters[i].ParameterType == typeof(object) ? 1 : 2;
             return score;
         }
 

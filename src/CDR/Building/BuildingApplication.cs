@@ -3,13 +3,18 @@ using Welririx.Core.Business;
 
 namespace Welririx.CDR.Building
 {
-    /// <summary>
-    /// A building application (schema CDR_BUILDING): key, number, type and status; its plan
-    /// copies hang on its common application (Application).
-    /// </summary>
-    public interface IBuildingApplication : IFamilyApplication
+    /// <summary>The key and number of a BuildingApplication (CDR_BUILDING.BUILDINGAPPLICATION).</summary>
+    public interface IBuildingApplicationBase : IFamilyApplication
     {
         int BuildingApplicationKey { get; set; }
+    }
+
+    /// <summary>
+    /// A BuildingApplication (CDR_BUILDING.BUILDINGAPPLICATION): key, number, type, status and the detail fields of IFamilyApplication;
+    /// its common application (Application) is what related links and plan copies hang on.
+    /// </summary>
+    public interface IBuildingApplication : IBuildingApplicationBase
+    {
         IApplicationType ApplicationType { get; }
         ICodeDescription BuildingApplicationStatus { get; }
     }

@@ -9,6 +9,7 @@ namespace Welririx.CDR.CodeEnforcement
     public interface ICaseType : IComponent
     {
         string CaseType { get; }
+        string Description { get; }
     }
 
     public class CaseType : Component, ICaseType
@@ -16,6 +17,11 @@ namespace Welririx.CDR.CodeEnforcement
         string ICaseType.CaseType
         {
             get { return Get<string>("CaseType") ?? ""; }
+        }
+
+        public string Description
+        {
+            get { return Get<string>("Description") ?? ""; }
         }
     }
 

@@ -9,6 +9,7 @@ namespace Welririx.CDR.Planning
     public interface IApplicationType : IComponent
     {
         string ApplicationType { get; }
+        string Description { get; }
     }
 
     public class PlanApplType : Component, IApplicationType
@@ -16,6 +17,11 @@ namespace Welririx.CDR.Planning
         public string ApplicationType
         {
             get { return Get<string>("ApplicationType") ?? ""; }
+        }
+
+        public string Description
+        {
+            get { return Get<string>("Description") ?? ""; }
         }
     }
 

@@ -3,13 +3,18 @@ using Welririx.Core.Business;
 
 namespace Welririx.CDR.Planning
 {
-    /// <summary>
-    /// A planning application (schema CDR_PLANNING): key, number, type and status; its plan
-    /// copies hang on its common application (Application).
-    /// </summary>
-    public interface IPlanningApplication : IFamilyApplication
+    /// <summary>The key and number of a PlanningApplication (CDR_PLANNING.PLANNINGAPPLICATION).</summary>
+    public interface IPlanningApplicationBase : IFamilyApplication
     {
         int PlanningApplicationKey { get; set; }
+    }
+
+    /// <summary>
+    /// A PlanningApplication (CDR_PLANNING.PLANNINGAPPLICATION): key, number, type, status and the detail fields of IFamilyApplication;
+    /// its common application (Application) is what related links and plan copies hang on.
+    /// </summary>
+    public interface IPlanningApplication : IPlanningApplicationBase
+    {
         IApplicationType ApplicationType { get; }
         ICodeDescription PlanApplicationStatus { get; }
     }

@@ -9,6 +9,7 @@ namespace Welririx.CDR.Project
     public interface IApplicationType : IComponent
     {
         string ApplicationType { get; }
+        string Description { get; }
     }
 
     public class ProjApplType : Component, IApplicationType
@@ -16,6 +17,11 @@ namespace Welririx.CDR.Project
         public string ApplicationType
         {
             get { return Get<string>("ApplicationType") ?? ""; }
+        }
+
+        public string Description
+        {
+            get { return Get<string>("Description") ?? ""; }
         }
     }
 

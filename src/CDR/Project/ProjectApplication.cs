@@ -3,13 +3,18 @@ using Welririx.Core.Business;
 
 namespace Welririx.CDR.Project
 {
-    /// <summary>
-    /// A project application (schema CDR_PROJECT): key, number, type and status; its plan
-    /// copies hang on its common application (Application).
-    /// </summary>
-    public interface IProjectApplication : IFamilyApplication
+    /// <summary>The key and number of a ProjectApplication (CDR_PROJECT.PROJECTAPPLICATION).</summary>
+    public interface IProjectApplicationBase : IFamilyApplication
     {
         int ProjectApplicationKey { get; set; }
+    }
+
+    /// <summary>
+    /// A ProjectApplication (CDR_PROJECT.PROJECTAPPLICATION): key, number, type, status and the detail fields of IFamilyApplication;
+    /// its common application (Application) is what related links and plan copies hang on.
+    /// </summary>
+    public interface IProjectApplication : IProjectApplicationBase
+    {
         IApplicationType ApplicationType { get; }
         ICodeDescription ProjectApplicationStatus { get; }
     }

@@ -9,6 +9,7 @@ namespace Welririx.CDR.TradeLicense
     public interface ILicenseType : IComponent
     {
         string LicenseType { get; }
+        string Description { get; }
     }
 
     public class TradeLicType : Component, ILicenseType
@@ -16,6 +17,11 @@ namespace Welririx.CDR.TradeLicense
         public string LicenseType
         {
             get { return Get<string>("LicenseType") ?? ""; }
+        }
+
+        public string Description
+        {
+            get { return Get<string>("Description") ?? ""; }
         }
     }
 

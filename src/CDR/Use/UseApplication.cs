@@ -3,13 +3,18 @@ using Welririx.Core.Business;
 
 namespace Welririx.CDR.Use
 {
-    /// <summary>
-    /// A use application (schema CDR_USE): key, number, type and status; its plan
-    /// copies hang on its common application (Application).
-    /// </summary>
-    public interface IUseApplication : IFamilyApplication
+    /// <summary>The key and number of a UseApplication (CDR_USE.USEAPPLICATION).</summary>
+    public interface IUseApplicationBase : IFamilyApplication
     {
         int UseApplicationKey { get; set; }
+    }
+
+    /// <summary>
+    /// A UseApplication (CDR_USE.USEAPPLICATION): key, number, type, status and the detail fields of IFamilyApplication;
+    /// its common application (Application) is what related links and plan copies hang on.
+    /// </summary>
+    public interface IUseApplication : IUseApplicationBase
+    {
         IApplicationType ApplicationType { get; }
         ICodeDescription UseApplicationStatus { get; }
     }

@@ -1,0 +1,91 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using Welririx.CDR;
+using Welririx.UI.Web;
+using Welririx.UI.Web.Controls;
+using Xunit;
+
+namespace Welririx.CDR.Tests
+{
+    /// <summary>
+    /// The project hierarchy browser, and the related applications grid with its editor.
+    /// </summary>
+    public class ProjectHierarchyTests
+    {
+        [Fact]
+        public void The_browser_opens_clears_and_refuses_a_tree_search_without_a_family()
+        {
+            VisualApplet browser;
+            Assert.True(AppletManager.Open("Welririx.CDR.ProjectHierarchyMainBrowserApplet", out browser).IsSuccess);
+            Assert.True(browser.RunInitialLoad().IsSuccess);
+            browser.SetControlValue("ddbProductFamily", "");
+            browser.SetControlValue("ebApplicationNo", "PRJ-24-0001");
+            browser.InvokeHandler("OnSelectProdFamRule");
+            Assert.Equal("", browser.GetControlValue("ebApplicationNo"));
+
+            browser.SetControlValue("ebApplicationNo", "PRJ-24-0001");
+            browser.InvokeHandler("LoadTree");
+            Assert.Equal(browser.LoadLocalString("NotValidCDRFamily", typeof(ProjectHierarchyMainBrowserApplet)),
+                browser.Commands.OfType<CmdShowMessageBox>().Last().Message);
+            browser.InvokeHandler("ClearRule");
+            Assert.Equal("", browser.GetControlValue("ebApplicationNo"));
+        }
+
+        private static RelatedApplicationsGridApplet OpenGrid(int applicationKey)
+        {
+            VisualApplet grid;
+            Assert.True(AppletManager.OpenContained("Welririx.CDR.RelatedApplicationsGridApplet", applicationKey, out grid).IsSuccess);
+            grid.RunInitialLoad();
+            return (RelatedApplicationsGridApplet)grid;
+        }
+
+        private static string[] Linked(VisualApplet grid)
+        {
+            return Markup.Grid(grid, "~/CDR/RelatedApplicationsGrid.ascx", "gLinkedApplications").Data.Rows.Cast<DataRow>()
+                .Select(r => r["ApNo"].ToString()).ToArray();
+        }
+
+        /// <summary>Shows the editor the grid opened on its page, with the controls its markup has.</summary>
+        private static VisualApplet Editor(VisualApplet grid)
+        {
+            VisualApplet editor = grid.Commands.OfType<CmdOpenModalWindow>().Last().Child;
+            JournalSetupTests.AttachPage<RelatedApplicationsEditor>(editor, new DropDownBox { ID = "ddProductFamily" },
+                new EditBox { ID = "ebAppNo" }, new EditBox { ID = "ebCapacity" }, new HTMLComments { ID = "HTMLComments1" });
+            Assert.True(editor.RunInitialLoad().IsSuccess);
+            return editor;
+        }
+
+        private static VisualApplet Save(VisualApplet editor, string family, string number, string capacity, string comments)
+        {
+            editor.SetControlValue("ddProductFamily", family);
+            editor.SetControlValue("ebAppNo", number);
+            editor.SetControlValue("ebCapacity", capacity);
+            editor.SetControlValue("HTMLComments1", comments);
+            editor.ValidationMessages.Clear();
+            editor.InvokeHandler("OnLinksSave");
+            return editor;
+        }
+
+        [Fact]
+        public void Links_of_an_application_are_listed_and_deleted_and_an_unknown_number_is_refused()
+        {
+            var grid = OpenGrid(2);
+            Assert.Contains("PRJ-24-0001", Linked(grid));
+
+            Assert.True(grid.OnAddLink().IsSuccess);
+            VisualApplet editor = Editor(grid);
+            Save(editor, "", "NOPE-1", "RELATED", "");
+            Assert.False(editor.IsClosed);
+            Assert.DoesNotContain("NOPE-1", Linked(grid));
+
+            GridState state = Markup.Grid(grid, "~/CDR/RelatedApplicationsGrid.ascx", "gLinkedApplications");
+            object key = state.Data.Rows.Cast<DataRow>().First(r => r["ApNo"].ToString() == "USE-24-0001")["ApRelatedLinkKey"];
+            state = Markup.Grid(grid, "~/CDR/RelatedApplicationsGrid.ascx", "gLinkedApplications");
+            state.DeletedKeys.Add(key);
+            Assert.True(grid.OnDeleteLink(key).IsSuccess);
+            Assert.DoesNotContain("USE-24-0001", Linked(grid));
+        }
+    }
+}
