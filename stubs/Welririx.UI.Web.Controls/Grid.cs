@@ -283,7 +283,7 @@ namespace Welririx.UI.Web.Controls
                     selected ? " checked" : "", string.IsNullOrEmpty(SelectHandler) ? "" : " onclick=\"wxPost(this, '" + ID + "|" + SelectHandler + "|')\"");
                 foreach (GridColumn column in columns)
                 {
-                    string dataColumn = state.DataColumnOf(column.ID);
+                    string dataColumn = column.Bind ?? column.ID;
                     string text = row.Table.Columns.Contains(dataColumn) ? Format(row[dataColumn]) : "";
                     if (editable && column.Editable && CanEdit)
                         writer.Write("<td><input name=\"{0}${1}${2}\" value=\"{3}\"/></td>", ID, keyArg, column.ID, HttpUtility.HtmlAttributeEncode(text));

@@ -126,6 +126,10 @@ namespace Welririx.UI.Web.Controls
             object value;
             if (Applet != null && ID != null && Applet.ControlAttributes.TryGetValue(ID, out attributes) && attributes.TryGetValue(name, out value))
                 return value;
+            // A contained applet's page commands go to the page, which is its host's.
+            VisualApplet host = Page is Page ? ((Page)Page).Applet : null;
+            if (host != null && host != Applet && ID != null && host.ControlAttributes.TryGetValue(ID, out attributes) && attributes.TryGetValue(name, out value))
+                return value;
             return fallback;
         }
 
