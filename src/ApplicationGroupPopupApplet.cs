@@ -139,7 +139,7 @@ namespace Welririx.CDR
             }
             if (wheres != null)
             {
-                if (strGrpName != null)
+                if (strGrpName.Length > 0)
                 {
                     // When a group name is supplied, the first condition is replaced by a Like
                     // filter on that name.

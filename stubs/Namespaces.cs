@@ -51,3 +51,4 @@ namespace Welririx.UI.Delegates { internal static class NamespaceMarker { } }
 namespace Welririx.UI.Security { internal static class NamespaceMarker { } }
 namespace Welririx.TSAjax { internal static class NamespaceMarker { } }
 namespace Welririx.Security.Authentication { internal static class NamespaceMarker { } }
+namespace Welririx.CommonApplets { internal static class NamespaceMarker { } }

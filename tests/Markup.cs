@@ -36,7 +36,7 @@ namespace Welririx.CDR.Tests
                 foreach (Match column in Regex.Matches(grid.Groups[1].Value, "<wx:GridColumn[^>]*>"))
                     state.Columns.Add(new GridColumn
                     {
-                        ID = Attribute(column.Value, "ID"),
+                        ID = Attribute(column.Value, "ID") ?? Attribute(column.Value, "ColumnName"),
                         Bind = Attribute(column.Value, "Bind"),
                         Editable = Attribute(column.Value, "Editable") == "true",
                         SortProviderAs = Attribute(column.Value, "SortProviderAs"),

@@ -19,6 +19,16 @@
 <li><a href="Default.aspx?open=Welririx.CDR.PlanCopyLocationLookupApplet">Plan Copy Location Lookup</a></li>
 <li><a href="Default.aspx?open=Welririx.CDR.LookupTransactionsApplet">Lookup Transactions</a></li>
 <li><a href="Default.aspx?open=Welririx.CDR.ProjectHierarchyMainBrowserApplet">Project Hierarchy</a></li>
+<li><a href="Default.aspx?open=Welririx.CDR.ApplicationGroupPopupApplet&amp;args=false,Building">Application Groups: Building</a></li>
+<li><a href="Default.aspx?open=Welririx.CDR.ApplicationGroupPopupApplet&amp;args=false,BusinessLicense">Application Groups: Business License</a></li>
+<li><a href="Default.aspx?open=Welririx.CDR.ApplicationGroupPopupApplet&amp;args=false,CodeEnforcement">Application Groups: Code Enforcement</a></li>
+<li><a href="Default.aspx?open=Welririx.CDR.ApplicationGroupPopupApplet&amp;args=false,Planning">Application Groups: Planning</a></li>
+<li><a href="Default.aspx?open=Welririx.CDR.ApplicationGroupPopupApplet&amp;args=false,Project">Application Groups: Project</a></li>
+<li><a href="Default.aspx?open=Welririx.CDR.ApplicationGroupPopupApplet&amp;args=false,TradeLicense">Application Groups: Trade License</a></li>
+<li><a href="Default.aspx?open=Welririx.CDR.ApplicationGroupPopupApplet&amp;args=false,Use">Application Groups: Use</a></li>
+<li><a href="Default.aspx?open=Welririx.CDR.ParcelSearchPopupApplet&amp;args=false">Parcel Search</a></li>
+<li><a href="Default.aspx?open=Welririx.CDR.PropertySearchPopupApplet&amp;args=false">Property Search</a></li>
+<li><a href="Default.aspx?open=Welririx.CDR.WorkGroupSearchPopupApplet&amp;args=CDR.Building">Work Group Search</a></li>
 <li><a href="TaskManager.aspx?task=Welririx.CDR.CreateCdrJournalRunTaskManagerApplet">Create CDR Journal Run</a> (task settings)</li>
 </ul>
 </form>

@@ -133,7 +133,11 @@ namespace Welririx.Core.Business
         public static MetaTable FindTable(string family, string table)
         {
             MetaTable result;
-            return Tables.TryGetValue(family + "." + table, out result) ? result : null;
+            if (Tables.TryGetValue(family + "." + table, out result))
+                return result;
+            // A family may be written with its product in front ("CDR.Planning" for "Planning").
+            int dot = family == null ? -1 : family.LastIndexOf('.');
+            return dot >= 0 && Tables.TryGetValue(family.Substring(dot + 1) + "." + table, out result) ? result : null;
         }
 
         /// <summary>

@@ -88,6 +88,12 @@ namespace Welririx.Core.Data
             get { return m_Items[index]; }
         }
 
+        /// <summary>Adds another collection's criteria as one group joined with And.</summary>
+        public void Add(DBOperativeCollection items)
+        {
+            Add(new IDOpNestCollection(items, Concatinator.And, Concatinator.And));
+        }
+
         public void Add(DBOperative item)
         {
             m_Items.Add(item);

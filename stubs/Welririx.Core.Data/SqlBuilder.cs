@@ -13,9 +13,28 @@ namespace Welririx.Core.Data
         public SqlBuilder(DataProvider provider)
         {
             Provider = provider;
+            Wheres = new DBOperativeCollection();
         }
 
         public DataProvider Provider { get; private set; }
+
+        /// <summary>The criteria added to the query, joined with And.</summary>
+        public DBOperativeCollection Wheres { get; private set; }
+
+        public void AddWhereIDOperativeByCommonID(IDOperativeByCommonID criterion)
+        {
+            Wheres.Add(criterion);
+        }
+
+        public void AddWhereNestOperative(IDOpNestCollection nest)
+        {
+            Wheres.Add(nest);
+        }
+
+        /// <summary>Joins the table of a path to the query; paths of criteria join their tables already.</summary>
+        public void AddTableToQuery(string family, string path)
+        {
+        }
     }
 
     /// <summary>

@@ -75,6 +75,21 @@ namespace Welririx.Core
             return Result.Success;
         }
 
+        /// <summary>
+        /// Runs one event handler (a formula) for a context component; this installation runs no
+        /// formulas, so the return value stays as given.
+        /// </summary>
+        public static Result InvokeSpecificEvent(int handlerKey, IAccessUser user, ref object returnValue, object context)
+        {
+            return Result.Success;
+        }
+
+        /// <summary>The monikers of the agency's own data of a component; this installation has none.</summary>
+        public static System.Collections.Generic.List<string> GetAgencyMonikers(string moniker, IAccessUser user, bool includeCollections)
+        {
+            return new System.Collections.Generic.List<string>();
+        }
+
         public static DateTime GetDateToday()
         {
             return DateTime.Today;

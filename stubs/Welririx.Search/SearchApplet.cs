@@ -92,11 +92,31 @@ namespace Welririx.Search
 
         protected Result PerformSearch(DBOperativeCollection wheres, bool substitute, SqlBuilder builder)
         {
+            foreach (DBOperative criterion in builder.Wheres)
+                wheres.Add(criterion);
             return SearchApplet.PerformSearch(this, wheres);
+        }
+
+        /// <summary>Adds criteria of the screen's own to the query of a search.</summary>
+        protected virtual Result AddWhereCriteria(SqlBuilder builder, ref System.Collections.ArrayList componentCollection)
+        {
+            return Result.Success;
+        }
+
+        /// <summary>Leaves the search without a pick.</summary>
+        public virtual Result QuitSearch()
+        {
+            return CloseModalView();
         }
 
         private static Result PerformSearch(SearchApplet applet, DBOperativeCollection wheres)
         {
+            var builder = new SqlBuilder(applet.CurrentUser.UsersDefaultProvider);
+            var components = new System.Collections.ArrayList();
+            Result added = applet.AddWhereCriteria(builder, ref components);
+            if (!added.IsSuccess) return added;
+            foreach (DBOperative criterion in builder.Wheres)
+                wheres.Add(criterion);
             IDOperativeByCommonID first = ComponentSearch.FirstCriterion(wheres);
             if (first == null)
                 return new Result(-1L, ResultSeverity.Error, "The search has no criteria");

@@ -79,3 +79,11 @@ namespace Welririx.UI.Web.Controls
         }
     }
 }
+
+namespace Welririx.UI.Web.Controls
+{
+    /// <summary>The layout around a search screen's criteria and result grid.</summary>
+    public class SearchGridLayout : GroupBox
+    {
+    }
+}

@@ -41,6 +41,9 @@ namespace Welririx.UI.Web.Controls
         public string Header { get; set; }
         public bool Editable { get; set; }
 
+        /// <summary>The column's id where it is no valid control id ("ApplicationGroup.ApplicationGroupName").</summary>
+        public string ColumnName { get; set; }
+
         /// <summary>The query column to sort by when the user sorts on this column.</summary>
         public string SortProviderAs { get; set; }
 
@@ -71,7 +74,7 @@ namespace Welririx.UI.Web.Controls
 
         internal GridColumn Copy()
         {
-            return new GridColumn { ID = ID, m_Bind = m_Bind, Header = Header, Editable = Editable, Moniker = Moniker, m_ZoomRule = m_ZoomRule,
+            return new GridColumn { ID = ColumnName ?? ID, m_Bind = m_Bind, Header = Header, Editable = Editable, Moniker = Moniker, m_ZoomRule = m_ZoomRule,
                 SortProviderAs = SortProviderAs, DataType = DataType };
         }
     }
@@ -109,6 +112,9 @@ namespace Welririx.UI.Web.Controls
         public string DeleteHandler { get; set; }
         public string EditHandler { get; set; }
         public string NewHandler { get; set; }
+
+        /// <summary>The handler that saves the changed rows; without one, the applet's UpdateGridRows.</summary>
+        public string UpdateHandler { get; set; }
 
         /// <summary>
         /// A bind path to a component collection ("FeeTypes", "FeeType.FeeTypeVersions"); the rows
@@ -257,7 +263,7 @@ namespace Welririx.UI.Web.Controls
             if (!string.IsNullOrEmpty(NewHandler) && CanAdd)
                 writer.Write("<button type=\"submit\" name=\"__event\" value=\"{0}|{1}|\">New</button>", ID, NewHandler);
             if (editable && (CanAdd || CanEdit))
-                writer.Write("<button type=\"submit\" name=\"__event\" value=\"{0}|__save|\">Save rows</button>", ID);
+                writer.Write("<button type=\"submit\" name=\"__event\" value=\"{0}|{1}|\">Save rows</button>", ID, UpdateHandler ?? "__save");
             foreach (var message in Applet.ValidationMessages.Where(m => m.Key == ID || m.Key.StartsWith(ID + "!")))
                 writer.Write(" <span class=\"wx-message\">{0}</span>", HttpUtility.HtmlEncode(message.Value));
             var pager = state.DataSource as Welririx.Core.Data.Paging.DataViewPager;

@@ -68,6 +68,12 @@ namespace Welririx.UI.Web.Controls
         public List<GridRow> UpdatedRows { get; private set; }
         public GridCommand GridCommand { get; private set; }
 
+        /// <summary>The key column.</summary>
+        public GridColumn PrimaryColumn
+        {
+            get { return Columns.FirstOrDefault(c => c.Bind == KeyColumn) ?? Columns.FirstOrDefault(); }
+        }
+
         /// <summary>The component behind each row of a data source, by key text.</summary>
         public Dictionary<string, IComponent> RowComponents { get; private set; }
 
@@ -229,7 +235,7 @@ namespace Welririx.UI.Web.Controls
             internal GridRow(GridState state, object key, IDictionary<string, object> values)
             {
                 Key = key;
-                Cells = new GridCellCollection(state, id => values.ContainsKey(id) ? values[id] : null,
+                Cells = new GridCellCollection(state, id => id != null && values.ContainsKey(id) ? values[id] : null,
                     key == null ? values.Where(v => !string.IsNullOrEmpty(Convert.ToString(v.Value))).Select(v => v.Key).ToList() : null);
             }
 

@@ -56,16 +56,19 @@ namespace Welririx.UI.Web.Controls
         protected override void OnInit(EventArgs e)
         {
             base.OnInit(e);
-            // "?open=<moniker>" opens an applet with no parent and goes to its view.
+            // "?open=<moniker>" opens an applet with no parent and goes to its view; "&args=a,b"
+            // hands texts to its InitView, "&key=<n>" shows a contained applet for a record.
             string open = Request.QueryString["open"];
             if (open != null)
             {
                 VisualApplet opened;
                 int key;
                 // "&key=<n>" opens a contained applet for that record, as a host would.
-                Result opening = int.TryParse(Request.QueryString["key"], out key)
+                string texts = Request.QueryString["args"];
+                Result opening = texts != null ? AppletManager.Open(open, texts.Split(','), out opened)
+                    : int.TryParse(Request.QueryString["key"], out key)
                     ? AppletManager.OpenContained(open, key, out opened, Request.QueryString.AllKeys
-                        .Where(k => k != "open" && k != "key").Select(k => new KeyValuePair<string, object>(k, ToValue(Request.QueryString[k]))).ToArray())
+                        .Where(k => k != "open" && k != "key" && k != "args").Select(k => new KeyValuePair<string, object>(k, ToValue(Request.QueryString[k]))).ToArray())
                     : AppletManager.Open(open, out opened);
                 if (opening.IsSuccess)
                 {

@@ -78,6 +78,13 @@ namespace Welririx.UI.Web
             return result;
         }
 
+        /// <summary>Creates an applet with no parent and opens its view with arguments given as texts.</summary>
+        public static Result Open(string moniker, string[] texts, out VisualApplet applet)
+        {
+            Result result = Create(moniker, out applet);
+            return result.IsSuccess ? result + applet.CallInitViewWithTexts(texts) : result;
+        }
+
         public static VisualApplet Get(string instanceId)
         {
             VisualApplet applet;

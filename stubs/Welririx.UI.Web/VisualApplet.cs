@@ -494,7 +494,7 @@ namespace Welririx.UI.Web
 
         public object GetControlValue(string id)
         {
-            return VContext.ControlValues[KnownId(id)];
+            return id == null ? null : VContext.ControlValues[KnownId(id)];
         }
 
         /// <summary>The id as the control values know it: a search control's with its prefix.</summary>
@@ -648,6 +648,20 @@ namespace Welririx.UI.Web
             return child.Applet.InvokeHandler(methodName, args);
         }
 
+        /// <summary>The live applet a context names.</summary>
+        public static Result GetAppletInstance(out VisualApplet applet, VisualContext context)
+        {
+            applet = AppletManager.Get(context.InstanceId);
+            return applet == null ? Result.NoDataFound : Result.Success;
+        }
+
+        /// <summary>Adds the criteria of the applet's search controls for a path of the family; none here.</summary>
+        public virtual Result GetSearchParams(IDictionaryEnumerator controlValues, string family, string path, object table,
+            Welririx.Core.Data.DBOperativeCollection wheres, object extra, bool substitute)
+        {
+            return Result.Success;
+        }
+
         /// <summary>Saves a grid's deleted, added and changed rows.</summary>
         internal Result SaveGridChanges(GridState state)
         {
@@ -708,6 +722,28 @@ namespace Welririx.UI.Web
             }
             if (result.IsSuccess) state.AcceptEdits();
             return result;
+        }
+
+        /// <summary>
+        /// Calls the InitView overload whose parameters take texts given in an address ("false",
+        /// "Building"), converting each to its parameter's type.
+        /// </summary>
+        internal Result CallInitViewWithTexts(string[] texts)
+        {
+            foreach (MethodInfo method in GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
+                .Where(m => m.Name == "InitView" && m.GetParameters().Length == texts.Length))
+            {
+                try
+                {
+                    object[] args = method.GetParameters().Select((p, i) => p.ParameterType.IsEnum
+                        ? Enum.Parse(p.ParameterType, texts[i]) : System.Convert.ChangeType(texts[i], p.ParameterType)).ToArray();
+                    return method.Invoke(this, args) as Result ?? Result.Success;
+                }
+                catch (Exception ex) when (ex is FormatException || ex is ArgumentException || ex is InvalidCastException)
+                {
+                }
+            }
+            return new Result(-1L, ResultSeverity.Error, "No InitView of " + AppletMoniker + " takes these arguments");
         }
 
         internal Result CallInitView(object[] args)

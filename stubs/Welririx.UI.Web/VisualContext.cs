@@ -20,6 +20,17 @@ namespace Welririx.UI.Web
             Session = new ViewSession();
         }
 
+        /// <summary>A context that names another live applet.</summary>
+        public VisualContext(object request, Welririx.UI.Web.Controls.Page page, object response, string appletId, string moniker, object data)
+            : this(appletId != null && appletId.Contains(":") ? appletId.Substring(appletId.IndexOf(':') + 1) : appletId)
+        {
+            Page = page;
+            Data = data;
+        }
+
+        /// <summary>Data the applet's page was given.</summary>
+        public object Data { get; set; }
+
         public string InstanceId { get; private set; }
 
         public string ViewID
