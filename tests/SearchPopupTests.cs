@@ -74,6 +74,12 @@ namespace Welririx.CDR.Tests
             properties.SetControlValue("ddbPropertyStatus", "Active");
             properties.RunInitialLoad();
             Assert.NotEmpty(Column(properties, "gdSearch", "PropertyInformation.PropertyID"));
+
+            // The embedded address search narrows the properties to the ones at the street.
+            Assert.True(properties.AddChildApplet("Welririx.Property.AddressSearchApplet", "uccPopupAddr", null, null, false).IsSuccess);
+            properties.SetControlValue("ebStreetName", "Oak");
+            properties.InvokeHandler("OnSearch");
+            Assert.Equal(new[] { "PR-2002" }, Column(properties, "gdSearch", "PropertyInformation.PropertyID"));
         }
 
         [Fact]

@@ -10,7 +10,7 @@ namespace Welririx.Property
     /// Plain stand-in of the platform's address search: its view holds the address edit boxes
     /// ebHouseNumber, ebStreetName, ebCity and ebZipCode (ids may carry a prefix), and
     /// GetSearchParams turns the ones filled into criteria on the address the given key path
-    /// reaches (path + ".HouseNumber" equal, the others Like).
+    /// reaches (path + ".HouseNumber" equal, the others starting with the value).
     /// </summary>
     public class AddressSearchApplet : ContainedVisualApplet
     {
@@ -44,7 +44,7 @@ namespace Welririx.Property
                         continue;
                     bool exact = field[1] == "HouseNumber";
                     wheres.Add(new IDOperativeByCommonID(family, path + "." + field[1],
-                        exact ? ComparisonOperator.Equal : ComparisonOperator.Like, value));
+                        exact ? ComparisonOperator.Equal : ComparisonOperator.StartsWith, value));
                     break;
                 }
             }

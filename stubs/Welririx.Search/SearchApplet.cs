@@ -140,6 +140,10 @@ namespace Welririx.Search
                 if (id == m_GridName || OnClearingControlValue(id, value)) continue;
                 VContext.ControlValues[id] = value is bool ? (object)false : "";
             }
+            // The applets the search embeds, such as the address search, are cleared as well.
+            foreach (VisualApplet hosted in HostedApplets.Values)
+                foreach (object id in hosted.VContext.ControlValues.Keys.Cast<object>().ToList())
+                    hosted.VContext.ControlValues[id] = "";
             var state = GetControlValue(m_GridName) as GridState;
             return state == null ? Result.Success : state.AddData(new DataTable(), false);
         }

@@ -10,6 +10,9 @@ namespace Welririx.UI.Web.Controls
     /// </summary>
     public class UserControlContainer : WxControl
     {
+        /// <summary>The moniker of a contained applet the page embeds in this container.</summary>
+        public string Applet { get; set; }
+
         /// <summary>The contained child applet this container shows, if any.</summary>
         public VisualApplet HostedApplet
         {

@@ -81,6 +81,14 @@ namespace Welririx.UI.Web.Controls
             if (Applet == null) return;
             Applet.Page = this;
             Applet.VContext.Page = this;
+            // A user control view is shown inside the platform's view page.
+            Control holder = FindControl("phView");
+            if (holder != null && Applet.ViewUrl != null && Applet.ViewUrl.EndsWith(".ascx", StringComparison.OrdinalIgnoreCase))
+                holder.Controls.Add(LoadControl(Applet.ViewUrl));
+            // Applets the markup embeds are created on the view's first showing.
+            foreach (UserControlContainer embedding in WxControls(this).OfType<UserControlContainer>().Where(c => c.Applet != null).ToList())
+                if (!Applet.HostedApplets.ContainsKey(embedding.ID))
+                    Applet.AddChildApplet(embedding.Applet, embedding.ID, null, null, false);
             // Swapped user controls, tab contents and contained applets come back before posted
             // values are read.
             foreach (TabPage tab in WxControls(this).OfType<TabPage>().ToList())
@@ -91,10 +99,6 @@ namespace Welririx.UI.Web.Controls
                 ShowHosted(hosted.Key, hosted.Value);
                 ShowViews(hosted.Value);
             }
-            // A user control view is shown inside the platform's view page.
-            Control holder = FindControl("phView");
-            if (holder != null && Applet.ViewUrl != null && Applet.ViewUrl.EndsWith(".ascx", StringComparison.OrdinalIgnoreCase))
-                holder.Controls.Add(LoadControl(Applet.ViewUrl));
         }
 
         protected override void OnLoad(EventArgs e)

@@ -66,6 +66,9 @@ namespace Welririx.UI.Web.Controls
             if (Applet == null || form[ID] == null || !IsEnabled) return;
             object value = ConvertPosted(form[ID]);
             Applet.VContext.ControlValues[ID] = value;
+            // The page's applet sees the values of the applets it embeds as well.
+            VisualApplet host = ((Page)Page).Applet;
+            if (host != Applet) host.VContext.ControlValues[ID] = value;
             Applet.ExplicitValues.Remove(ID);
             WriteBound(value);
         }

@@ -2,6 +2,7 @@
 <wx:SearchGridLayout ID="SearchGridLayout1" runat="server" Text="Property Search">
 <wx:EditBox ID="SearchEdit_Property_PropertyInformation_PropertyID" runat="server" Label="Property Id" />
 <wx:EditBox ID="SearchEdit_Property_PropertyInformation_PropertyName" runat="server" Label="Name" />
+<wx:UserControlContainer ID="uccPopupAddr" runat="server" Applet="Welririx.Property.AddressSearchApplet" />
 <wx:DropDownBox ID="ddbPropertyStatus" runat="server" Label="Status">
 <wx:DropDownItem runat="server" Value="Active" Text="Active" />
 <wx:DropDownItem runat="server" Value="Expired" Text="Expired" />
