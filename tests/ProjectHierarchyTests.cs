@@ -69,7 +69,7 @@ namespace Welririx.CDR.Tests
         }
 
         [Fact]
-        public void Links_of_an_application_are_listed_and_deleted_and_an_unknown_number_is_refused()
+        public void Links_of_an_application_are_listed_edited_and_deleted_and_an_unknown_number_is_refused()
         {
             var grid = OpenGrid(2);
             Assert.Contains("PRJ-24-0001", Linked(grid));
@@ -81,6 +81,13 @@ namespace Welririx.CDR.Tests
             Assert.DoesNotContain("NOPE-1", Linked(grid));
 
             GridState state = Markup.Grid(grid, "~/CDR/RelatedApplicationsGrid.ascx", "gLinkedApplications");
+            object edited = state.Data.Rows.Cast<DataRow>().First(r => r["ApNo"].ToString() == "PRJ-24-0001")["ApRelatedLinkKey"];
+            Assert.True(grid.OnUpdateLink(edited).IsSuccess);
+            editor = Save(Editor(grid), "Project", "PRJ-24-0001", "RELATED", "Edited comment");
+            Assert.True(editor.IsClosed);
+            Assert.Equal("Edited comment", PlanTrackingTests.Scalar("SELECT COMMENTS FROM CDR.APPLICATIONRELATEDLINK WHERE APRELATEDLINKKEY = " + edited));
+
+            state = Markup.Grid(grid, "~/CDR/RelatedApplicationsGrid.ascx", "gLinkedApplications");
             object key = state.Data.Rows.Cast<DataRow>().First(r => r["ApNo"].ToString() == "USE-24-0001")["ApRelatedLinkKey"];
             state = Markup.Grid(grid, "~/CDR/RelatedApplicationsGrid.ascx", "gLinkedApplications");
             state.DeletedKeys.Add(key);

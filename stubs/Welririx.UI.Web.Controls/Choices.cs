@@ -98,7 +98,10 @@ namespace Welririx.UI.Web.Controls
         public override void RegisterDefault()
         {
             DropDownItem first = AllItems().FirstOrDefault();
-            if (!Applet.VContext.ControlValues.ContainsKey(ID) && string.IsNullOrEmpty(Bind))
+            // A box that was empty when its value was first set takes the first item the applet added since.
+            bool unset = !Applet.VContext.ControlValues.ContainsKey(ID)
+                || ("".Equals(Applet.VContext.ControlValues[ID]) && first != null && AllItems().All(i => i.Value != ""));
+            if (unset && string.IsNullOrEmpty(Bind))
                 Applet.VContext.ControlValues[ID] = first == null ? "" : first.Value;
         }
 

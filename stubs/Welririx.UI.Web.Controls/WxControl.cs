@@ -16,7 +16,18 @@ namespace Welririx.UI.Web.Controls
     /// </summary>
     public abstract class WxControl : Control
     {
-        public string Bind { get; set; }
+        /// <summary>Set in markup, or by an applet for the while its view is shown.</summary>
+        public string Bind
+        {
+            get { return (string)GetAttribute("bind", m_Bind); }
+            set
+            {
+                m_Bind = value;
+                if (Applet != null) Applet.SetControlAttribute(ID, "bind", value);
+            }
+        }
+
+        private string m_Bind;
         public string Label { get; set; }
 
         /// <summary>The applet the control belongs to: a contained child's inside its container.</summary>
@@ -49,6 +60,9 @@ namespace Welririx.UI.Web.Controls
         /// <summary>Puts the control's markup default into the control values when it has none yet.</summary>
         public virtual void RegisterDefault()
         {
+            // A disabled bound control posts nothing; its value is what it shows.
+            if (Applet != null && Bind != null && !IsEnabled && !Applet.ExplicitValues.Contains(ID))
+                Applet.VContext.ControlValues[ID] = GetValue();
         }
 
         /// <summary>

@@ -247,7 +247,8 @@ namespace Welririx.UI.Web
 
         public virtual Result InitView()
         {
-            return SetViewPage(PageUrl);
+            // A view the applet opened itself, such as its modal window, stays.
+            return PageUrl == null ? Result.Success : SetViewPage(PageUrl);
         }
 
         internal Result RunSetDefaultValues()
