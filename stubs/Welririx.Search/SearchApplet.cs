@@ -134,16 +134,14 @@ namespace Welririx.Search
         /// </summary>
         public Result ForcedClearForm()
         {
-            foreach (string id in VContext.ControlValues.Keys.Cast<object>().Select(k => k.ToString()).ToList())
-            {
-                object value = VContext.ControlValues[id];
-                if (id == m_GridName || OnClearingControlValue(id, value)) continue;
-                VContext.ControlValues[id] = value is bool ? (object)false : "";
-            }
             // The applets the search embeds, such as the address search, are cleared as well.
-            foreach (VisualApplet hosted in HostedApplets.Values)
-                foreach (object id in hosted.VContext.ControlValues.Keys.Cast<object>().ToList())
-                    hosted.VContext.ControlValues[id] = "";
+            foreach (VisualApplet applet in new[] { (VisualApplet)this }.Concat(HostedApplets.Values))
+                foreach (string id in applet.VContext.ControlValues.Keys.Cast<object>().Select(k => k.ToString()).ToList())
+                {
+                    object value = applet.VContext.ControlValues[id];
+                    if (id == m_GridName || OnClearingControlValue(id, value)) continue;
+                    applet.VContext.ControlValues[id] = value is bool ? (object)false : "";
+                }
             var state = GetControlValue(m_GridName) as GridState;
             return state == null ? Result.Success : state.AddData(new DataTable(), false);
         }

@@ -97,10 +97,11 @@ namespace Welririx.UI.Web.Controls
         /// <summary>Without a value, the box shows its first item; an empty box has the value "".</summary>
         public override void RegisterDefault()
         {
-            DropDownItem first = AllItems().FirstOrDefault();
+            List<DropDownItem> items = AllItems().ToList();
+            DropDownItem first = items.FirstOrDefault();
             // A box that was empty when its value was first set takes the first item the applet added since.
             bool unset = !Applet.VContext.ControlValues.ContainsKey(ID)
-                || ("".Equals(Applet.VContext.ControlValues[ID]) && first != null && AllItems().All(i => i.Value != ""));
+                || ("".Equals(Applet.VContext.ControlValues[ID]) && first != null && items.All(i => i.Value != ""));
             if (unset && string.IsNullOrEmpty(Bind))
                 Applet.VContext.ControlValues[ID] = first == null ? "" : first.Value;
         }
