@@ -71,9 +71,7 @@ namespace Welririx.Content.Editor
         {
             get
             {
-                GridState state = VContext.ControlValues[GRID] as GridState;
-                if (state == null)
-                    VContext.ControlValues[GRID] = state = new GridState(GRID);
+                GridState state = GridStateOf(GRID);
                 state.KeyColumn = "Property";
                 return state;
             }

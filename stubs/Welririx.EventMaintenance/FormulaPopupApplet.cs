@@ -72,9 +72,7 @@ namespace Welririx.EventMaintenance
         {
             get
             {
-                GridState state = VContext.ControlValues[GRID] as GridState;
-                if (state == null)
-                    VContext.ControlValues[GRID] = state = new GridState(GRID);
+                GridState state = GridStateOf(GRID);
                 state.KeyColumn = "intName";
                 return state;
             }

@@ -66,9 +66,7 @@ namespace Welririx.Resources.RateTable
         {
             get
             {
-                GridState state = VContext.ControlValues[GRID] as GridState;
-                if (state == null)
-                    VContext.ControlValues[GRID] = state = new GridState(GRID);
+                GridState state = GridStateOf(GRID);
                 state.KeyColumn = "RateCodeKey";
                 return state;
             }

@@ -145,9 +145,7 @@ namespace Welririx.UI.Web.Controls
         {
             get
             {
-                var state = Applet.VContext.ControlValues[ID] as GridState;
-                if (state == null)
-                    Applet.VContext.ControlValues[ID] = state = new GridState(ID);
+                GridState state = Applet.GridStateOf(ID);
                 if (state.Columns.Count == 0)
                     state.Columns.AddRange(Controls.OfType<GridColumn>().Select(c => c.Copy()));
                 if (KeyColumn != null) state.KeyColumn = KeyColumn;

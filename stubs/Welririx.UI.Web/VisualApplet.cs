@@ -506,6 +506,15 @@ namespace Welririx.UI.Web
                 .FirstOrDefault(k => k.EndsWith("_" + id)) ?? id;
         }
 
+        /// <summary>The state of the grid of the id in the control values; a new one when there is none yet.</summary>
+        internal GridState GridStateOf(string id)
+        {
+            var state = VContext.ControlValues[id] as GridState;
+            if (state == null)
+                VContext.ControlValues[id] = state = new GridState(id);
+            return state;
+        }
+
         public T GetControlValue<T>(string id)
         {
             return ConvertValue<T>(GetControlValue(id));
