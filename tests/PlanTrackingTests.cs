@@ -43,7 +43,8 @@ namespace Welririx.CDR.Tests
 
         private static bool Enabled(VisualApplet applet, string link)
         {
-            return (bool)applet.ControlAttributes[link]["InfoViewerEnable"];
+            // The screen's page commands go to the page of its host.
+            return (bool)(applet.HostApplet ?? applet).ControlAttributes[link]["InfoViewerEnable"];
         }
 
         internal static object Scalar(string sql)

@@ -33,6 +33,29 @@ namespace Welririx.CDR.Tests
             Assert.Equal("", browser.GetControlValue("ebApplicationNo"));
         }
 
+        [Fact]
+        public void A_node_offers_to_expand_and_expanding_loads_its_children_and_childless_work_orders()
+        {
+            VisualApplet browser;
+            Assert.True(AppletManager.Open("Welririx.CDR.ProjectHierarchyMainBrowserApplet", out browser).IsSuccess);
+            browser.VContext.Page = browser.Page;
+            TreeSelectionState tree = TreeSelectionState.Of(browser, "InfoTree");
+            tree.ActionNodeId = "5" + ProjectHierarchyMainBrowserApplet.seperator + "PRJ-24-0001";
+            Assert.True(browser.InvokeHandler("LoadChildrenRule").IsSuccess);
+            TreeNodeWeb building = tree.Nodes.Single(n => n.Text.Contains("BLD-24-0001"));
+            Assert.True(building.MightHaveChildren);
+
+            tree.ActionNodeId = building.NodeId;
+            Assert.True(browser.InvokeHandler("LoadChildrenRule").IsSuccess);
+            TreeNodeWeb workOrder = tree.Nodes.Single(n => n.ParentId == building.NodeId && n.Text.Contains("1001"));
+            Assert.False(workOrder.MightHaveChildren);
+            Assert.Contains(tree.Nodes, n => n.ParentId == building.NodeId && n.Text.Contains("USE-24-0001"));
+
+            tree.ActionNodeId = workOrder.NodeId;
+            Assert.True(browser.InvokeHandler("OpenInfoViewerRule").IsSuccess);
+            Assert.Equal("Welririx.WorkManagement.WorkOrderViewerApplet", browser.ChildDelegates.Last().Moniker);
+        }
+
         private static RelatedApplicationsGridApplet OpenGrid(int applicationKey)
         {
             VisualApplet grid;

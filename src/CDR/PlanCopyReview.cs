@@ -8,8 +8,8 @@ namespace Welririx.CDR
 {
     /// <summary>
     /// A plan copy assigned to a review (CDR.PLANCOPYREVIEW): the copy and the review of the
-    /// application's family (the other three family reviews stay 1, none). With
-    /// ProcessCollectionsRecursively, Add and Update also store a changed assignee of the review
+    /// application's family (the other three family reviews stay 1, none). Update, and Add with
+    /// ProcessCollectionsRecursively, also store a changed assignee of the review
     /// (BuildingReview.AssignedTo.EmployeeID). The same copy and review twice is refused. Key 1 is
     /// "no assignment".
     /// </summary>
@@ -92,15 +92,15 @@ namespace Welririx.CDR
             foreach (string review in m_Reviews)
                 if (Get<object>(review) == null)
                     Set(review, 1);
-            return Save(base.Add);
+            return Save(base.Add, ProcessCollectionsRecursively);
         }
 
         public override Result Update()
         {
-            return Save(base.Update);
+            return Save(base.Update, true);
         }
 
-        private Result Save(Func<Result> saveRow)
+        private Result Save(Func<Result> saveRow, bool withAssignee)
         {
             SyncKept();
             Result result = Check();
@@ -111,7 +111,7 @@ namespace Welririx.CDR
                 using (DataTransaction transaction = new DataTransaction(Provider))
                 {
                     Result saved = saveRow();
-                    if (saved.IsSuccess && ProcessCollectionsRecursively)
+                    if (saved.IsSuccess && withAssignee)
                         foreach (string review in m_Reviews)
                             if (saved.IsSuccess && Get<int>(review) > 1)
                                 saved = Kept<FamilyReview>(review).SaveAssignment();

@@ -15,18 +15,20 @@ namespace Welririx.Core
             return value == null || value is DBNull ? "" : Convert.ToString(value, CultureInfo.InvariantCulture);
         }
 
-        /// <summary>The value as a number; null, DBNull and "" give 0.</summary>
+        /// <summary>The value as a number; null, DBNull, "" and a text that is not a number give 0.</summary>
         public static int CastToInt(object value)
         {
-            string text = CastToString(value);
-            return text.Length == 0 ? 0 : Convert.ToInt32(value, CultureInfo.InvariantCulture);
+            int number;
+            if (value is string) return int.TryParse((string)value, NumberStyles.Integer, CultureInfo.InvariantCulture, out number) ? number : 0;
+            return CastToString(value).Length == 0 ? 0 : Convert.ToInt32(value, CultureInfo.InvariantCulture);
         }
 
-        /// <summary>The value as a long number; null, DBNull and "" give 0.</summary>
+        /// <summary>The value as a long number; null, DBNull, "" and a text that is not a number give 0.</summary>
         public static long CastToLong(object value)
         {
-            string text = CastToString(value);
-            return text.Length == 0 ? 0 : Convert.ToInt64(value, CultureInfo.InvariantCulture);
+            long number;
+            if (value is string) return long.TryParse((string)value, NumberStyles.Integer, CultureInfo.InvariantCulture, out number) ? number : 0;
+            return CastToString(value).Length == 0 ? 0 : Convert.ToInt64(value, CultureInfo.InvariantCulture);
         }
     }
 

@@ -34,10 +34,13 @@ namespace Welririx.UI.Web.Controls
 
         public VisualApplet Child { get; private set; }
 
+        /// <summary>Set when the window is the applet's own modal page over its main view.</summary>
+        internal bool OwnPage { get; set; }
+
         /// <summary>A child's view is open until it closes; an applet's own modal page until CloseModalView.</summary>
         public bool IsOpen
         {
-            get { return !Child.IsClosed && (Child.ModalUrl != null || Child.ParentApplet != null); }
+            get { return !Child.IsClosed && (Child.ModalUrl != null || Child.ParentApplet != null && !OwnPage); }
         }
 
         public override void Render(HtmlTextWriter writer, Page page)

@@ -21,7 +21,8 @@ namespace Welririx.UI.Web.Controls
         /// <summary>A page outside any request, for an applet run on its own.</summary>
         internal static Page Detached(VisualApplet applet)
         {
-            return new Page { Applet = applet };
+            // A contained applet's commands go to its host, as they do on the host's page.
+            return new Page { Applet = applet.HostApplet ?? applet };
         }
 
         /// <summary>The posted values of a postback, by control id; null on a first showing.</summary>
@@ -143,8 +144,8 @@ namespace Welririx.UI.Web.Controls
                 Applet.Replies.Remove(handler);
                 return callback == null ? Result.Success : callback(argument);
             }
-            Applet.VContext.SourceID = source;
             WxControl control = FindWxControl(source);
+            (control != null ? control.Applet : Applet).VContext.SourceID = source;
             object handlerArgument = control != null ? control.PrepareEvent(argument) : (argument.Length > 0 ? argument : null);
             if (handler.Length == 0) return Result.Success;
             VisualApplet target = control != null ? control.Applet : Applet;
@@ -165,15 +166,20 @@ namespace Welririx.UI.Web.Controls
             if (m_OpenError != null && Form != null)
                 Form.Controls.AddAt(0, new LiteralControl("<p class=\"wx-message\">" + HttpUtility.HtmlEncode(m_OpenError) + "</p>"));
             if (Applet == null || Applet.IsClosed || Form == null) return;
-            // A tab pane's current tab is filled and chosen on its first showing.
+            // A tab pane's current tab is filled and chosen on its first showing; a current tab that
+            // was hidden gives way to the first tab shown, chosen as a click would choose it.
             foreach (TabPane pane in WxControls(this).OfType<TabPane>().ToList())
             {
                 TabPage current = pane.Controls.OfType<TabPage>().FirstOrDefault(t => t.ID == pane.CurrentTab);
-                if (current == null || current.ContentUrl != null || string.IsNullOrEmpty(current.Method)) continue;
+                bool hidden = current != null && !current.Visible;
+                if (hidden) current = pane.Controls.OfType<TabPage>().FirstOrDefault(t => t.Visible);
+                if (current == null || !hidden && (current.ContentUrl != null || string.IsNullOrEmpty(current.Method))) continue;
                 pane.PrepareEvent("tab:" + current.ID);
                 if (!string.IsNullOrEmpty(current.SelectHandler))
                     pane.Applet.InvokeHandler(current.SelectHandler);
             }
+            // The controls this view shows, to start them anew when it opens again.
+            Applet.ViewControls[AppRelativeVirtualPath] = WxControls(this).Where(c => c.ID != null && c.Applet == Applet).Select(c => c.ID).ToList();
             var writer = new StringWriter();
             var html = new HtmlTextWriter(writer);
             // Controls that post on change (check boxes, drop-down boxes) use this.

@@ -23,7 +23,8 @@ namespace Welririx.UI.Web.Controls
         public string Text { get; set; }
         public string ParentId { get; set; }
         public string IconUrl { get; set; }
-        public bool MightHaveChildren { get; set; }
+        /// <summary>A node offers to expand until it is told it has no children.</summary>
+        public bool MightHaveChildren { get; set; } = true;
         public List<MenuCommand> ContextMenu { get; private set; }
     }
 

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
+using System.Linq;
 using System.Globalization;
 using System.Web;
 using System.Web.UI;
@@ -104,6 +105,19 @@ namespace Welririx.UI.Web.Controls
             {
                 base.Visible = value;
                 if (Applet != null) Applet.SetControlAttribute(ID, "IsVisible", value);
+            }
+        }
+
+        /// <summary>Set in markup when the page may not be saved with the control empty.</summary>
+        public bool Required { get; set; }
+
+        /// <summary>A required control, shown and enabled, whose value is empty.</summary>
+        internal bool LacksRequiredValue
+        {
+            get
+            {
+                object value = Required && IsShown && IsEnabled ? GetValue() : "x";
+                return Format(value).Length == 0 || value is DateTime && (DateTime)value == DateTime.MinValue;
             }
         }
 
@@ -266,10 +280,24 @@ namespace Welririx.UI.Web.Controls
             if (!string.IsNullOrEmpty(PopupHandler))
                 writer.Write("<button type=\"submit\" name=\"__event\" value=\"{0}|{1}|\"{2}>...</button>",
                     ID, PopupHandler, IsEnabled || ShowPopupWhenDisabled ? "" : " disabled");
+            if (!string.IsNullOrEmpty(Moniker) && Bind != null)
+                RenderLookup(writer);
             string message;
             if (Applet != null && Applet.ValidationMessages.TryGetValue(ID, out message))
                 writer.Write(" <span class=\"wx-message\">{0}</span>", HttpUtility.HtmlEncode(message));
             writer.Write("</span>");
+        }
+
+        /// <summary>The lookup of a box pointed at a business object: the values of its Bind over that object's rows; a pick goes into the box.</summary>
+        private void RenderLookup(HtmlTextWriter writer)
+        {
+            MetaTable table = Metadata.FindTable(Moniker);
+            if (table == null) return;
+            writer.Write(" <select id=\"{0}_lookup\" onchange=\"document.getElementById('{0}').value = this.value\"><option value=\"\"></option>", ID);
+            foreach (string value in ComponentSearch.Search(table.Family.Name, table.CommonId, new[] { Bind }, null, Bind, Applet.CurrentUser)
+                .Rows.Cast<System.Data.DataRow>().Select(r => Format(r[0])).Distinct())
+                writer.Write("<option value=\"{0}\">{1}</option>", HttpUtility.HtmlAttributeEncode(value), HttpUtility.HtmlEncode(value));
+            writer.Write("</select>");
         }
     }
 

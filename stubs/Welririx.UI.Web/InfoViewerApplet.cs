@@ -6,6 +6,7 @@ using System.Linq;
 using Welririx.Core;
 using Welririx.Core.Business;
 using Welririx.Core.Data;
+using Welririx.Core.Data.Paging;
 using Welririx.UI.Web.Controls;
 
 namespace Welririx.UI.Web
@@ -70,7 +71,10 @@ namespace Welririx.UI.Web
             return InfoPreviousButtonClicked(key, false);
         }
 
-        /// <summary>The key of the row next to the shown one in the opener's grid that lists it.</summary>
+        /// <summary>
+        /// The key of the row next to the shown one in the opener's grid that lists it; past either
+        /// end of a page the opener's pager turns to the next or previous page of its whole result.
+        /// </summary>
         private object Neighbour(int step)
         {
             if (ParentApplet == null || InfoKey == null) return "";
@@ -81,6 +85,14 @@ namespace Welririx.UI.Web
                 int index = rows.FindIndex(r => Convert.ToString(grid.RowKey(r)) == shown);
                 if (index < 0) continue;
                 index += step;
+                var pager = grid.DataSource as DataViewPager;
+                int page = pager == null ? -1 : pager.PageIndex + step;
+                if ((index < 0 || index >= rows.Count) && page >= 0 && page * pager.MaxRecords < pager.RecordCount)
+                {
+                    pager.LoadPage(page, pager.MaxRecords);
+                    rows = grid.Data.Rows.Cast<DataRow>().ToList();
+                    index = step > 0 ? 0 : rows.Count - 1;
+                }
                 return index >= 0 && index < rows.Count ? grid.RowKey(rows[index]) : "";
             }
             return "";

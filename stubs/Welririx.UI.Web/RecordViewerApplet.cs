@@ -1,6 +1,7 @@
 // Part of the replacement of the platform, written from its callers.
 // Plain stand-ins of the platform's record viewers (escrow account, register transaction,
-// journal): each shows the fields of the record it is given.
+// journal, work order, service request, parcel, property, address): each shows the fields of the
+// record it is given.
 using System;
 using System.Data;
 using Welririx.Core;
@@ -11,25 +12,26 @@ namespace Welririx.UI.Web
 {
     public abstract class RecordViewerApplet : ChildVisualApplet
     {
-        /// <summary>Loads the record of the moniker with the key and shows its fields.</summary>
-        protected Result Show(string moniker, object key, string title)
+        /// <summary>Loads the record of the moniker whose key (or the given property) has the value and shows its fields.</summary>
+        protected Result Show(string moniker, object key, string title, string keyProperty = null)
         {
-            var record = NewComponent(moniker);
             MetaTable table = Metadata.FindTable(moniker);
-            if (record == null || table == null)
+            if (table == null)
                 return new Result(-1L, ResultSeverity.Error, "No record viewer for " + moniker);
-            record.SetProperty(table.PrimaryKey.CommonId, key);
-            Result result = record.LoadByKey();
-            if (!result.IsSuccess) return result;
+            var wheres = new Welririx.Core.Data.DBOperativeCollection();
+            wheres.Add(new Welririx.Core.Data.IDOperativeByCommonID(table.Family.Name, table.CommonId + "." + (keyProperty ?? table.PrimaryKey.CommonId),
+                Welririx.Core.Data.ComparisonOperator.Equal, key));
+            DataTable found = ComponentSearch.Search(table.Family.Name, table.CommonId, null, wheres, null, CurrentUser);
+            if (found.Rows.Count == 0) return Result.NoDataFound;
             var fields = new DataTable();
             fields.Columns.Add("Property");
             fields.Columns.Add("Value");
             foreach (MetaColumn column in table.Columns)
-                fields.Rows.Add(column.CommonId, Convert.ToString(record.GetProperty(column.CommonId)));
+                fields.Rows.Add(column.CommonId, Convert.ToString(found.Rows[0][table.CommonId + "." + column.CommonId]));
             var grid = new GridState("gRecord") { KeyColumn = "Property" };
             grid.AddData(fields);
             SetControlValue("gRecord", grid);
-            return result + OpenModalWindow("~/RecordViewer.aspx", 600, 420, title);
+            return OpenModalWindow("~/RecordViewer.aspx", 600, 420, title);
         }
 
         public Result OnClose()
@@ -77,6 +79,65 @@ namespace Welririx.Resources.Escrow
         public Result OnClose()
         {
             return CloseModalView();
+        }
+    }
+}
+
+namespace Welririx.WorkManagement
+{
+    public class WorkOrderViewerApplet : Welririx.UI.Web.RecordViewerApplet
+    {
+        public Result InitView(int workOrderNumber, bool modal)
+        {
+            return Show("Welririx.WorkManagement.WorkOrder", workOrderNumber, "Work Order", "WorkOrderNumber");
+        }
+    }
+}
+
+namespace Welririx.CRM
+{
+    public class SRInfoViewerChildApplet : Welririx.UI.Web.RecordViewerApplet
+    {
+        public Result InitView(int serviceRequestNumber, bool modal)
+        {
+            return Show("Welririx.CRM.ServiceRequest", serviceRequestNumber, "Service Request", "ServiceRequestNumber");
+        }
+    }
+}
+
+namespace Welririx.Property
+{
+    public class ParcelViewerApplet : Welririx.UI.Web.RecordViewerApplet
+    {
+        public Result InitView(int parcelKey)
+        {
+            return Show("Welririx.Property.Parcel", parcelKey, "Parcel");
+        }
+
+        public Result InitView(int parcelKey, bool modal)
+        {
+            return InitView(parcelKey);
+        }
+    }
+
+    public class PropertyViewerApplet : Welririx.UI.Web.RecordViewerApplet
+    {
+        public Result InitView(int propertyKey)
+        {
+            return Show("Welririx.Property.PropertyInformation", propertyKey, "Property");
+        }
+
+        public Result InitView(int propertyKey, bool modal)
+        {
+            return InitView(propertyKey);
+        }
+    }
+
+    public class AddressViewerApplet : Welririx.UI.Web.RecordViewerApplet
+    {
+        public Result InitView(int addressKey, bool modal)
+        {
+            return Show("Welririx.Property.Address", addressKey, "Address");
         }
     }
 }

@@ -171,6 +171,25 @@ namespace Welririx.UI.Web
             return items;
         }
 
+        /// <summary>The ids of the controls each view (page url) showed, to start them anew.</summary>
+        public Dictionary<string, List<string>> ViewControls { get; } = new Dictionary<string, List<string>>(StringComparer.OrdinalIgnoreCase);
+
+        /// <summary>Forgets what the applet set on the controls of a view: values, attributes, items and containers.</summary>
+        private void ResetControls(string url)
+        {
+            List<string> ids;
+            if (!ViewControls.TryGetValue(url, out ids)) return;
+            foreach (string id in ids)
+            {
+                VContext.ControlValues.Remove(id);
+                ControlAttributes.Remove(id);
+                ExplicitValues.Remove(id);
+                m_AddedItems.Remove(id);
+                m_RemovedItems.Remove(id);
+                ContainerViews.Remove(id);
+            }
+        }
+
         /// <summary>Validation messages to show beside controls on the next showing.</summary>
         public Dictionary<string, string> ValidationMessages { get; } = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
@@ -335,12 +354,14 @@ namespace Welririx.UI.Web
             ViewTitle = title;
             ModalWidth = width;
             ModalHeight = height;
-            if (ViewUrl != null && !IsModal)
+            if (ViewUrl != null && !(IsModal && url == ViewUrl))
             {
-                // A second view of an applet that shows already: a modal page over its main view.
+                // A second view of an applet that shows already, itself a window or not: a modal
+                // page over its main view, whose controls start from their markup each time.
                 ModalUrl = url;
                 LoadedViews.Remove(url);
-                return AddCommand(new CmdOpenModalWindow(this));
+                ResetControls(url);
+                return AddCommand(new CmdOpenModalWindow(this) { OwnPage = true });
             }
             ViewUrl = url;
             IsModal = true;
@@ -471,9 +492,12 @@ namespace Welririx.UI.Web
             return Result.Success;
         }
 
-        /// <summary>True when no control has a validation message pending.</summary>
+        /// <summary>True when no control has a validation message pending; a required box left empty gets one.</summary>
         public bool ValidatePageControls()
         {
+            if (m_Page != null)
+                foreach (WxControl control in Page.WxControls(m_Page).Where(c => c.Applet == this && c.LacksRequiredValue))
+                    SetValidationMessage(control.ID, "A value is required.");
             return ValidationMessages.Count == 0;
         }
 
@@ -796,9 +820,11 @@ namespace Welririx.UI.Web
         /// </summary>
         public Result InvokeHandler(string name, params object[] args)
         {
+            // The overload that takes as many arguments as are given, else the one with the most.
             MethodInfo method = GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
                 .Where(m => m.Name == name)
-                .OrderByDescending(m => m.GetParameters().Length)
+                .OrderByDescending(m => m.GetParameters().Length == (args == null ? 0 : args.Length))
+                .ThenByDescending(m => m.GetParameters().Length)
                 .FirstOrDefault();
             if (method == null)
                 return new Result(-1L, ResultSeverity.Error, "No handler " + name + " on " + AppletMoniker);

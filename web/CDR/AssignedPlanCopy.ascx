@@ -14,6 +14,7 @@
 <wx:Button ID="lClear" runat="server" Text="Clear Selection" Handler="OnPlanCopyClearClicked" />
 <wx:Button ID="lClose" runat="server" Text="Close" Handler="OnClosePlanCopy" />
 </wx:NavigationBar>
+<wx:EditBox ID="ebReview" runat="server" Label="Review" PopupHandler="OnReviewPopup" />
 <wx:Grid ID="gAssignment" runat="server" DataSource="PlanCopyReviewCollection" KeyColumn="PlanCopyReviewKey" SelectHandler="OnSelectGrid">
 <wx:GridColumn ID="gcPlanRev" runat="server" Bind="PlanCopyReviewKey" Header="Key" />
 <wx:GridColumn ID="gcRevCopyNo" runat="server" Bind="PlanCopy.CommonPlanCopy.CopyNumber" Header="Copy" Editable="true" />

@@ -1,7 +1,7 @@
 <%@ Control Language="C#" %>
 <wx:GroupBox ID="gbFeeType" runat="server" Text="Fee Type">
-<wx:EditBox ID="ebFeeCode" runat="server" Label="Code" Bind="FeeType.FeeCode" />
-<wx:EditBox ID="ebFeeDescription" runat="server" Label="Description" Bind="FeeType.FeeDescription" /><br />
+<wx:EditBox ID="ebFeeCode" runat="server" Label="Code" Bind="FeeType.FeeCode" Required="true" />
+<wx:EditBox ID="ebFeeDescription" runat="server" Label="Description" Bind="FeeType.FeeDescription" Required="true" /><br />
 <wx:EditBox ID="ebInitDepFeeTypeCode" runat="server" Label="Initial Deposit Fee" Bind="FeeType.InitialDepositFee.FeeCode" PopupHandler="OnPopupInitialDepositFeeType" />
 <wx:EditBox ID="ebInitDepFeeTypeDesc" runat="server" Bind="FeeType.InitialDepositFee.FeeDescription" PopupHandler="OnPopupInitialDepositFeeType" /><br />
 <wx:EditBox ID="ebPayOrder" runat="server" Label="Payment Order" Bind="FeeType.PayOrder" />

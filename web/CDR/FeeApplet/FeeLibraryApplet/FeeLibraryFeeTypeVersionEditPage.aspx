@@ -4,7 +4,7 @@
 <head><title>Fee Type Version</title><link rel="stylesheet" href="../../../wx.css" /></head>
 <body>
 <form id="form1" runat="server">
-<wx:DateBox ID="dbEffectiveDate" runat="server" Label="Effective Date" Bind="FeeTypeVersion.EffectiveDate" /><br />
+<wx:DateBox ID="dbEffectiveDate" runat="server" Label="Effective Date" Bind="FeeTypeVersion.EffectiveDate" Required="true" /><br />
 <wx:DropDownBox ID="ddbValueType" runat="server" Label="Value" ChangeHandler="OnSelectFeeTypeVersionValueCalcType">
 <wx:DropDownItem runat="server" Value="Decimal" Text="Amount" />
 <wx:DropDownItem runat="server" Value="Formula" Text="Formula" />

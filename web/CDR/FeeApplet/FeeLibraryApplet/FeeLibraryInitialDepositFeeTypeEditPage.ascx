@@ -1,7 +1,7 @@
 <%@ Control Language="C#" %>
 <wx:GroupBox ID="gbFeeType" runat="server" Text="Fee Type">
-<wx:EditBox ID="ebFeeCode" runat="server" Label="Code" Bind="FeeType.FeeCode" />
-<wx:EditBox ID="ebFeeDescription" runat="server" Label="Description" Bind="FeeType.FeeDescription" /><br />
+<wx:EditBox ID="ebFeeCode" runat="server" Label="Code" Bind="FeeType.FeeCode" Required="true" />
+<wx:EditBox ID="ebFeeDescription" runat="server" Label="Description" Bind="FeeType.FeeDescription" Required="true" /><br />
 <wx:EditBox ID="ebPayOrder" runat="server" Label="Payment Order" Bind="FeeType.PayOrder" />
 <wx:CheckBox ID="cbUseInJobEstimation" runat="server" Label="Use in job estimation" Bind="FeeType.UseInJobEstimation" /><br />
 <wx:EditBox ID="ebVersionDate" runat="server" Label="Version Date" Enabled="false" />
