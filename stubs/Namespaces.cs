@@ -52,3 +52,11 @@ namespace Welririx.UI.Security { internal static class NamespaceMarker { } }
 namespace Welririx.TSAjax { internal static class NamespaceMarker { } }
 namespace Welririx.Security.Authentication { internal static class NamespaceMarker { } }
 namespace Welririx.CommonApplets { internal static class NamespaceMarker { } }
+namespace Welririx.Utilities { internal static class NamespaceMarker { } }
+namespace Welririx.Core.Business.Constants { internal static class NamespaceMarker { } }
+namespace Welririx.Core.Linq { internal static class NamespaceMarker { } }
+namespace Welririx.Core.Linq2Composite { internal static class NamespaceMarker { } }
+namespace Welririx.Locations { internal static class NamespaceMarker { } }
+namespace Welririx.PropertyGroups { internal static class NamespaceMarker { } }
+namespace Welririx.Site { internal static class NamespaceMarker { } }
+namespace Welririx.Collections { internal static class NamespaceMarker { } }

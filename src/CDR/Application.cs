@@ -1,3 +1,7 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
 using Welririx.Core;
 using Welririx.Core.Business;
 using Welririx.Core.Data;
@@ -32,6 +36,34 @@ namespace Welririx.CDR
         /// Success when it does, NoDataFound for no application (key 1 or less, or no row).
         /// </summary>
         Result ProcessNextState();
+
+        /// <summary>The key of its billing account; 0: none (billing accounts need the "CDR Billing" licence).</summary>
+        int Account { get; }
+
+        /// <summary>Its fees (IApplicationFee), in key order.</summary>
+        IComponentCollection Fees { get; }
+
+        /// <summary>Its payments (IFeePayment), in key order.</summary>
+        IComponentCollection FeePayments { get; }
+
+        /// <summary>Its billing payments (Billing.IPayment): none without the billing tables.</summary>
+        IComponentCollection Payments { get; }
+
+        /// <summary>What was paid beyond the fees' amounts: the sum of the fees' negative balances.</summary>
+        decimal TotalOverpayments { get; }
+
+        /// <summary>What is held on its deposit fees: paid and not refunded.</summary>
+        decimal TotalDeposits { get; }
+
+        /// <summary>Its billing transactions; none (dt empty) without the billing tables.</summary>
+        Result LoadFeeTransactionsBilling(ref DataTable dt);
+
+        /// <summary>
+        /// Records a payment of the amount against the fees with the given keys, in their order: each
+        /// fee takes up to its balance, the last one the rest. The payment and its fee lines (FPAY)
+        /// are stored in one transaction.
+        /// </summary>
+        Result PayFees(decimal amount, IEnumerable<int> feeKeys, out int paymentKey);
     }
 
     public class Application : Component, IApplication
@@ -115,6 +147,109 @@ namespace Welririx.CDR
             if (ApplicationKey <= None)
                 return Result.NoDataFound;
             return LoadByKey();
+        }
+
+        public int Account
+        {
+            get { return 0; }
+        }
+
+        public IComponentCollection Fees
+        {
+            get { return Children<ApplicationFee>("Fee"); }
+        }
+
+        public IComponentCollection FeePayments
+        {
+            get { return Children<FeePayment>("FeePayment"); }
+        }
+
+        public IComponentCollection Payments
+        {
+            get { return new ComponentCollection<Welririx.Billing.Payment>(UserInfo); }
+        }
+
+        /// <summary>The rows of a table whose Application is this one.</summary>
+        private ComponentCollection<T> Children<T>(string table) where T : class
+        {
+            var rows = new ComponentCollection<T>(UserInfo);
+            var where = new DBOperativeCollection();
+            where.Add(new IDOperativeByCommonID("CDR", table + ".Application", ComparisonOperator.Equal, ApplicationKey));
+            rows.Load(where);
+            return rows;
+        }
+
+        public decimal TotalOverpayments
+        {
+            get
+            {
+                return Sum("SELECT COALESCE(-SUM(B.BALANCE), 0) FROM (SELECT SUM(L.AMOUNT) AS BALANCE FROM CDR.APFEETRAN L" +
+                    " JOIN CDR.APFEE F ON F.APFEEKEY = L.APFEEKEY WHERE F.APKEY = @ap GROUP BY L.APFEEKEY) B WHERE B.BALANCE < 0");
+            }
+        }
+
+        public decimal TotalDeposits
+        {
+            get
+            {
+                return Sum("SELECT COALESCE(-SUM(L.AMOUNT), 0) FROM CDR.APFEETRAN L JOIN CDR.APFEE F ON F.APFEEKEY = L.APFEEKEY" +
+                    " JOIN CDR.FEETYPEVERSION V ON V.FEETYPEVERSIONKEY = F.FEETYPEVERSIONKEY JOIN CDR.FEETYPE T ON T.FEETYPEKEY = V.FEETYPEKEY" +
+                    " WHERE F.APKEY = @ap AND L.TRANTYPE <> 'FASM' AND T.FEECLASS IN (@initial, @additional)");
+            }
+        }
+
+        private decimal Sum(string sql)
+        {
+            DataSet ds;
+            DataServices.ExecSQL(Provider, sql, new[] { new DBParameter("ap", ApplicationKey),
+                new DBParameter("initial", (int)ApplicationFeeType.InitialDeposit), new DBParameter("additional", (int)ApplicationFeeType.AdditionalDeposit) }, out ds)
+                .Assert("Unable to sum the fees of application " + ApplicationKey);
+            return Convert.ToDecimal(ds.Tables[0].Rows[0][0]);
+        }
+
+        public Result LoadFeeTransactionsBilling(ref DataTable dt)
+        {
+            dt = new DataTable();
+            return Result.Success;
+        }
+
+        public Result PayFees(decimal amount, IEnumerable<int> feeKeys, out int paymentKey)
+        {
+            paymentKey = 0;
+            List<ApplicationFee> fees = ((ComponentCollection<ApplicationFee>)Fees).Where(f => feeKeys.Contains(f.ApplicationFeeKey))
+                .OrderBy(f => feeKeys.ToList().IndexOf(f.ApplicationFeeKey)).ToList();
+            if (amount <= 0 || fees.Count == 0)
+                return Result.Fail("No amount or no fee to pay.");
+            DateTime now = ServerApplication.GetDateToday().Add(DateTime.Now.TimeOfDay);
+            var payment = new FeePayment { UserInfo = UserInfo };
+            Result result = BeginTransaction("Pay fees");
+            result += payment.SetProperty("Application", ApplicationKey);
+            result += payment.SetProperty("PaymentDate", now);
+            result += payment.SetProperty("PaymentAmount", amount);
+            result += payment.SetProperty("PaymentStatus", ((char)PaymentStatus.Confirmed).ToString());
+            result += payment.SetProperty("AmountConfirmed", "Y");
+            result += payment.SetProperty("PaymentMethod", "CASH");
+            if (result.IsSuccess) result += payment.Add();
+            for (int i = 0; i < fees.Count && result.IsSuccess; i++)
+            {
+                decimal paid = i == fees.Count - 1 ? amount : Math.Min(amount, Math.Max(0, fees[i].Balance));
+                amount -= paid;
+                if (paid == 0) continue;
+                var line = new FeeTransaction { UserInfo = UserInfo };
+                result += line.SetProperty("Fee", fees[i].ApplicationFeeKey);
+                result += line.SetProperty("TransactionType", "FPAY");
+                result += line.SetProperty("Amount", -paid);
+                result += line.SetProperty("TransactionDate", now);
+                result += line.SetProperty("AssociatedPayment", payment.PaymentKey);
+                if (result.IsSuccess) result += line.Add();
+            }
+            if (result.IsSuccess)
+            {
+                paymentKey = payment.PaymentKey;
+                return CommitTransaction("Pay fees");
+            }
+            RollBackTransaction("Pay fees");
+            return result;
         }
     }
 }

@@ -276,5 +276,16 @@ namespace Welririx.CDR
         public bool bGridCanUpdate = true;
         public bool bGridCanDelete = true;
         public FamilyStruct[] Families = new FamilyStruct[0];
+
+        /// <summary>Links to every family may be added, changed and deleted.</summary>
+        public static RelatedApplications AllFamilies
+        {
+            get
+            {
+                var families = new[] { CDRProductFamily.Building, CDRProductFamily.BusinessLicense, CDRProductFamily.CodeEnforcement,
+                    CDRProductFamily.Planning, CDRProductFamily.Project, CDRProductFamily.TradeLicense, CDRProductFamily.Use };
+                return new RelatedApplications { Families = families.Select(f => new FamilyStruct(f, true, true, true)).ToArray() };
+            }
+        }
     }
 }

@@ -19,6 +19,9 @@ namespace Welririx.CDR
     public interface ICommonApplication : IComponent
     {
         Result GetPrimaryApplicant(ref ICommonApplicant applicant);
+
+        /// <summary>The applicant responsible for its bills; NoDataFound when there is none.</summary>
+        Result GetRespAccountHolder(out ICommonApplicant accountHolder);
     }
 
     /// <summary>What every family's application type offers.</summary>
@@ -33,6 +36,21 @@ namespace Welririx.CDR
     /// </summary>
     public static class CDRUtils
     {
+        /// <summary>The responsible-account-holder box shows, ticked, when the type says the applicant holds the account.</summary>
+        public static Result GetRespAccountSettings(ICommonApplicationType type, ref bool isVisible, ref bool isChecked)
+        {
+            isVisible = type.RespAccountHolder == CDRRespAccountHolder.App;
+            isChecked = isVisible;
+            return Result.Success;
+        }
+
+        /// <summary>The same, for callers that pass out arguments.</summary>
+        public static Result GetRespAccountSettings(ICommonApplicationType type, out bool isVisible, out bool isChecked, bool unused = false)
+        {
+            isVisible = isChecked = false;
+            return GetRespAccountSettings(type, ref isVisible, ref isChecked);
+        }
+
         /// <summary>The primary-applicant box shows, ticked, when the applicant holds the account.</summary>
         public static Result GetBulkAddPrimaryApplicantSettings(CDRRespAccountHolder holder, ref bool isVisible, ref bool isChecked)
         {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using Welririx.Cashiering;
 using Welririx.Core;
 using Welririx.Core.Business;
@@ -265,7 +266,24 @@ namespace Welririx.CDR
         decimal FeeAmount { get; }
     }
 
-    public class ApplicationFee : LinkedComponent, IApplicationFee
+    /// <summary>
+    /// A fee of an application as its viewer lists it: with its balance (the sum of its lines;
+    /// negative when overpaid) and whether it is kept out of the application's lists
+    /// (CDR.APFEE.HIDDEN, stored Y or N).
+    /// </summary>
+    public interface IFee : IApplicationFee
+    {
+        bool IsHiddenInApplication { get; }
+        decimal Balance { get; }
+    }
+
+    /// <summary>The fee classes the viewer asks for: Deposit, the class of fees that open a deposit.</summary>
+    public static class FeeClass
+    {
+        public const ApplicationFeeType Deposit = ApplicationFeeType.InitialDeposit;
+    }
+
+    public class ApplicationFee : LinkedComponent, IFee
     {
         private static readonly Dictionary<string, Type> m_Kept = new Dictionary<string, Type>(StringComparer.OrdinalIgnoreCase)
         {
@@ -306,6 +324,22 @@ namespace Welririx.CDR
         public decimal FeeAmount
         {
             get { return Get<decimal>("FeeAmount"); }
+        }
+
+        public bool IsHiddenInApplication
+        {
+            get { return Get<string>("IsHiddenInApplication") == "Y"; }
+        }
+
+        public decimal Balance
+        {
+            get
+            {
+                DataSet ds;
+                DataServices.ExecSQL(Provider, "SELECT COALESCE(SUM(AMOUNT), 0) FROM CDR.APFEETRAN WHERE APFEEKEY = @fee",
+                    new[] { new DBParameter("fee", ApplicationFeeKey) }, out ds).Assert("Unable to sum the lines of fee " + ApplicationFeeKey);
+                return Convert.ToDecimal(ds.Tables[0].Rows[0][0]);
+            }
         }
     }
 

@@ -10,3 +10,4 @@ namespace Touchscape { internal static class NamespaceMarker { } }
 namespace Welririx.CDR.Settings { internal static class NamespaceMarker { } }
 namespace Touchscape.CdrApplications { internal static class NamespaceMarker { } }
 namespace Touchscape.Ajax { internal static class NamespaceMarker { } }
+namespace Welririx.CDR.Case.Extensions { internal static class NamespaceMarker { } }

@@ -1,4 +1,6 @@
 // Part of the replacement of the platform, written from its callers.
+using System;
+using System.Linq.Expressions;
 using Welririx.Cashiering;
 using Welririx.Core;
 using Welririx.Core.Business;
@@ -47,7 +49,14 @@ namespace Welririx.Billing
         TransactionType TransactionType { get; set; }
         decimal Amount { get; set; }
         IApplicationFeeLink ApplicationFee { get; }
+        DateTime TransactionDateTime { get; }
+
+        /// <summary>The billing refund it is part of.</summary>
+        IRefund Refund { get; }
         Result CopyFrom(IAccountTransaction source);
+
+        /// <summary>Reads the transaction the predicate finds; it fails, as there are no billing tables.</summary>
+        Result Load(Expression<Func<IAccountTransaction, bool>> predicate);
     }
 
     public class AccountTransaction : Component, IAccountTransaction
@@ -56,10 +65,18 @@ namespace Welririx.Billing
 
         public TransactionType TransactionType { get; set; }
         public decimal Amount { get; set; }
+        public DateTime TransactionDateTime { get; set; }
 
         public IApplicationFeeLink ApplicationFee
         {
             get { return m_Fee; }
+        }
+
+        public IRefund Refund { get; } = new Refund();
+
+        public Result Load(Expression<Func<IAccountTransaction, bool>> predicate)
+        {
+            return Result.Fail("No table Billing.AccountTransaction in METADATA.DBTABLE");
         }
 
         public Result CopyFrom(IAccountTransaction source)
@@ -141,6 +158,8 @@ namespace Welririx.Billing
     public interface IPayment : IComponent
     {
         int PaymentKey { get; set; }
+        decimal Amount { get; }
+        ApprovalStatus PaymentStatus { get; }
         IEscrowAccount EscrowAccount { get; }
         IRegisterTransaction CashRegisterTransNumber { get; }
         IAccountTransactionCollection AccountTransactions { get; }
@@ -155,6 +174,8 @@ namespace Welririx.Billing
         private readonly DepositTransactionCollection m_DepositTransactions = new DepositTransactionCollection();
 
         public int PaymentKey { get; set; }
+        public decimal Amount { get; set; }
+        public ApprovalStatus PaymentStatus { get; set; }
 
         public IEscrowAccount EscrowAccount
         {
@@ -175,6 +196,14 @@ namespace Welririx.Billing
         {
             get { return m_DepositTransactions; }
         }
+    }
+
+    /// <summary>A billing account: its number and the customer who holds it.</summary>
+    public interface IAccount : IComponent
+    {
+        int AccountKey { set; }
+        string Number { get; }
+        string Customer { get; }
     }
 
     /// <summary>A billing refund: its key and deposit transactions.</summary>

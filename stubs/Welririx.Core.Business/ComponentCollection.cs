@@ -63,6 +63,13 @@ namespace Welririx.Core.Business
             get { return m_Table ?? (m_Table = NewElement().Table); }
         }
 
+        public string TablesProductFamily
+        {
+            get { return Table.Family.Name; }
+        }
+
+        public int MaxRecords { get; set; }
+
         public int Count
         {
             get { return m_Items.Count; }

@@ -43,6 +43,12 @@ namespace Welririx.Core.Business
         string MonikerName { get; }
         object Parent { get; set; }
         int Count { get; }
+
+        /// <summary>The product family of its table.</summary>
+        string TablesProductFamily { get; }
+
+        /// <summary>The most rows Load reads; 0: all (Load always reads all).</summary>
+        int MaxRecords { get; set; }
         IComponent this[int index] { get; }
         Result Add(IComponent component);
         Result SetProperty(string name, object value);

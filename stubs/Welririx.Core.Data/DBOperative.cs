@@ -33,6 +33,12 @@ namespace Welririx.Core.Data
             m_Value = value;
         }
 
+        /// <summary>The column a path names, as a column to select.</summary>
+        public IDOperativeByCommonID(string family, string commonIdPath)
+            : this(family, commonIdPath, ComparisonOperator.Equal, null)
+        {
+        }
+
         public string Family { get; private set; }
         /// <summary>The path: "Table.Prop" or "Table.Ref.Prop".</summary>
         public string CommonId { get; private set; }

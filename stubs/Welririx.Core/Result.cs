@@ -20,6 +20,12 @@ namespace Welririx.Core
         Terminating = 8
     }
 
+    /// <summary>The severity a result code is declared with by its id.</summary>
+    public enum Severity
+    {
+        Error = ResultSeverity.Error
+    }
+
     /// <summary>
     /// The outcome of an operation: a code, a severity and a message. Results add up with +,
     /// and the worse of the two wins.
@@ -57,6 +63,25 @@ namespace Welririx.Core
             Severity = severity;
             Description = description;
             Exception = exception;
+        }
+
+        /// <summary>A result code declared by its id ("CDR:Class.Name"), message and number.</summary>
+        public Result(string id, string description, Severity severity, long code)
+            : this(id, code, (ResultSeverity)severity, description, null)
+        {
+        }
+
+        /// <summary>The code of a declared result.</summary>
+        public static implicit operator long(Result result)
+        {
+            return result.Code;
+        }
+
+        /// <summary>Throws a ResultException with the message when the result has failed.</summary>
+        public void Assert(string message)
+        {
+            if (HasFailed)
+                throw new ResultException(new Result(Code, Severity, message + ": " + Description, Exception));
         }
 
         public static Result Success

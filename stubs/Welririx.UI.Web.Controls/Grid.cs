@@ -41,6 +41,9 @@ namespace Welririx.UI.Web.Controls
         public string Header { get; set; }
         public bool Editable { get; set; }
 
+        /// <summary>Kept out of the grid whatever the user chooses.</summary>
+        public bool HideAlways { get; set; }
+
         /// <summary>The column's id where it is no valid control id ("ApplicationGroup.ApplicationGroupName").</summary>
         public string ColumnName { get; set; }
 

@@ -19,7 +19,7 @@ namespace Welririx.UI.Web.Controls
         {
             GridID = gridId;
             Data = new DataTable();
-            Columns = new List<GridColumn>();
+            Columns = new GridColumnList();
             SelectedKeys = new ArrayList();
             DeletedKeys = new ArrayList();
             AddedRows = new List<GridRow>();
@@ -61,7 +61,7 @@ namespace Welririx.UI.Web.Controls
         }
 
         /// <summary>The grid's columns: id and Bind (a data column, or a property of a row's component).</summary>
-        public List<GridColumn> Columns { get; private set; }
+        public GridColumnList Columns { get; private set; }
         public ArrayList SelectedKeys { get; private set; }
         public ArrayList DeletedKeys { get; private set; }
         public List<GridRow> AddedRows { get; private set; }
@@ -80,6 +80,23 @@ namespace Welririx.UI.Web.Controls
         public object SelectedKey
         {
             get { return SelectedKeys.Count > 0 ? SelectedKeys[0] : null; }
+        }
+
+        /// <summary>The position of the column with the id; -1 when there is none (or an exception when required).</summary>
+        public int GetColumnIndex(string columnId, bool required)
+        {
+            int index = Columns.FindIndex(c => c.ID == columnId);
+            if (index < 0 && required)
+                throw new ArgumentException("The grid " + ID + " has no column " + columnId + ".");
+            return index;
+        }
+
+        /// <summary>Selects the row with the key, alone when exclusive.</summary>
+        public Result SelectRowByKey(object key, bool exclusive)
+        {
+            if (exclusive) SelectedKeys.Clear();
+            SelectedKeys.Add(key);
+            return Result.Success;
         }
 
         public GridRowList SelectedRows
@@ -205,6 +222,20 @@ namespace Welririx.UI.Web.Controls
         }
 
         /// <summary>The selected rows; clearing them clears the selection.</summary>
+        /// <summary>A grid's columns, by position or by id (null when there is none).</summary>
+        public class GridColumnList : List<GridColumn>
+        {
+            public GridColumn this[string columnId]
+            {
+                get { return Find(c => c.ID == columnId); }
+            }
+
+            public new GridColumn this[int index]
+            {
+                get { return index >= 0 && index < Count ? base[index] : null; }
+            }
+        }
+
         public class GridRowList : List<GridRow>
         {
             private readonly GridState m_State;

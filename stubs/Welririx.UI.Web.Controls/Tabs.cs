@@ -25,6 +25,19 @@ namespace Welririx.UI.Web.Controls
             get { return Convert.ToString(GetAttribute("current", Controls.OfType<TabPage>().Select(t => t.ID).FirstOrDefault())); }
         }
 
+        /// <summary>The pane's tab pages.</summary>
+        public TabPage[] Pages
+        {
+            get { return Controls.OfType<TabPage>().ToArray(); }
+        }
+
+        /// <summary>The tab shown.</summary>
+        public TabPage Current
+        {
+            get { return Pages.FirstOrDefault(t => t.ID == CurrentTab); }
+            set { Applet.SetControlAttribute(ID, "current", value.ID); }
+        }
+
         public override void ReadPosted(NameValueCollection form)
         {
         }
@@ -72,6 +85,16 @@ namespace Welririx.UI.Web.Controls
 
         public string AppletId { get; set; }
 
+        public string Title
+        {
+            get { return Text; }
+        }
+
+        public string TabId
+        {
+            get { return ID; }
+        }
+
         /// <summary>The user control shown in the tab.</summary>
         public string ContentUrl
         {
@@ -89,7 +112,8 @@ namespace Welririx.UI.Web.Controls
             Show(url);
             foreach (WxControl control in Welririx.UI.Web.Controls.Page.WxControls(this))
                 control.RegisterDefault();
-            return Result.Success;
+            // The new view's first showing, with the id of the tab that shows it.
+            return Applet.RunInitialLoad(Parent.ID + "_" + ID);
         }
 
         internal void Show(string url)

@@ -41,9 +41,14 @@ namespace Welririx.UI.Web
             Type type = AppDomain.CurrentDomain.GetAssemblies()
                 .Select(a => a.GetType(moniker, false))
                 .FirstOrDefault(t => t != null && !t.IsAbstract && typeof(VisualApplet).IsAssignableFrom(t));
+            // The fee operations of the family viewers are one stand-in under their names.
+            if (type == null && FeeOperationApplet.Operation(moniker) != null)
+                type = typeof(FeeOperationApplet);
             if (type == null)
                 return new Result(-1L, ResultSeverity.Error, "The applet " + moniker + " is not available");
             applet = (VisualApplet)Activator.CreateInstance(type);
+            if (applet is FeeOperationApplet)
+                ((FeeOperationApplet)applet).Moniker = moniker;
             Store[applet.VContext.InstanceId] = applet;
             Result result = applet.RunSetDefaultValues();
             result += applet.RunRetrieveStateSettings();
@@ -69,6 +74,20 @@ namespace Welririx.UI.Web
         {
             VisualApplet host;
             applet = null;
+            // An applet a family viewer holds opens in the viewer of the application with the key.
+            string container = Welririx.CDR.FamilyApplicationViewerApplet.ContainerOf(moniker);
+            if (container != null && values.Length == 0)
+            {
+                var application = ServerApplication.NewComponent<Welririx.CDR.IApplication>();
+                application.ApplicationKey = key;
+                Result loaded = application.LoadByKey();
+                string viewer = Welririx.CDR.FamilyApplicationViewerApplet.ViewerMoniker(application.CDRProductFamily);
+                if (!loaded.IsSuccess || viewer == null)
+                    return new Result(-1L, ResultSeverity.Error, "No application " + key);
+                loaded = Open(viewer, out host, application.CDRProductFamilyApplicationKey, false);
+                if (host.HostedApplets.ContainsKey(container)) applet = host.HostedApplets[container];
+                return loaded;
+            }
             Result result = Create(typeof(ViewerHostApplet).FullName, out host);
             if (!result.IsSuccess) return result;
             foreach (var value in values)

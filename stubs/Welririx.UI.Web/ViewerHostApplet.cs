@@ -2,7 +2,6 @@
 // Plain stand-in of the family viewers that host a contained applet for one record: it shows
 // the contained applet in its container and answers its record values (e.g. ReviewKey).
 using System.Collections.Generic;
-using System.Linq;
 using Welririx.Core;
 
 namespace Welririx.UI.Web
@@ -17,13 +16,7 @@ namespace Welririx.UI.Web
         /// </summary>
         public Welririx.CDR.RelatedApplications RelatedGridSettings
         {
-            get
-            {
-                var families = new[] { Welririx.CDR.CDRProductFamily.Building, Welririx.CDR.CDRProductFamily.BusinessLicense,
-                    Welririx.CDR.CDRProductFamily.CodeEnforcement, Welririx.CDR.CDRProductFamily.Planning, Welririx.CDR.CDRProductFamily.Project,
-                    Welririx.CDR.CDRProductFamily.TradeLicense, Welririx.CDR.CDRProductFamily.Use };
-                return new Welririx.CDR.RelatedApplications { Families = families.Select(f => new Welririx.CDR.FamilyStruct(f, true, true, true)).ToArray() };
-            }
+            get { return Welririx.CDR.RelatedApplications.AllFamilies; }
         }
 
         protected override string PageUrl

@@ -48,7 +48,7 @@ namespace Welririx.UI.Web
     /// An applet with a view: a page or user control whose controls it reads and writes, and the
     /// commands (modal windows, message boxes, …) it queues for the page to carry out.
     /// </summary>
-    public abstract class VisualApplet : Applet
+    public abstract partial class VisualApplet : Applet
     {
         private readonly List<Command> m_Commands = new List<Command>();
 
@@ -220,10 +220,10 @@ namespace Welririx.UI.Web
             return Result.Success;
         }
 
-        /// <summary>The first showing of a view with the id of the control that shows it.</summary>
+        /// <summary>The first showing of a view inside the page (a tab's) with the id of the control that shows it.</summary>
         protected virtual Result InitialLoad(string id)
         {
-            return InitialLoad();
+            return Result.Success;
         }
 
         /// <summary>Leaves the screen for the start page.</summary>

@@ -1,0 +1,58 @@
+using System.Collections.Generic;
+using System.Linq;
+using CDRCommonApplet;
+using Welririx.Core;
+using Welririx.Core.Business;
+using Welririx.UI.Web.Controls;
+
+namespace Welririx.CDR
+{
+    /// <summary>
+    /// Pays fees of a family application, written once for the seven families: lists its unpaid
+    /// fees, takes the amount paid and records the payment against the ticked fees (all of them
+    /// when none is ticked), in their order, then closes with the payment's key. An empty or zero
+    /// amount is refused (NoPaymentEntered). Each family's pay screen names its family.
+    /// </summary>
+    public abstract class FamilyFeePayApplet : CDRFeePayAppletBase
+    {
+        protected const string m_COMPID_APPLICATION = "Application";
+        protected const string m_COMPID_UNPAIDFEES = "UnpaidFees";
+
+        protected abstract CDRProductFamily Family { get; }
+
+        protected override string PageUrl
+        {
+            get { return "~/CDR/FeePay.aspx"; }
+        }
+
+        /// <summary>Opens on the family application with the key.</summary>
+        public Result InitView(int familyApplicationKey)
+        {
+            IComponent application = NewComponent(Application.FamilyApplicationMoniker(Family));
+            application.SetProperty(Metadata.FindTable(application.MonikerName).PrimaryKey.CommonId, familyApplicationKey);
+            Result result = application.LoadByKey();
+            IApplication common = ((IFamilyApplication)application).Application;
+            if (!result.IsSuccess || common.ApplicationKey <= Application.None)
+                return new Result(ResultCodesApplet.NULLComponent, ResultSeverity.Error, LoadLocalString("ComponentIsNull"));
+            CompList.Add("FamilyApplication", application);
+            CompList.Add(m_COMPID_APPLICATION, common);
+            CompList.Add(m_COMPID_UNPAIDFEES, common.Fees.Cast<IFee>().Where(f => f.Balance > 0).ToList());
+            return OpenModalWindow(PageUrl, 700, 480, "Pay Fees");
+        }
+
+        /// <summary>The Pay button.</summary>
+        public Result OnPay()
+        {
+            decimal amount = GetControlValue<decimal>("ebAmount");
+            if (amount <= 0)
+                return new Result(ResultCodesApplet.NoPaymentEntered, ResultSeverity.Error, LoadLocalString("NoPaymentEntered"));
+            var unpaid = (List<IFee>)CompList.GetByID(m_COMPID_UNPAIDFEES);
+            GridState grid = GetControlValue("gUnpaidFees") as GridState;
+            List<int> keys = unpaid.Select(f => f.ApplicationFeeKey)
+                .Where(k => grid == null || grid.SelectedKeys.Count == 0 || grid.SelectedKeys.Cast<object>().Any(s => s.ToString() == k.ToString())).ToList();
+            int paymentKey;
+            Result result = ((IApplication)CompList.GetByID(m_COMPID_APPLICATION)).PayFees(amount, keys, out paymentKey);
+            return result.IsSuccess ? CloseModalView(paymentKey) : result;
+        }
+    }
+}
