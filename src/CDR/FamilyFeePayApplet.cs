@@ -36,7 +36,10 @@ namespace Welririx.CDR
                 return new Result(ResultCodesApplet.NULLComponent, ResultSeverity.Error, LoadLocalString("ComponentIsNull"));
             CompList.Add("FamilyApplication", application);
             CompList.Add(m_COMPID_APPLICATION, common);
-            CompList.Add(m_COMPID_UNPAIDFEES, common.Fees.Cast<IFee>().Where(f => f.Balance > 0).ToList());
+            var unpaid = (ComponentCollection)common.Fees;
+            foreach (IFee paid in unpaid.Cast<IFee>().Where(f => f.Balance <= 0).ToList())
+                unpaid.Forget(paid);
+            CompList.Add(m_COMPID_UNPAIDFEES, unpaid);
             return OpenModalWindow(PageUrl, 700, 480, "Pay Fees");
         }
 
@@ -46,7 +49,7 @@ namespace Welririx.CDR
             decimal amount = GetControlValue<decimal>("ebAmount");
             if (amount <= 0)
                 return new Result(ResultCodesApplet.NoPaymentEntered, ResultSeverity.Error, LoadLocalString("NoPaymentEntered"));
-            var unpaid = (List<IFee>)CompList.GetByID(m_COMPID_UNPAIDFEES);
+            var unpaid = ((ComponentCollection)CompList.GetByID(m_COMPID_UNPAIDFEES)).Cast<IFee>();
             GridState grid = GetControlValue("gUnpaidFees") as GridState;
             List<int> keys = unpaid.Select(f => f.ApplicationFeeKey)
                 .Where(k => grid == null || grid.SelectedKeys.Count == 0 || grid.SelectedKeys.Cast<object>().Any(s => s.ToString() == k.ToString())).ToList();

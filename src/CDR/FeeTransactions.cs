@@ -269,7 +269,7 @@ namespace Welririx.CDR
     /// <summary>
     /// A fee of an application as its viewer lists it: with its balance (the sum of its lines;
     /// negative when overpaid) and whether it is kept out of the application's lists
-    /// (CDR.APFEE.HIDDEN, stored Y or N).
+    /// (CDR.APFEE.HIDDEN).
     /// </summary>
     public interface IFee : IApplicationFee
     {
@@ -328,7 +328,7 @@ namespace Welririx.CDR
 
         public bool IsHiddenInApplication
         {
-            get { return Get<string>("IsHiddenInApplication") == "Y"; }
+            get { return Get<bool>("IsHiddenInApplication"); }
         }
 
         public decimal Balance

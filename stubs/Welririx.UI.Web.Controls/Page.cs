@@ -91,7 +91,9 @@ namespace Welririx.UI.Web.Controls
                     Applet.AddChildApplet(embedding.Applet, embedding.ID, null, null, false);
             // Swapped user controls, tab contents and contained applets come back before posted
             // values are read.
-            foreach (TabPage tab in WxControls(this).OfType<TabPage>().ToList())
+            // (a tab's content may hold tabs of its own).
+            var shownTabs = new HashSet<TabPage>();
+            for (TabPage tab; (tab = WxControls(this).OfType<TabPage>().FirstOrDefault(t => !shownTabs.Contains(t))) != null; shownTabs.Add(tab))
                 if (tab.ContentUrl != null) tab.Show(tab.ContentUrl);
             ShowViews(Applet);
             foreach (var hosted in Applet.HostedApplets)
