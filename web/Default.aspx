@@ -32,6 +32,20 @@
 <li><a href="TaskManager.aspx?task=Welririx.CDR.CreateCdrJournalRunTaskManagerApplet">Create CDR Journal Run</a> (task settings)</li>
 </ul>
 </form>
+<h3>Application viewers</h3>
+<form method="get" action="Default.aspx">
+<select name="open">
+<option value="Welririx.CDR.Building.BldgApplicationViewerApplet">Building</option>
+<option value="Welririx.CDR.BusinessLicense.LicApplicationViewerApplet">Business License</option>
+<option value="Welririx.CDR.CodeEnforcement.CaseViewerApplet">Code Enforcement</option>
+<option value="Welririx.CDR.Planning.PlanApplicationViewerApplet">Planning</option>
+<option value="Welririx.CDR.Project.ProjApplicationViewerApplet">Project</option>
+<option value="Welririx.CDR.TradeLicense.TradeLicenseViewerApplet">Trade License</option>
+<option value="Welririx.CDR.Use.UseApplicationViewerApplet">Use</option>
+</select>
+family application key, on parent tab <input name="args" value="2,false" size="8" />
+<button type="submit">Open</button>
+</form>
 <h3>Screens shown for one record (as a family viewer would host them)</h3>
 <form method="get" action="Default.aspx">
 <select name="open">
