@@ -16,14 +16,16 @@ namespace Welririx.CDR.Tests
     {
         private const string View = "~/CDR/AssignedPlanCopy.ascx";
 
-        /// <summary>Opens the assigned copies of a review as its viewer hosts them.</summary>
-        private static AssignedPlanCopyApplet Open(int applicationKey, int reviewKey)
+        /// <summary>Opens the review of an application's plan copies in its family's review viewer, which shows the assigned copies.</summary>
+        private static AssignedPlanCopyApplet Open(int applicationKey)
         {
-            VisualApplet applet;
-            Assert.True(AppletManager.OpenContained("Welririx.CDR.AssignedPlanCopyApplet", applicationKey, out applet,
-                new KeyValuePair<string, object>("ReviewKey", reviewKey)).IsSuccess);
+            string[] viewers = { null, "Building.BldgReviewViewerApplet", null, null, "Planning.PlanReviewViewerApplet", "Project.ProjReviewViewerApplet", null, "Use.UseReviewViewerApplet" };
+            int family = Convert.ToInt32(PlanTrackingTests.Scalar("SELECT CDRPRODUCTFAMILY FROM CDR.APPLICATION WHERE APPLICATIONKEY = " + applicationKey));
+            VisualApplet viewer;
+            Assert.True(AppletManager.Open("Welririx.CDR." + viewers[family], out viewer, ReviewOf(applicationKey)).IsSuccess);
+            var applet = (AssignedPlanCopyApplet)viewer.HostedApplets["uccAssignedPlanCopy"];
             Assert.True(applet.RunInitialLoad().IsSuccess);
-            return (AssignedPlanCopyApplet)applet;
+            return applet;
         }
 
         private static int ReviewOf(int applicationKey)
@@ -40,7 +42,7 @@ namespace Welririx.CDR.Tests
         [Fact]
         public void The_review_lists_its_copies_and_assignments_are_added_without_duplicates_and_deleted()
         {
-            var applet = Open(4, ReviewOf(4));
+            var applet = Open(4);
             GridState grid = Markup.Grid(applet, View, "gAssignment");
             Assert.Equal(new[] { 1 }, grid.Data.Rows.Cast<DataRow>().Select(r => Convert.ToInt32(r["PlanCopy.CommonPlanCopy.CopyNumber"])).ToArray());
 
@@ -65,8 +67,8 @@ namespace Welririx.CDR.Tests
         [Fact]
         public void The_review_popup_lists_the_applications_reviews_and_hands_the_pick_back()
         {
-            var applet = Open(2, ReviewOf(2));
-            applet.VContext.SourceID = "gcAssignReviewKey";
+            var applet = Open(2);
+            applet.VContext.SourceID = "ebReview";
             Assert.True(applet.OnReviewPopup().IsSuccess);
             VisualApplet popup = PlanTrackingTests.Child(applet);
             GridState reviews = Markup.Grid(popup, "~/CDR/PlanCopyReviewPopup.aspx", "gdSearch");
@@ -75,13 +77,13 @@ namespace Welririx.CDR.Tests
             reviews.SelectedKeys.Add(reviews.Data.Rows[0]["ReviewKey"]);
             Assert.True(popup.InvokeHandler("OnSelect").IsSuccess);
             Assert.True(popup.IsClosed);
-            Assert.Equal(ReviewOf(2), Convert.ToInt32(applet.GetControlValue("gcAssignReviewKey")));
+            Assert.Equal(ReviewOf(2), Convert.ToInt32(applet.GetControlValue("ebReview")));
         }
 
         [Fact]
         public void The_applicant_popup_searches_the_applications_applicants_by_name()
         {
-            var applet = Open(2, ReviewOf(2));
+            var applet = Open(2);
             object picked = null;
             Assert.True(applet.CallChildApplet("Welririx.CDR.PlanCopyApplicantPopupApplet", args => { picked = args[0]; return Welririx.Core.Result.Success; }, 2).IsSuccess);
             VisualApplet popup = PlanTrackingTests.Child(applet);

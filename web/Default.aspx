@@ -55,10 +55,15 @@ family application key, on parent tab <input name="args" value="2,false" size="8
 <input name="key" value="2" size="6" />
 <button type="submit">Open</button>
 </form>
+<h3>Review viewers</h3>
 <form method="get" action="Default.aspx">
-<input type="hidden" name="open" value="Welririx.CDR.AssignedPlanCopyApplet" />
-Assigned Plan Copies: application key <input name="key" value="2" size="6" />
-review key <input name="ReviewKey" value="2" size="6" />
+<select name="open">
+<option value="Welririx.CDR.Building.BldgReviewViewerApplet">Building</option>
+<option value="Welririx.CDR.Planning.PlanReviewViewerApplet">Planning</option>
+<option value="Welririx.CDR.Project.ProjReviewViewerApplet">Project</option>
+<option value="Welririx.CDR.Use.UseReviewViewerApplet">Use</option>
+</select>
+review key <input name="args" value="2" size="6" />
 <button type="submit">Open</button>
 </form>
 </body>

@@ -292,11 +292,15 @@ namespace Welririx.UI.Web.Controls
                 {
                     string dataColumn = column.Bind ?? column.ID;
                     string text = row.Table.Columns.Contains(dataColumn) ? Format(row[dataColumn]) : "";
-                    if (editable && column.Editable && CanEdit)
-                        writer.Write("<td><input name=\"{0}${1}${2}\" value=\"{3}\"/></td>", ID, keyArg, column.ID, HttpUtility.HtmlAttributeEncode(text));
-                    else if (!string.IsNullOrEmpty(column.ZoomRule) && text.Length > 0)
-                        writer.Write("<td><button type=\"submit\" class=\"wx-menu\" name=\"__event\" value=\"{0}|{1}|zoom:{2}:{3}\">{4}</button></td>",
-                            ID, column.ZoomRule, keyArg, column.ID, HttpUtility.HtmlEncode(text));
+                    bool input = editable && column.Editable && CanEdit;
+                    if (input)
+                        writer.Write("<td><input name=\"{0}${1}${2}\" value=\"{3}\"/>", ID, keyArg, column.ID, HttpUtility.HtmlAttributeEncode(text));
+                    // An editable cell with a zoom rule zooms from a button beside its box.
+                    if (!string.IsNullOrEmpty(column.ZoomRule) && text.Length > 0)
+                        writer.Write("{5}<button type=\"submit\" class=\"wx-menu\" name=\"__event\" value=\"{0}|{1}|zoom:{2}:{3}\">{4}</button></td>",
+                            ID, column.ZoomRule, keyArg, column.ID, HttpUtility.HtmlEncode(input ? "..." : text), input ? "" : "<td>");
+                    else if (input)
+                        writer.Write("</td>");
                     else
                         writer.Write("<td>{0}</td>", HttpUtility.HtmlEncode(text));
                 }

@@ -48,12 +48,6 @@ namespace Welririx.UI.Web.Controls
 
         private string m_OpenError;
 
-        private static object ToValue(string text)
-        {
-            int number;
-            return int.TryParse(text, out number) ? (object)number : text;
-        }
-
         protected override void OnInit(EventArgs e)
         {
             base.OnInit(e);
@@ -68,8 +62,7 @@ namespace Welririx.UI.Web.Controls
                 string texts = Request.QueryString["args"];
                 Result opening = texts != null ? AppletManager.Open(open, texts.Split(','), out opened)
                     : int.TryParse(Request.QueryString["key"], out key)
-                    ? AppletManager.OpenContained(open, key, out opened, Request.QueryString.AllKeys
-                        .Where(k => k != "open" && k != "key" && k != "args").Select(k => new KeyValuePair<string, object>(k, ToValue(Request.QueryString[k]))).ToArray())
+                    ? AppletManager.OpenContained(open, key, out opened)
                     : AppletManager.Open(open, out opened);
                 if (opening.IsSuccess)
                 {

@@ -67,34 +67,23 @@ namespace Welririx.UI.Web
         }
 
         /// <summary>
-        /// Opens a viewer host with the record values and shows the contained applet in it for the
-        /// record with the key; the contained applet comes back.
+        /// Opens the family viewer of the application with the key, which shows the contained
+        /// applet; the contained applet comes back.
         /// </summary>
-        public static Result OpenContained(string moniker, int key, out VisualApplet applet, params KeyValuePair<string, object>[] values)
+        public static Result OpenContained(string moniker, int key, out VisualApplet applet)
         {
             VisualApplet host;
             applet = null;
-            // An applet a family viewer holds opens in the viewer of the application with the key.
             string container = Welririx.CDR.FamilyApplicationViewerApplet.ContainerOf(moniker);
-            if (container != null && values.Length == 0)
-            {
-                var application = ServerApplication.NewComponent<Welririx.CDR.IApplication>();
-                application.ApplicationKey = key;
-                Result loaded = application.LoadByKey();
-                string viewer = Welririx.CDR.FamilyApplicationViewerApplet.ViewerMoniker(application.CDRProductFamily);
-                if (!loaded.IsSuccess || viewer == null)
-                    return new Result(-1L, ResultSeverity.Error, "No application " + key);
-                loaded = Open(viewer, out host, application.CDRProductFamilyApplicationKey, false);
-                if (host.HostedApplets.ContainsKey(container)) applet = host.HostedApplets[container];
-                return loaded;
-            }
-            Result result = Create(typeof(ViewerHostApplet).FullName, out host);
-            if (!result.IsSuccess) return result;
-            foreach (var value in values)
-                ((ViewerHostApplet)host).Values[value.Key] = value.Value;
-            result += ((ViewerHostApplet)host).Host(moniker, key);
-            applet = host.HostedApplets.Count > 0 ? host.HostedApplets["uccHost"] : null;
-            return result;
+            var application = ServerApplication.NewComponent<Welririx.CDR.IApplication>();
+            application.ApplicationKey = key;
+            Result loaded = application.LoadByKey();
+            string viewer = Welririx.CDR.FamilyApplicationViewerApplet.ViewerMoniker(application.CDRProductFamily);
+            if (container == null || !loaded.IsSuccess || viewer == null)
+                return new Result(-1L, ResultSeverity.Error, "No application " + key);
+            loaded = Open(viewer, out host, application.CDRProductFamilyApplicationKey, false);
+            if (host.HostedApplets.ContainsKey(container)) applet = host.HostedApplets[container];
+            return loaded;
         }
 
         /// <summary>Creates an applet with no parent and opens its view with arguments given as texts.</summary>

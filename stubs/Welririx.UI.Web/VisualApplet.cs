@@ -203,15 +203,12 @@ namespace Welririx.UI.Web
             get { return ParentApplet == null ? null : new VisualDelegate(ParentApplet, null); }
         }
 
-        /// <summary>A public property of the applet behind a delegate; a viewer host's record value.</summary>
+        /// <summary>A public property of the applet behind a delegate; a viewer's record value.</summary>
         public object GetDelegateProperty(VisualDelegate applet, string name)
         {
             if (applet == null) return null;
             PropertyInfo property = applet.Applet.GetType().GetProperty(name, BindingFlags.Public | BindingFlags.Instance);
-            if (property != null) return property.GetValue(applet.Applet, null);
-            var host = applet.Applet as ViewerHostApplet;
-            object value;
-            return host != null && host.Values.TryGetValue(name, out value) ? value : null;
+            return property == null ? null : property.GetValue(applet.Applet, null);
         }
 
         /// <summary>The commands queued for the page since it last rendered.</summary>

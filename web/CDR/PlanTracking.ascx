@@ -29,7 +29,7 @@
 <wx:Grid ID="gAssignment" runat="server" DataSource="PlanCopyReviewCollection" KeyColumn="PlanCopyReviewKey">
 <wx:GridColumn ID="gcPlanRev" runat="server" Bind="PlanCopyReviewKey" Header="Key" />
 <wx:GridColumn ID="gcRevCopyNo" runat="server" Bind="PlanCopy.CommonPlanCopy.CopyNumber" Header="Copy" Editable="true" />
-<wx:GridColumn ID="gcAssignReviewKey" runat="server" Bind="{0}.ReviewKey" Header="Review" Editable="true" />
+<wx:GridColumn ID="gcAssignReviewKey" runat="server" Bind="{0}.ReviewKey" Header="Review" Editable="true" ZoomRule="OnZoomReview" />
 <wx:GridColumn ID="gcAssignReviewType" runat="server" Bind="{0}.ReviewType.Code" Header="Review Type" />
 <wx:GridColumn ID="gcAssignReviewer" runat="server" Bind="{0}.AssignedTo.EmployeeID" Header="Reviewer" Editable="true" />
 <wx:GridColumn ID="gcReviewerFullName" runat="server" Bind="{0}.AssignedTo.Identity.FullName" Header="Name" />
