@@ -60,3 +60,6 @@ namespace Welririx.Locations { internal static class NamespaceMarker { } }
 namespace Welririx.PropertyGroups { internal static class NamespaceMarker { } }
 namespace Welririx.Site { internal static class NamespaceMarker { } }
 namespace Welririx.Collections { internal static class NamespaceMarker { } }
+namespace Welririx.Address { internal static class NamespaceMarker { } }
+namespace Welririx.Security.UI.Server.BLL { internal static class NamespaceMarker { } }
+namespace Welririx.Security.UI.Server.DAL { internal static class NamespaceMarker { } }

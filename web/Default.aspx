@@ -15,6 +15,7 @@
 <li><a href="Default.aspx?open=Welririx.CDR.FeeLibraryProjectApplet">Fee Library: Project</a></li>
 <li><a href="Default.aspx?open=Welririx.CDR.FeeLibraryTradeLicenseApplet">Fee Library: Trade License</a></li>
 <li><a href="Default.aspx?open=Welririx.CDR.FeeLibraryUseApplet">Fee Library: Use</a></li>
+<li><a href="Default.aspx?open=Welririx.CDR.Building.BldgStartApplicationApplet">Start Building Application</a></li>
 <li><a href="Default.aspx?open=Welririx.CDR.PlanTrackingLookupApplet">Plan Tracking Lookup</a></li>
 <li><a href="Default.aspx?open=Welririx.CDR.PlanCopyLocationLookupApplet">Plan Copy Location Lookup</a></li>
 <li><a href="Default.aspx?open=Welririx.CDR.LookupTransactionsApplet">Lookup Transactions</a></li>

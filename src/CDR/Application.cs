@@ -64,9 +64,15 @@ namespace Welririx.CDR
         /// are stored in one transaction.
         /// </summary>
         Result PayFees(decimal amount, IEnumerable<int> feeKeys, out int paymentKey);
+
+        /// <summary>Whether its fees may follow a change of billing account: with no billing account (Account 0) nothing stands in the way.</summary>
+        Result CheckBeforeChangingBillingAccount(BillingAccountChangeTransferType transferType);
+
+        /// <summary>Takes the responsible account holder's account as its own: none without the "CDR Billing" licence.</summary>
+        Result SetActiveBillingAccount(ICommonApplication application);
     }
 
-    public class Application : Component, IApplication
+    public class Application : Component, IApplication, IApplicationBase
     {
         public const int None = 1;
 
@@ -205,6 +211,16 @@ namespace Welririx.CDR
                 new DBParameter("initial", (int)ApplicationFeeType.InitialDeposit), new DBParameter("additional", (int)ApplicationFeeType.AdditionalDeposit) }, out ds)
                 .Assert("Unable to sum the fees of application " + ApplicationKey);
             return Convert.ToDecimal(ds.Tables[0].Rows[0][0]);
+        }
+
+        public Result CheckBeforeChangingBillingAccount(BillingAccountChangeTransferType transferType)
+        {
+            return Result.Success;
+        }
+
+        public Result SetActiveBillingAccount(ICommonApplication application)
+        {
+            return Result.Success;
         }
 
         public Result LoadFeeTransactionsBilling(ref DataTable dt)

@@ -1,5 +1,7 @@
+using System.Linq;
 using Welririx.Core;
 using Welririx.Core.Business;
+using Welririx.Resources;
 
 namespace Welririx.CDR
 {
@@ -7,17 +9,63 @@ namespace Welririx.CDR
     public enum CDRRespAccountHolder
     {
         None = 0,
-        App = 1
+        App = 1,
+        /// <summary>The primary applicant is the account holder.</summary>
+        Single = 2,
+        FixedPayer = 3,
+        /// <summary>Not yet read from the application type.</summary>
+        NotSet = 4
     }
 
-    /// <summary>An applicant of an application.</summary>
+    /// <summary>What a change of applicants does to the applicant.</summary>
+    public enum CDRApplicantChangeAction
+    {
+        Add,
+        Edit,
+        Remove
+    }
+
+    /// <summary>How fee transactions follow a change of billing account.</summary>
+    public enum BillingAccountChangeTransferType
+    {
+        TransferFeeTransactions,
+        WithResetFeeTransBalance,
+        TransferDepositBalances
+    }
+
+    /// <summary>What the common application of every family offers.</summary>
+    public interface IApplicationBase
+    {
+        CDRProductFamily CDRProductFamily { get; }
+        IComponentCollection Fees { get; }
+    }
+
+    /// <summary>An applicant of an application: its contact and its flags.</summary>
     public interface ICommonApplicant : IComponent
     {
+        bool IsPrimary { get; set; }
+        bool IsRespAccountHolder { get; set; }
+        IContact Contact { get; }
+        ICommonApplication CommonApplication { get; set; }
+
+        /// <summary>True when the other applicant is the same contact.</summary>
+        bool CompareApplicant(ICommonApplicant other);
     }
 
     /// <summary>What every family's application offers.</summary>
     public interface ICommonApplication : IComponent
     {
+        /// <summary>Its applicants.</summary>
+        IComponentCollection ContactLinks { get; }
+        IApplication Application { get; }
+        ICommonApplicationType CommonApplicationType { get; }
+
+        /// <summary>Stores the changed applicant.</summary>
+        Result UpdateContactLink(ICommonApplicant applicant);
+
+        /// <summary>Adds the applicant to its applicants, stored when the application is.</summary>
+        Result AddContactLink(ICommonApplicant applicant, bool unused);
+
         Result GetPrimaryApplicant(ref ICommonApplicant applicant);
 
         /// <summary>The applicant responsible for its bills; NoDataFound when there is none.</summary>
@@ -28,6 +76,9 @@ namespace Welririx.CDR
     public interface ICommonApplicationType : IComponent
     {
         CDRRespAccountHolder RespAccountHolder { get; }
+
+        /// <summary>The billing account type of its applications.</summary>
+        short AccountType { get; }
     }
 
     /// <summary>
@@ -49,6 +100,15 @@ namespace Welririx.CDR
         {
             isVisible = isChecked = false;
             return GetRespAccountSettings(type, ref isVisible, ref isChecked);
+        }
+
+        /// <summary>Makes the applicant the only responsible account holder (a "CDR Billing" branch).</summary>
+        public static Result SetRespAccountHolder(ICommonApplication application, ICommonApplicant applicant, short accountType)
+        {
+            foreach (ICommonApplicant other in application.ContactLinks.Cast<ICommonApplicant>())
+                other.IsRespAccountHolder = false;
+            applicant.IsRespAccountHolder = true;
+            return Result.Success;
         }
 
         /// <summary>The primary-applicant box shows, ticked, when the applicant holds the account.</summary>

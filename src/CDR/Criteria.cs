@@ -23,6 +23,7 @@ namespace Welririx.CDR
         public object PrimaryKey
         {
             get { return null; }
+            set { }
         }
 
         public IAccessUser UserInfo

@@ -128,7 +128,9 @@ namespace Welririx.CDR
         /// <summary>Shows the Plan Tracking tab only for the families that have plan copies.</summary>
         protected override Result SetAccessFromApType(TabPane tp)
         {
-            return SetControlAttribute("tpgPlanTracking", "IsVisible", HasPlanTracking);
+            bool building = Family == CDRProductFamily.Building;
+            return SetControlAttribute("tpgPlanTracking", "IsVisible", HasPlanTracking)
+                + SetControlAttribute("btnChangeApplicants", "IsVisible", building) + SetControlAttribute("gApplicants", "IsVisible", building);
         }
     }
 }

@@ -11,3 +11,4 @@ namespace Welririx.CDR.Settings { internal static class NamespaceMarker { } }
 namespace Touchscape.CdrApplications { internal static class NamespaceMarker { } }
 namespace Touchscape.Ajax { internal static class NamespaceMarker { } }
 namespace Welririx.CDR.Case.Extensions { internal static class NamespaceMarker { } }
+namespace Welririx.CDR.Extensions { internal static class NamespaceMarker { } }

@@ -16,7 +16,7 @@ namespace Welririx.Core.Business
     /// FamilyName and TableName to map to another table. Every SQL statement takes its values as
     /// parameters and joins the open DataTransaction, if any.
     /// </summary>
-    public class Component : IComponent
+    public class Component : IComponent, IReadOnlyComponent
     {
         private readonly Dictionary<string, object> m_Values = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
         private Dictionary<string, object> m_Saved;
@@ -81,6 +81,7 @@ namespace Welririx.Core.Business
         public object PrimaryKey
         {
             get { return Table.PrimaryKey == null ? null : Value(Table.PrimaryKey); }
+            set { Set(Table.PrimaryKey.CommonId, value); }
         }
 
         #region Properties

@@ -100,6 +100,24 @@ namespace Welririx.Core.Business
             m_Items.Add(component);
         }
 
+        public Result Remove(IComponent component)
+        {
+            return RemoveFromList(component) ? Result.Success : Result.NoDataFound;
+        }
+
+        public Result RemoveByKey(object key)
+        {
+            IComponent component = null;
+            Result result = FindByKey(key, ref component);
+            return result.IsNoDataFound ? result : Remove(component);
+        }
+
+        public Result FindByKey<T>(object key, ref T component) where T : class, IComponent
+        {
+            component = m_Items.FirstOrDefault(c => Convert.ToString(c.PrimaryKey) == Convert.ToString(key)) as T;
+            return component == null ? Result.NoDataFound : Result.Success;
+        }
+
         /// <summary>Drops a component deleted elsewhere from the loaded rows.</summary>
         public bool Forget(IComponent component)
         {
@@ -193,6 +211,7 @@ namespace Welririx.Core.Business
         object IComponent.PrimaryKey
         {
             get { return null; }
+            set { }
         }
 
         /// <summary>

@@ -11,7 +11,7 @@ namespace Welririx.Core.Business
     public interface IComponent
     {
         string MonikerName { get; }
-        object PrimaryKey { get; }
+        object PrimaryKey { get; set; }
         IAccessUser UserInfo { get; }
         object GetProperty(string path);
         T GetProperty<T>(string path);
@@ -35,6 +35,12 @@ namespace Welririx.Core.Business
         Result RollBackTransaction(string name);
     }
 
+    /// <summary>What can be read of any component.</summary>
+    public interface IReadOnlyComponent
+    {
+        string MonikerName { get; }
+    }
+
     /// <summary>
     /// Rows of one table.
     /// </summary>
@@ -51,6 +57,15 @@ namespace Welririx.Core.Business
         int MaxRecords { get; set; }
         IComponent this[int index] { get; }
         Result Add(IComponent component);
+
+        /// <summary>Takes the element out of the list; its row stays.</summary>
+        Result Remove(IComponent component);
+
+        /// <summary>Takes the element of the key out of the list; NoDataFound when none has it.</summary>
+        Result RemoveByKey(object key);
+
+        /// <summary>The element of the key; NoDataFound when none has it.</summary>
+        Result FindByKey<T>(object key, ref T component) where T : class, IComponent;
         Result SetProperty(string name, object value);
         Result Load();
         Result Load(DBOperativeCollection wheres);

@@ -103,6 +103,11 @@ namespace Welririx.Core
         public long Code { get; private set; }
         public ResultSeverity Severity { get; private set; }
         public string Description { get; private set; }
+
+        public string Message
+        {
+            get { return Description; }
+        }
         public Exception Exception { get; private set; }
 
         public bool IsSuccess

@@ -90,6 +90,9 @@ namespace Welririx.Core
             return new System.Collections.Generic.List<string>();
         }
 
+        /// <summary>The named configurations; this installation has none.</summary>
+        public static ConfigContext ConfigContext { get; } = new ConfigContext();
+
         public static DateTime GetDateToday()
         {
             return DateTime.Today;
@@ -98,6 +101,15 @@ namespace Welririx.Core
         public static DateTime GetDateNow()
         {
             return DateTime.Now;
+        }
+    }
+
+    public class ConfigContext
+    {
+        /// <summary>The configuration of the name; null when there is none.</summary>
+        public object GetConfig(string name)
+        {
+            return null;
         }
     }
 }

@@ -32,6 +32,12 @@ namespace Welririx.Core
             return Result.Success;
         }
 
+        /// <summary>The string of the namespace's resource files; the product's files are one set.</summary>
+        public Result LoadStringFromResourceFile(ref string text, string resId, string resourceNamespace)
+        {
+            return LoadLocalString(ref text, resId);
+        }
+
         private static string Find(string resId)
         {
             Assembly assembly = typeof(StringTable).Assembly;

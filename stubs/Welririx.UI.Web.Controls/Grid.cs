@@ -143,6 +143,11 @@ namespace Welririx.UI.Web.Controls
             if (Applet != null) Applet.SetControlAttribute(ID, name, value);
         }
 
+        public GridState.GridColumnList Columns
+        {
+            get { return State.Columns; }
+        }
+
         /// <summary>The grid's state, kept in the applet's control values with its columns.</summary>
         public GridState State
         {

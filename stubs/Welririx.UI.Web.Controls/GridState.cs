@@ -234,6 +234,12 @@ namespace Welririx.UI.Web.Controls
             {
                 get { return index >= 0 && index < Count ? base[index] : null; }
             }
+
+            /// <summary>The column of an index or an id.</summary>
+            public GridColumn this[object column]
+            {
+                get { return column is int ? this[(int)column] : this[Convert.ToString(column)]; }
+            }
         }
 
         public class GridRowList : List<GridRow>

@@ -18,6 +18,9 @@ namespace Welririx.UI.Web.Controls
     {
         public VisualApplet Applet { get; internal set; }
 
+        /// <summary>The title over the page.</summary>
+        public string HeaderTitle { get; set; }
+
         /// <summary>A page outside any request, for an applet run on its own.</summary>
         internal static Page Detached(VisualApplet applet)
         {

@@ -104,6 +104,11 @@ namespace Welririx.UI.Web
             return result;
         }
 
+        public Result LoadStringFromResourceFile(ref string text, string resId, string resourceNamespace)
+        {
+            return ServerApplication.Strings.LoadStringFromResourceFile(ref text, resId, resourceNamespace);
+        }
+
         public string LoadLocalString(string resId, Type scope)
         {
             return ServerApplication.Strings.LoadLocalString(resId);

@@ -118,6 +118,9 @@ namespace Welririx.UI.Web
         /// <summary>Creates a contained child for the key, handing it the container's id or the container.</summary>
         internal Result AddChildApplet(string appletMoniker, string containerId, string keyBind, object key, bool byContainer)
         {
+            // A container shows one applet: the one it showed gives way.
+            VisualApplet shown;
+            if (HostedApplets.TryGetValue(containerId, out shown)) RemoveChild(new VisualDelegate(shown, null).AppletID);
             VisualApplet child;
             Result result = AppletManager.Create(appletMoniker, out child);
             var contained = child as ContainedVisualApplet;
@@ -431,6 +434,12 @@ namespace Welririx.UI.Web
             return Result.Success;
         }
 
+        /// <summary>Closes the window shown now (the applet's own modal page, else its view), handing nothing back.</summary>
+        public Result CloseWindow()
+        {
+            return ModalUrl != null ? CloseModalView() : CloseView();
+        }
+
         public virtual Result DefaultSaveRule()
         {
             return Result.Success;
@@ -479,6 +488,22 @@ namespace Welririx.UI.Web
             int dot = bind.IndexOf('.');
             var component = CompList.GetByID(dot < 0 ? bind : bind.Substring(0, dot)) as IComponent;
             return component == null || dot < 0 ? component : component.GetProperty(bind.Substring(dot + 1));
+        }
+
+        /// <summary>Writes the value at a bind path: a CompList id, then a property path.</summary>
+        public Result SetComponentProperty(string bind, object value)
+        {
+            int dot = bind.IndexOf('.');
+            var component = CompList.GetByID(bind.Substring(0, dot)) as IComponent;
+            return component == null ? Result.NoDataFound : component.SetProperty(bind.Substring(dot + 1), value);
+        }
+
+        /// <summary>Calls a public method of the live applet of the id ("moniker:instance").</summary>
+        public static Result CallEventProc(string appletId, string moniker, string procName, object data, string arg,
+            Page page, EventDelegate callback)
+        {
+            VisualApplet applet = AppletManager.Get(appletId.Substring(appletId.LastIndexOf(':') + 1));
+            return applet == null ? Result.NoDataFound : applet.InvokeHandler(procName);
         }
 
         public Result EnableControl(string id, bool enabled)

@@ -6,6 +6,7 @@
 <form id="form1" runat="server">
 <wx:NavigationBar ID="nbViewer" runat="server">
 <wx:Button ID="btnClose" runat="server" Text="Close" Handler="CloseModalView" />
+<wx:Button ID="btnChangeApplicants" runat="server" Text="Change Applicants" Handler="OnChangeApplicants" />
 </wx:NavigationBar>
 <wx:EditBox ID="ebApplicationNumber" runat="server" Label="Number" Bind="FamilyApplication.ApplicationNumber" Enabled="false" />
 <wx:EditBox ID="ebStatus" runat="server" Label="Status" Bind="FamilyApplication.StatusCode" Enabled="false" />
@@ -20,6 +21,10 @@
 <wx:EditBox ID="ebLocation" runat="server" Label="Location" Bind="FamilyApplication.Location" Enabled="false" />
 <wx:EditBox ID="ebOccupancyType" runat="server" Label="Occupancy type" Bind="FamilyApplication.OccupancyType" Enabled="false" />
 <wx:EditBox ID="ebWorkType" runat="server" Label="Work type" Bind="FamilyApplication.WorkType" Enabled="false" />
+<wx:Grid ID="gApplicants" runat="server" DataSource="FamilyApplication.ContactLinks" KeyColumn="ApplicantKey" Title="Applicants">
+<wx:GridColumn ID="gcApplicantName" runat="server" Bind="Contact.Identity.FullName" Header="Applicant" />
+<wx:GridColumn ID="gcApplicantPrimary" runat="server" Bind="IsPrimary" Header="Primary" />
+</wx:Grid>
 </wx:TabPage>
 <wx:TabPage ID="tpgFees" runat="server" Text="Fees" Method="Rule_swpFees" />
 <wx:TabPage ID="tpgPlanTracking" runat="server" Text="Plan Tracking">

@@ -7,6 +7,12 @@ namespace Welririx.CDR.Building
         {
             get { return CDRProductFamily.Building; }
         }
+
+        /// <summary>Opens the change of the application's applicants; the viewer reloads when it closes.</summary>
+        public Welririx.Core.Result OnChangeApplicants()
+        {
+            return CallChildApplet("Welririx.CDR.Building.BldgChangeApplicantsApplet", OnApplicationReload, InfoKey);
+        }
     }
 
     /// <summary>Pays fees of a building application.</summary>

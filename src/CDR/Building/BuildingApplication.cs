@@ -19,7 +19,7 @@ namespace Welririx.CDR.Building
         ICodeDescription BuildingApplicationStatus { get; }
     }
 
-    public class BuildingApplication : FamilyApplication, IBuildingApplication
+    public partial class BuildingApplication : FamilyApplication, IBuildingApplication
     {
         protected override CDRProductFamily Family
         {

@@ -12,7 +12,7 @@ namespace Welririx.CDR.Building
         string Description { get; }
     }
 
-    public class BldgApplType : Component, IApplicationType
+    public partial class BldgApplType : Component, IApplicationType
     {
         public string ApplicationType
         {
