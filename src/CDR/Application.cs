@@ -40,6 +40,12 @@ namespace Welririx.CDR
         /// <summary>The key of its billing account; 0: none (billing accounts need the "CDR Billing" licence).</summary>
         int Account { get; }
 
+        /// <summary>Checks a change of its billing account (through billing: refused without the "CDR Billing" licence).</summary>
+        Result CheckBeforeChangingBillingAccount(Welririx.Billing.BillingAccountChangeTransferType transferType);
+
+        /// <summary>Makes the account of the application's site and holder its active one (through billing, as above).</summary>
+        Result SetActiveBillingAccount(ICommonApplication application);
+
         /// <summary>Its fees (IApplicationFee), in key order.</summary>
         IComponentCollection Fees { get; }
 
@@ -152,6 +158,16 @@ namespace Welririx.CDR
         public int Account
         {
             get { return 0; }
+        }
+
+        public Result CheckBeforeChangingBillingAccount(Welririx.Billing.BillingAccountChangeTransferType transferType)
+        {
+            return Welririx.Billing.BillingAccountChange.Check(UserInfo);
+        }
+
+        public Result SetActiveBillingAccount(ICommonApplication application)
+        {
+            return Welririx.Billing.BillingAccountChange.Check(UserInfo);
         }
 
         public IComponentCollection Fees

@@ -22,6 +22,9 @@ namespace Welririx.CDR
 
         /// <summary>The applicant responsible for its bills; NoDataFound when there is none.</summary>
         Result GetRespAccountHolder(out ICommonApplicant accountHolder);
+
+        /// <summary>Its common application (fees, billing account).</summary>
+        IApplication Application { get; }
     }
 
     /// <summary>What every family's application type offers.</summary>
@@ -49,6 +52,17 @@ namespace Welririx.CDR
         {
             isVisible = isChecked = false;
             return GetRespAccountSettings(type, ref isVisible, ref isChecked);
+        }
+
+        /// <summary>
+        /// Whether a change of the application's site or holder moved its billing account. Billing
+        /// accounts come with the "CDR Billing" licence and this installation keeps none (its
+        /// Account is 0), so none moved: Success, no account processed.
+        /// </summary>
+        public static Result HasAccountChanged(ICommonApplication application, ICommonApplicant accountHolder, short accountType, out int processedAccounts)
+        {
+            processedAccounts = 0;
+            return Result.Success;
         }
 
         /// <summary>The primary-applicant box shows, ticked, when the applicant holds the account.</summary>

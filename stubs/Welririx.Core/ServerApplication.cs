@@ -18,6 +18,14 @@ namespace Welririx.Core
             get { return m_Strings; }
         }
 
+        private static readonly ConfigContext m_ConfigContext = new ConfigContext();
+
+        /// <summary>The configuration sections by name.</summary>
+        public static ConfigContext ConfigContext
+        {
+            get { return m_ConfigContext; }
+        }
+
         private static readonly EnumerationsConfig m_EnumerationsConfig = new EnumerationsConfig();
 
         /// <summary>The display texts of enumerations.</summary>
@@ -98,6 +106,16 @@ namespace Welririx.Core
         public static DateTime GetDateNow()
         {
             return DateTime.Now;
+        }
+    }
+
+    /// <summary>The application's configuration sections; this installation keeps none.</summary>
+    public class ConfigContext
+    {
+        /// <summary>The section of the name: null, there is none.</summary>
+        public object GetConfig(string name)
+        {
+            return null;
         }
     }
 }

@@ -31,11 +31,6 @@ namespace Welririx.UI.Web.Controls
                 Applet.VContext.ControlValues[ID] = m_Checked;
         }
 
-        public bool IsVisible
-        {
-            set { Visible = value; }
-        }
-
         public override object GetValue()
         {
             return Convert.ToBoolean(base.GetValue() ?? false);

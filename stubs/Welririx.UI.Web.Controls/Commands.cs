@@ -62,6 +62,7 @@ namespace Welririx.UI.Web.Controls
         public enum MessageBoxType
         {
             OkOnly,
+            OK = OkOnly,
             Error,
             OkCancel,
             YesNo,

@@ -108,6 +108,11 @@ namespace Welririx.UI.Web.Controls
             }
         }
 
+        public bool IsVisible
+        {
+            set { Visible = value; }
+        }
+
         /// <summary>Set in markup when the page may not be saved with the control empty.</summary>
         public bool Required { get; set; }
 

@@ -108,5 +108,11 @@ namespace Welririx.UI.Web
         {
             return ServerApplication.Strings.LoadLocalString(resId);
         }
+
+        /// <summary>The string with the arguments in its {0} places.</summary>
+        public string LoadLocalString(string resId, Type scope, params object[] args)
+        {
+            return string.Format(LoadLocalString(resId, scope), args);
+        }
     }
 }
