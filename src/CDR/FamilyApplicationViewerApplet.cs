@@ -128,7 +128,11 @@ namespace Welririx.CDR
         /// <summary>Shows the Plan Tracking tab only for the families that have plan copies.</summary>
         protected override Result SetAccessFromApType(TabPane tp)
         {
-            return SetControlAttribute("tpgPlanTracking", "IsVisible", HasPlanTracking);
+            Result result = SetControlAttribute("tpgPlanTracking", "IsVisible", HasPlanTracking);
+            // The building viewer's own buttons and applicants show only there.
+            foreach (string id in new[] { "btnChangeSite", "btnCloneApplication", "btnInspections", "gApplicants" })
+                result += SetControlAttribute(id, "IsVisible", Family == CDRProductFamily.Building);
+            return result;
         }
     }
 }

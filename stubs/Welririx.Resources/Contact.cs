@@ -1,4 +1,5 @@
 // Part of the replacement of the platform, written from its callers.
+using System;
 using System.Linq;
 using Welririx.Core;
 using Welririx.Core.Business;
@@ -115,6 +116,15 @@ namespace Welririx.Resources
         public bool IsInspector
         {
             get { return Get<bool>("IsInspector"); }
+        }
+
+        /// <summary>EmployeeID set by name (through a bind path such as "AssignedTo.EmployeeID") loads that employee too.</summary>
+        public override Result SetProperty(string name, object value)
+        {
+            if (!string.Equals(name, "EmployeeID", StringComparison.OrdinalIgnoreCase))
+                return base.SetProperty(name, value);
+            EmployeeID = Convert.ToString(value);
+            return Result.Success;
         }
 
         public IIdentity Identity

@@ -6,6 +6,9 @@
 <form id="form1" runat="server">
 <wx:NavigationBar ID="nbViewer" runat="server">
 <wx:Button ID="btnClose" runat="server" Text="Close" Handler="CloseModalView" />
+<wx:Button ID="btnChangeSite" runat="server" Text="Change Site" Handler="OnChangeSite" />
+<wx:Button ID="btnCloneApplication" runat="server" Text="Clone" Handler="OnCloneApplication" />
+<wx:Button ID="btnInspections" runat="server" Text="Inspections" Handler="OnScheduleInspections" />
 </wx:NavigationBar>
 <wx:EditBox ID="ebApplicationNumber" runat="server" Label="Number" Bind="FamilyApplication.ApplicationNumber" Enabled="false" />
 <wx:EditBox ID="ebStatus" runat="server" Label="Status" Bind="FamilyApplication.StatusCode" Enabled="false" />
@@ -20,6 +23,9 @@
 <wx:EditBox ID="ebLocation" runat="server" Label="Location" Bind="FamilyApplication.Location" Enabled="false" />
 <wx:EditBox ID="ebOccupancyType" runat="server" Label="Occupancy type" Bind="FamilyApplication.OccupancyType" Enabled="false" />
 <wx:EditBox ID="ebWorkType" runat="server" Label="Work type" Bind="FamilyApplication.WorkType" Enabled="false" />
+<wx:Grid ID="gApplicants" runat="server" Title="Applicants" DataSource="FamilyApplication.Applicants" KeyColumn="ApplicantKey" CanAdd="false" CanEdit="false" CanDelete="false">
+<wx:GridColumn ID="gcApplicantName" runat="server" Bind="Contact.Identity.FullName" Header="Name" />
+</wx:Grid>
 </wx:TabPage>
 <wx:TabPage ID="tpgFees" runat="server" Text="Fees" Method="Rule_swpFees" />
 <wx:TabPage ID="tpgPlanTracking" runat="server" Text="Plan Tracking">

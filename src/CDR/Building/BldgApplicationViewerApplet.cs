@@ -1,3 +1,5 @@
+using Welririx.Core;
+
 namespace Welririx.CDR.Building
 {
     /// <summary>The viewer of a building application.</summary>
@@ -6,6 +8,24 @@ namespace Welririx.CDR.Building
         protected override CDRProductFamily Family
         {
             get { return CDRProductFamily.Building; }
+        }
+
+        /// <summary>The Change Site button; the viewer shows the new site when it closes.</summary>
+        public Result OnChangeSite()
+        {
+            return CallChildApplet("Welririx.CDR.Building.BldgChangeSiteApplet", OnApplicationReload, InfoKey);
+        }
+
+        /// <summary>The Clone button: the process manager, to clone the application.</summary>
+        public Result OnCloneApplication()
+        {
+            return CallChildApplet("Welririx.CDR.Building.BldgProcessManagerApplet", null, InfoKey, "Clone");
+        }
+
+        /// <summary>The Inspections button: the inspection schedule of the application.</summary>
+        public Result OnScheduleInspections()
+        {
+            return CallChildApplet("Welririx.CDR.Building.BldgInspectionScheduleApplet", null, InfoKey);
         }
     }
 

@@ -1,5 +1,8 @@
 using System;
+using System.Data;
+using Welririx.Core;
 using Welririx.Core.Business;
+using Welririx.Core.Data;
 
 namespace Welririx.CDR.Building
 {
@@ -19,7 +22,7 @@ namespace Welririx.CDR.Building
         ICodeDescription BuildingApplicationStatus { get; }
     }
 
-    public class BuildingApplication : FamilyApplication, IBuildingApplication
+    public class BuildingApplication : FamilyApplication, IBuildingApplication, ICommonApplication
     {
         protected override CDRProductFamily Family
         {
@@ -50,6 +53,94 @@ namespace Welririx.CDR.Building
         public ICodeDescription BuildingApplicationStatus
         {
             get { return Status; }
+        }
+
+        /// <summary>Its applicants (CDR_BUILDING.APPLICANT: their contacts), in key order.</summary>
+        public IComponentCollection Applicants
+        {
+            get
+            {
+                var applicants = new ComponentCollection("Welririx.CDR.Building.ApplicantCollection", UserInfo);
+                var where = new DBOperativeCollection();
+                where.Add(new IDOperativeByCommonID("Building", "Applicant.BuildingApplication", ComparisonOperator.Equal, Key));
+                applicants.Load(where);
+                return applicants;
+            }
+        }
+
+        /// <summary>
+        /// No applicant is primary or holds its account: building applicants keep no such flags
+        /// (billing accounts come with the "CDR Billing" licence). NoDataFound, with none.
+        /// </summary>
+        public Result GetPrimaryApplicant(ref ICommonApplicant applicant)
+        {
+            applicant = null;
+            return Result.NoDataFound;
+        }
+
+        public Result GetRespAccountHolder(out ICommonApplicant accountHolder)
+        {
+            accountHolder = null;
+            return Result.NoDataFound;
+        }
+
+        /// <summary>
+        /// Moves the application to the property with the key: its property, parcel and address,
+        /// and its location as the address reads ("22 Oak Avenue"); saved. NoDataFound when no
+        /// property has the key.
+        /// </summary>
+        public Result ChangeSite(int propertyKey)
+        {
+            var property = new Component("Welririx.Property.PropertyInformation", UserInfo);
+            property.SetProperty("PropertyKey", propertyKey);
+            Result result = property.LoadByKey();
+            if (!result.IsSuccess || result.IsNoDataFound)
+                return result;
+            Set("PropertyKey", propertyKey);
+            Set("ParcelKey", property.GetProperty("Parcel"));
+            Set("AddressKey", property.GetProperty("PropertyAddressLinks.Addresskey"));
+            Set("Location", (property.GetProperty("PropertyAddressLinks.Addresskey.HouseNumber") + " " +
+                property.GetProperty("PropertyAddressLinks.Addresskey.StreetName")).Trim());
+            return Update();
+        }
+
+        /// <summary>
+        /// Stores a copy of the application under the next number of its series (the highest
+        /// BLD-24-… plus one), with a common application and its applicants, in one transaction.
+        /// </summary>
+        public Result Clone(out BuildingApplication copy)
+        {
+            copy = new BuildingApplication { UserInfo = UserInfo };
+            Result result = BeginTransaction("Clone application");
+            result += copy.CopyFrom(this, false, false, false, false);
+            copy.ApplicationNumber = NextNumber();
+            if (result.IsSuccess) result += copy.Add();
+            var common = new Application { UserInfo = UserInfo, CDRProductFamily = CDRProductFamily.Building,
+                CDRProductFamilyApplicationKey = copy.BuildingApplicationKey };
+            if (result.IsSuccess) result += common.Add();
+            foreach (Component applicant in Applicants)
+            {
+                var added = new Component(applicant.MonikerName, UserInfo);
+                result += added.CopyFrom(applicant, false, false, false, false);
+                result += added.SetProperty("BuildingApplication", copy.BuildingApplicationKey);
+                if (result.IsSuccess) result += added.Add();
+            }
+            if (result.IsSuccess)
+                return CommitTransaction("Clone application");
+            RollBackTransaction("Clone application");
+            return result;
+        }
+
+        /// <summary>The number after the highest of the series this one's belongs to (its text up to the last "-").</summary>
+        private string NextNumber()
+        {
+            string series = ApplicationNumber.Substring(0, ApplicationNumber.LastIndexOf('-') + 1);
+            DataSet ds;
+            DataServices.ExecSQL(Provider, "SELECT MAX(APPLICATIONNUMBER) FROM CDR_BUILDING.BUILDINGAPPLICATION WHERE APPLICATIONNUMBER LIKE @series",
+                new[] { new DBParameter("series", series + "%") }, out ds).Assert("Unable to number the copy of " + ApplicationNumber);
+            string highest = Convert.ToString(ds.Tables[0].Rows[0][0]).Substring(series.Length);
+            int next;
+            return series + (int.TryParse(highest, out next) ? (next + 1).ToString().PadLeft(highest.Length, '0') : highest + "1");
         }
     }
 
