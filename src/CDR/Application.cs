@@ -65,10 +65,10 @@ namespace Welririx.CDR
         /// </summary>
         Result PayFees(decimal amount, IEnumerable<int> feeKeys, out int paymentKey);
 
-        /// <summary>Whether its fees may follow a change of billing account: with no billing account (Account 0) nothing stands in the way.</summary>
+        /// <summary>Checks a change of its billing account (through billing: refused without the "CDR Billing" licence).</summary>
         Result CheckBeforeChangingBillingAccount(BillingAccountChangeTransferType transferType);
 
-        /// <summary>Takes the responsible account holder's account as its own: none without the "CDR Billing" licence.</summary>
+        /// <summary>Makes the account of the application's site and holder its active one (through billing, as above).</summary>
         Result SetActiveBillingAccount(ICommonApplication application);
     }
 
@@ -160,6 +160,16 @@ namespace Welririx.CDR
             get { return 0; }
         }
 
+        public Result CheckBeforeChangingBillingAccount(BillingAccountChangeTransferType transferType)
+        {
+            return Welririx.Billing.BillingAccountChange.Check(UserInfo);
+        }
+
+        public Result SetActiveBillingAccount(ICommonApplication application)
+        {
+            return Welririx.Billing.BillingAccountChange.Check(UserInfo);
+        }
+
         public IComponentCollection Fees
         {
             get { return Children<ApplicationFee>("Fee"); }
@@ -211,16 +221,6 @@ namespace Welririx.CDR
                 new DBParameter("initial", (int)ApplicationFeeType.InitialDeposit), new DBParameter("additional", (int)ApplicationFeeType.AdditionalDeposit) }, out ds)
                 .Assert("Unable to sum the fees of application " + ApplicationKey);
             return Convert.ToDecimal(ds.Tables[0].Rows[0][0]);
-        }
-
-        public Result CheckBeforeChangingBillingAccount(BillingAccountChangeTransferType transferType)
-        {
-            return Result.Success;
-        }
-
-        public Result SetActiveBillingAccount(ICommonApplication application)
-        {
-            return Result.Success;
         }
 
         public Result LoadFeeTransactionsBilling(ref DataTable dt)

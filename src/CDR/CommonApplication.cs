@@ -30,7 +30,10 @@ namespace Welririx.CDR
     {
         TransferFeeTransactions,
         WithResetFeeTransBalance,
-        TransferDepositBalances
+        TransferDepositBalances,
+        TransferTransactions,
+        ChangeAccountOnly,
+        TransferUnpaidBalances
     }
 
     /// <summary>What the common application of every family offers.</summary>
@@ -57,6 +60,8 @@ namespace Welririx.CDR
     {
         /// <summary>Its applicants.</summary>
         IComponentCollection ContactLinks { get; }
+
+        /// <summary>Its common application (fees, billing account).</summary>
         IApplication Application { get; }
         ICommonApplicationType CommonApplicationType { get; }
 
@@ -108,6 +113,17 @@ namespace Welririx.CDR
             foreach (ICommonApplicant other in application.ContactLinks.Cast<ICommonApplicant>())
                 other.IsRespAccountHolder = false;
             applicant.IsRespAccountHolder = true;
+            return Result.Success;
+        }
+
+        /// <summary>
+        /// Whether a change of the application's site or holder moved its billing account. Billing
+        /// accounts come with the "CDR Billing" licence and this installation keeps none (its
+        /// Account is 0), so none moved: Success, no account processed.
+        /// </summary>
+        public static Result HasAccountChanged(ICommonApplication application, ICommonApplicant accountHolder, short accountType, out int processedAccounts)
+        {
+            processedAccounts = 0;
             return Result.Success;
         }
 

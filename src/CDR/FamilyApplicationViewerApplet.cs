@@ -128,9 +128,11 @@ namespace Welririx.CDR
         /// <summary>Shows the Plan Tracking tab only for the families that have plan copies.</summary>
         protected override Result SetAccessFromApType(TabPane tp)
         {
-            bool building = Family == CDRProductFamily.Building;
-            return SetControlAttribute("tpgPlanTracking", "IsVisible", HasPlanTracking)
-                + SetControlAttribute("btnChangeApplicants", "IsVisible", building) + SetControlAttribute("gApplicants", "IsVisible", building);
+            Result result = SetControlAttribute("tpgPlanTracking", "IsVisible", HasPlanTracking);
+            // The building viewer's own buttons and applicants show only there.
+            foreach (string id in new[] { "btnChangeApplicants", "btnChangeSite", "btnCloneApplication", "btnInspections", "gApplicants" })
+                result += SetControlAttribute(id, "IsVisible", Family == CDRProductFamily.Building);
+            return result;
         }
     }
 }

@@ -18,6 +18,14 @@ namespace Welririx.Core
             get { return m_Strings; }
         }
 
+        private static readonly ConfigContext m_ConfigContext = new ConfigContext();
+
+        /// <summary>The configuration sections by name.</summary>
+        public static ConfigContext ConfigContext
+        {
+            get { return m_ConfigContext; }
+        }
+
         private static readonly EnumerationsConfig m_EnumerationsConfig = new EnumerationsConfig();
 
         /// <summary>The display texts of enumerations.</summary>
@@ -89,9 +97,6 @@ namespace Welririx.Core
         {
             return new System.Collections.Generic.List<string>();
         }
-
-        /// <summary>The named configurations; this installation has none.</summary>
-        public static ConfigContext ConfigContext { get; } = new ConfigContext();
 
         public static DateTime GetDateToday()
         {

@@ -7,6 +7,9 @@
 <wx:NavigationBar ID="nbViewer" runat="server">
 <wx:Button ID="btnClose" runat="server" Text="Close" Handler="CloseModalView" />
 <wx:Button ID="btnChangeApplicants" runat="server" Text="Change Applicants" Handler="OnChangeApplicants" />
+<wx:Button ID="btnChangeSite" runat="server" Text="Change Site" Handler="OnChangeSite" />
+<wx:Button ID="btnCloneApplication" runat="server" Text="Clone" Handler="OnCloneApplication" />
+<wx:Button ID="btnInspections" runat="server" Text="Inspections" Handler="OnScheduleInspections" />
 </wx:NavigationBar>
 <wx:EditBox ID="ebApplicationNumber" runat="server" Label="Number" Bind="FamilyApplication.ApplicationNumber" Enabled="false" />
 <wx:EditBox ID="ebStatus" runat="server" Label="Status" Bind="FamilyApplication.StatusCode" Enabled="false" />
