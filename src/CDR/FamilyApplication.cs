@@ -206,6 +206,12 @@ namespace Welririx.CDR
             return Key > 0 ? LoadByKey() : LoadByID();
         }
 
+        /// <summary>The type reads as its component (the group add reads its key); other paths as the engine reads them.</summary>
+        public override object GetProperty(string path)
+        {
+            return string.Equals(path, TypeColumn, StringComparison.OrdinalIgnoreCase) ? Kept<IComponent>(TypeColumn) : base.GetProperty(path);
+        }
+
         public Result Load(DBOperativeCollection wheres)
         {
             ComponentCollection found = new ComponentCollection(MonikerName, UserInfo);

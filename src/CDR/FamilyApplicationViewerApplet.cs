@@ -125,10 +125,11 @@ namespace Welririx.CDR
             return Result.Success;
         }
 
-        /// <summary>Shows the Plan Tracking tab only for the families that have plan copies.</summary>
+        /// <summary>Shows the Plan Tracking tab only for the families that have plan copies, Add to Group only for Building.</summary>
         protected override Result SetAccessFromApType(TabPane tp)
         {
-            return SetControlAttribute("tpgPlanTracking", "IsVisible", HasPlanTracking);
+            return SetControlAttribute("tpgPlanTracking", "IsVisible", HasPlanTracking)
+                + SetControlAttribute("btnAddGroup", "IsVisible", Family == CDRProductFamily.Building);
         }
     }
 }

@@ -3,6 +3,7 @@
 using System;
 using System.Configuration;
 using System.Linq;
+using Welririx.Core.Business;
 using Welririx.Core.Data;
 
 namespace Welririx.Core.AccessControl
@@ -33,11 +34,17 @@ namespace Welririx.Core.AccessControl
 
     /// <summary>
     /// The signed-in user. Its name is the "UserName" setting; "AccessRights" lists the rights it
-    /// has, separated by ";", where "*" grants every right.
+    /// has, separated by ";", where "*" grants every right. It is also a component whose user is
+    /// itself, as callers read ((IComponent)CurrentUser).UserInfo.
     /// </summary>
-    public class AccessUser : IAccessUser
+    public class AccessUser : Component, IAccessUser
     {
         private static AccessUser m_Current;
+
+        public AccessUser()
+        {
+            UserInfo = this;
+        }
 
         public static AccessUser Current
         {

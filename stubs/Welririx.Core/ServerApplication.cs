@@ -46,9 +46,16 @@ namespace Welririx.Core
             return ComponentFactory.Create(moniker, user) as IComponent;
         }
 
+        /// <summary>A new component of the parent: its references to the parent's table hold the parent's key.</summary>
         public static IComponent NewComponent(string moniker, IComponent parent, IAccessUser user)
         {
-            return ComponentFactory.Create(moniker, user) as IComponent;
+            IComponent component = ComponentFactory.Create(moniker, user) as IComponent;
+            Component child = component as Component, owner = parent as Component;
+            if (child != null && owner != null)
+                foreach (MetaColumn column in child.Table.Columns)
+                    if (column.References != null && column.References.Table == owner.Table)
+                        child.SetProperty(column.CommonId, owner.GetProperty(column.References.CommonId));
+            return component;
         }
 
         /// <summary>

@@ -6,6 +6,7 @@
 <form id="form1" runat="server">
 <wx:NavigationBar ID="nbViewer" runat="server">
 <wx:Button ID="btnClose" runat="server" Text="Close" Handler="CloseModalView" />
+<wx:Button ID="btnAddGroup" runat="server" Text="Add to Group" Handler="OnAddApplicationGroup" />
 </wx:NavigationBar>
 <wx:EditBox ID="ebApplicationNumber" runat="server" Label="Number" Bind="FamilyApplication.ApplicationNumber" Enabled="false" />
 <wx:EditBox ID="ebStatus" runat="server" Label="Status" Bind="FamilyApplication.StatusCode" Enabled="false" />

@@ -7,6 +7,12 @@ namespace Welririx.CDR.Building
         {
             get { return CDRProductFamily.Building; }
         }
+
+        /// <summary>The Add to Group button: adds applications of this one's type to a group.</summary>
+        public Welririx.Core.Result OnAddApplicationGroup()
+        {
+            return CallChildApplet("Welririx.CDR.Building.BldgApplicationGroupAddApplet", null, System.Convert.ToInt32(InfoKey));
+        }
     }
 
     /// <summary>Pays fees of a building application.</summary>
