@@ -130,7 +130,7 @@ namespace Welririx.CDR
         {
             Result result = SetControlAttribute("tpgPlanTracking", "IsVisible", HasPlanTracking);
             // The building viewer's own buttons and applicants show only there.
-            foreach (string id in new[] { "btnChangeApplicants", "btnChangeSite", "btnCloneApplication", "btnInspections", "gApplicants" })
+            foreach (string id in new[] { "btnChangeApplicants", "btnChangeSite", "btnCloneApplication", "btnInspections", "btnAddGroup", "gApplicants" })
                 result += SetControlAttribute(id, "IsVisible", Family == CDRProductFamily.Building);
             return result;
         }

@@ -10,6 +10,7 @@
 <wx:Button ID="btnChangeSite" runat="server" Text="Change Site" Handler="OnChangeSite" />
 <wx:Button ID="btnCloneApplication" runat="server" Text="Clone" Handler="OnCloneApplication" />
 <wx:Button ID="btnInspections" runat="server" Text="Inspections" Handler="OnScheduleInspections" />
+<wx:Button ID="btnAddGroup" runat="server" Text="Add to Group" Handler="OnAddApplicationGroup" />
 </wx:NavigationBar>
 <wx:EditBox ID="ebApplicationNumber" runat="server" Label="Number" Bind="FamilyApplication.ApplicationNumber" Enabled="false" />
 <wx:EditBox ID="ebStatus" runat="server" Label="Status" Bind="FamilyApplication.StatusCode" Enabled="false" />

@@ -33,6 +33,12 @@ namespace Welririx.CDR.Building
         {
             return CallChildApplet("Welririx.CDR.Building.BldgInspectionScheduleApplet", null, InfoKey);
         }
+
+        /// <summary>The Add to Group button: adds applications of this one's type to a group.</summary>
+        public Result OnAddApplicationGroup()
+        {
+            return CallChildApplet("Welririx.CDR.Building.BldgApplicationGroupAddApplet", null, System.Convert.ToInt32(InfoKey));
+        }
     }
 
     /// <summary>Pays fees of a building application.</summary>
