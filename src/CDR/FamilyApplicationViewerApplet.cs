@@ -92,17 +92,16 @@ namespace Welririx.CDR
         /// <summary>Loads the family application, its common application, fee lines and deposit fees.</summary>
         public override Result OnApplicationReload(params object[] keys)
         {
-            IComponent application = NewComponent(Application.FamilyApplicationMoniker(Family));
-            application.SetProperty(Metadata.FindTable(application.MonikerName).PrimaryKey.CommonId, InfoKey);
-            Result result = application.LoadByKey();
-            IApplication common = ((IFamilyApplication)application).Application;
-            if (!result.IsSuccess || result.IsNoDataFound || common.ApplicationKey <= Welririx.CDR.Application.None)
+            var application = (IFamilyApplication)new Application { UserInfo = CurrentUser, CDRProductFamily = Family,
+                CDRProductFamilyApplicationKey = Converter.CastToInt(InfoKey) }.FamilyApplication;
+            if (application == null || application.Application.ApplicationKey <= Welririx.CDR.Application.None)
                 return new Result(ResultCodesApplet.ComponentIsNull, ResultSeverity.Error, LoadLocalString("ComponentIsNull"));
+            IApplication common = application.Application;
             int key = common.ApplicationKey;
             var lines = NewComponent<IFeeTransactionCollection>();
             var where = new DBOperativeCollection();
             where.Add<IFeeTransaction>(x => x.Fee.Application.ApplicationKey == key);
-            result += lines.Load(where);
+            Result result = lines.Load(where);
             var deposits = new ComponentCollection<ApplicationFee>(CurrentUser);
             where = new DBOperativeCollection();
             where.Add<IFee>(x => x.Application.ApplicationKey == key && x.FeeTypeVersion.FeeType.FeeClass == FeeClass.Deposit);

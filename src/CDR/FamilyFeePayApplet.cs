@@ -28,12 +28,11 @@ namespace Welririx.CDR
         /// <summary>Opens on the family application with the key.</summary>
         public Result InitView(int familyApplicationKey)
         {
-            IComponent application = NewComponent(Application.FamilyApplicationMoniker(Family));
-            application.SetProperty(Metadata.FindTable(application.MonikerName).PrimaryKey.CommonId, familyApplicationKey);
-            Result result = application.LoadByKey();
-            IApplication common = ((IFamilyApplication)application).Application;
-            if (!result.IsSuccess || common.ApplicationKey <= Application.None)
+            var application = (IFamilyApplication)new Application { UserInfo = CurrentUser, CDRProductFamily = Family,
+                CDRProductFamilyApplicationKey = familyApplicationKey }.FamilyApplication;
+            if (application == null || application.Application.ApplicationKey <= Application.None)
                 return new Result(ResultCodesApplet.NULLComponent, ResultSeverity.Error, LoadLocalString("ComponentIsNull"));
+            IApplication common = application.Application;
             CompList.Add("FamilyApplication", application);
             CompList.Add(m_COMPID_APPLICATION, common);
             var unpaid = (ComponentCollection)common.Fees;

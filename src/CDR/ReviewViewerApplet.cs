@@ -35,10 +35,12 @@ namespace Welririx.CDR
             Result result = review.LoadByKey();
             if (!result.IsSuccess || result.IsNoDataFound || ReviewKey <= 1)
                 return new Result(-1L, ResultSeverity.Error, "Review " + reviewKey + " does not exist.");
-            var application = (IFamilyApplication)NewComponent(Application.FamilyApplicationMoniker(Family));
-            MetaTable table = Metadata.FindTable(application.MonikerName);
-            application.SetProperty(table.PrimaryKey.CommonId, review.GetProperty(table.CommonId));
-            result = application.LoadByKey();
+            // The review refers to its application by the application table's name.
+            string applicationTable = Metadata.FindTable(Application.FamilyApplicationMoniker(Family)).CommonId;
+            var application = (IFamilyApplication)new Application { UserInfo = CurrentUser, CDRProductFamily = Family,
+                CDRProductFamilyApplicationKey = Converter.CastToInt(review.GetProperty(applicationTable)) }.FamilyApplication;
+            if (application == null)
+                return new Result(-1L, ResultSeverity.Error, "The application of review " + reviewKey + " does not exist.");
             CompList.Add("Review", review);
             CompList.Add("FamilyApplication", application);
             result += AddChildApplet("Welririx.CDR.AssignedPlanCopyApplet", "uccAssignedPlanCopy", null, application.Application.ApplicationKey, true);

@@ -34,13 +34,14 @@ namespace Welririx.UI.Web
         public Result InitView(int familyApplicationKey)
         {
             CDRProductFamily family = (CDRProductFamily)Enum.Parse(typeof(CDRProductFamily), Moniker.Split('.')[2]);
-            IComponent application = NewComponent(Application.FamilyApplicationMoniker(family));
-            application.SetProperty(Metadata.FindTable(application.MonikerName).PrimaryKey.CommonId, familyApplicationKey);
-            Result result = application.LoadByKey();
+            var application = (IFamilyApplication)new Application { UserInfo = CurrentUser, CDRProductFamily = family,
+                CDRProductFamilyApplicationKey = familyApplicationKey }.FamilyApplication;
+            if (application == null)
+                return Result.NoDataFound;
             CompList.Add("FamilyApplication", application);
-            CompList.Add("Application", ((IFamilyApplication)application).Application);
+            CompList.Add("Application", application.Application);
             SetControlValue("lbOperation", Operation(Moniker));
-            return result + OpenModalWindow(PageUrl, 700, 420, Operation(Moniker));
+            return OpenModalWindow(PageUrl, 700, 420, Operation(Moniker));
         }
 
         /// <summary>Adjusting a fee: the fee's key comes first.</summary>
