@@ -2,7 +2,7 @@
 -- and statuses, reviews, review types and applicants, and in CDR the common application, plan
 -- locations and copy types, plan copies, their assignments to reviews and their log.
 -- Key 1 stands for "none" where the code treats keys of 1 and less as none: common application
--- 1, review 1 of each family, assignment 1 and log row 1 are placeholders; contacts and plan
+-- 1, application 1 of each family, review 1 of each family, assignment 1 and log row 1 are placeholders; contacts and plan
 -- copies have no row 1 (their serials start at 2). Sample rows are in 08_plancopy_data.sql.
 
 CREATE SCHEMA RESOURCES;
@@ -108,6 +108,13 @@ ALTER SEQUENCE CDR_BUILDING.REVIEW_REVIEWKEY_SEQ RESTART WITH 2;
 ALTER SEQUENCE CDR_PLANNING.REVIEW_REVIEWKEY_SEQ RESTART WITH 2;
 ALTER SEQUENCE CDR_PROJECT.REVIEW_REVIEWKEY_SEQ RESTART WITH 2;
 ALTER SEQUENCE CDR_USE.REVIEW_REVIEWKEY_SEQ RESTART WITH 2;
+INSERT INTO CDR_BUILDING.BUILDINGAPPLICATION DEFAULT VALUES;
+INSERT INTO CDR_BUSINESSLICENSE.LICENSEAPPLICATION DEFAULT VALUES;
+INSERT INTO CDR_CODEENFORCEMENT.CECASE DEFAULT VALUES;
+INSERT INTO CDR_PLANNING.PLANNINGAPPLICATION DEFAULT VALUES;
+INSERT INTO CDR_PROJECT.PROJECTAPPLICATION DEFAULT VALUES;
+INSERT INTO CDR_TRADELICENSE.TRADELICENSE DEFAULT VALUES;
+INSERT INTO CDR_USE.USEAPPLICATION DEFAULT VALUES;
 
 -- The common application: one row a family application (family number as CDRProductFamily).
 CREATE TABLE CDR.APPLICATION (

@@ -22,7 +22,7 @@ namespace Welririx.CDR
             {
                 foreach (MetaColumn column in dest.Table.Columns)
                 {
-                    if (column.IsPrimaryKey || column.References != null || column.CommonId == "Comments")
+                    if (column.IsPrimaryKey || column.References != null)
                         continue;
                     lnResult = destDetail.SetProperty(column.CommonId, sourceDetail.GetProperty(column.CommonId));
                     if (!lnResult.IsSuccess)

@@ -102,6 +102,9 @@ namespace Welririx.CDR.Tests
             object[] keys = grid.Data.Rows.Cast<System.Data.DataRow>().Select(r => r["ApplicantKey"]).ToArray();
             grid.DeletedKeys.Add(keys[0]);
             Assert.Equal(change.LoadLocalString("CannotDeletePrimaryApplicant"), change.InvokeHandler("OnDeleteApplicant").Description);
+            change.InvokeHandler("OnEditApplicant", keys[0]);
+            change.CompList.GetById<ICommonApplicant>("Applicant").IsPrimary = false;
+            Assert.Equal(change.LoadLocalString("CannotUpdatePrimaryToNonPrimaryApplicant"), change.InvokeHandler("OnSaveApplicant").Description);
             grid.DeletedKeys.Clear();
             grid.DeletedKeys.Add(keys[1]);
             Assert.True(change.InvokeHandler("OnDeleteApplicant").IsSuccess);

@@ -42,15 +42,15 @@ namespace Welririx.CDR.Tests
         [Fact]
         public void Two_applications_join_the_group_with_the_type_details_and_primary_applicant_and_open_in_their_viewers()
         {
-            VisualApplet add = AddTwo(2, "Commercial");
+            VisualApplet add = AddTwo(3, "Commercial");
             GridState added = Markup.Grid(add, View, "gApplications");
             Assert.Equal(2, added.Data.Rows.Count);
             foreach (DataRow row in added.Data.Rows)
             {
                 object key = row["BuildingApplicationKey"];
                 Assert.Equal("NEW", row["TypeCode"]);
-                // Construction is not on the start screen: its data is copied; Site is: a new detail, with its comments.
-                Assert.Equal("Construction:Wood frame, 480 sq ft:,Site:Corner lot, 0.2 acre:Survey on file", Details(key));
+                // Construction is not on the start screen: its data and comments are copied; Site is: a new detail, with its comments.
+                Assert.Equal("Construction:Wood frame, 480 sq ft:Slab on grade,Site:Corner lot, 0.2 acre:Survey on file", Details(key));
                 Assert.Equal("Evans", PlanTrackingTests.Scalar("SELECT I.LASTNAME FROM CDR_BUILDING.APPLICANT A JOIN RESOURCES.CONTACT C ON C.CONTACTKEY = A.CONTACTKEY" +
                     " JOIN RESOURCES.IDENTITY I ON I.IDENTITYKEY = C.IDENTITYKEY WHERE A.BUILDINGAPPLICATIONKEY = " + key));
             }
@@ -63,7 +63,7 @@ namespace Welririx.CDR.Tests
         [Fact]
         public void A_source_without_details_adds_applications_with_none()
         {
-            GridState added = Markup.Grid(AddTwo(1, "Residential"), View, "gApplications");
+            GridState added = Markup.Grid(AddTwo(2, "Residential"), View, "gApplications");
             Assert.Equal(2, added.Data.Rows.Count);
             Assert.All(added.Data.Rows.Cast<DataRow>(), r => Assert.Equal("", Details(r["BuildingApplicationKey"])));
         }

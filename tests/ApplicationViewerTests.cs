@@ -28,7 +28,7 @@ namespace Welririx.CDR.Tests
         [Fact]
         public void A_viewer_opens_by_key_with_its_fields_tabs_and_fees()
         {
-            var viewer = Open("Welririx.CDR.Building.BldgApplicationViewerApplet", 2);
+            var viewer = Open("Welririx.CDR.Building.BldgApplicationViewerApplet", 3);
             Assert.True(viewer.RunInitialLoad().IsSuccess);
             Assert.Equal("BLD-24-0002", Number(viewer));
             Assert.Contains("uccPlanTracking", viewer.HostedApplets.Keys);
@@ -38,7 +38,7 @@ namespace Welririx.CDR.Tests
             Assert.True(viewer.InvokeHandler("Rule_SwapFeeTransactions", "tpgFeeTransactions").IsSuccess);
             Assert.Equal(viewer.LoadLocalString("TTTotalPaymentNum").Replace("{0}", "1"), viewer.GetControlValue("labelTotalNumOfPaymentsTxt"));
 
-            var license = Open("Welririx.CDR.BusinessLicense.LicApplicationViewerApplet", 2);
+            var license = Open("Welririx.CDR.BusinessLicense.LicApplicationViewerApplet", 3);
             Assert.Equal("LIC-24-0002", Number(license));
             Assert.DoesNotContain("uccPlanTracking", license.HostedApplets.Keys);
         }
@@ -46,7 +46,7 @@ namespace Welririx.CDR.Tests
         [Fact]
         public void Paying_records_the_payment_and_an_empty_amount_is_refused()
         {
-            var viewer = Open("Welririx.CDR.Planning.PlanApplicationViewerApplet", 2);
+            var viewer = Open("Welririx.CDR.Planning.PlanApplicationViewerApplet", 3);
             Assert.True(viewer.OnPayFees().IsSuccess);
             VisualApplet pay = PlanTrackingTests.Child(viewer);
             Assert.Equal(1111L, pay.InvokeHandler("OnPay").Code);

@@ -55,7 +55,7 @@ namespace Welririx.CDR.Tests
         public void A_site_found_through_the_property_search_shows_in_the_viewer()
         {
             VisualApplet viewer;
-            VisualApplet change = Opened(2, "OnChangeSite", out viewer);
+            VisualApplet change = Opened(3, "OnChangeSite", out viewer);
             Assert.True(change.InvokeHandler("OnFindProperty").IsSuccess);
             VisualApplet search = PlanTrackingTests.Child(change);
             GridState found = (GridState)search.GetControlValue("gdSearch");
@@ -71,7 +71,7 @@ namespace Welririx.CDR.Tests
         public void A_clone_opens_in_its_own_viewer_with_a_new_number_and_both_applicants()
         {
             VisualApplet viewer;
-            VisualApplet process = Opened(1, "OnCloneApplication", out viewer);
+            VisualApplet process = Opened(2, "OnCloneApplication", out viewer);
             Assert.True(process.InvokeHandler("OnClone").IsSuccess);
             VisualApplet copy = PlanTrackingTests.Child(process);
             Assert.StartsWith("BLD-24-", Shown(copy).ApplicationNumber);
@@ -85,7 +85,7 @@ namespace Welririx.CDR.Tests
         public void Inspections_are_scheduled_at_once_and_one_before_its_call_date_stays_unscheduled()
         {
             VisualApplet viewer;
-            VisualApplet schedule = Opened(1, "OnScheduleInspections", out viewer);
+            VisualApplet schedule = Opened(2, "OnScheduleInspections", out viewer);
             Assert.Equal(schedule.LoadLocalString("UpdateSuccess"),
                 Update(schedule, "RLEE", new DateTime(2024, 5, 15), new DateTime(2024, 5, 17), "Footing", "Framing", "Electrical"));
             string scheduled = " RLEE " + new DateTime(2024, 5, 17) + " True";
@@ -100,7 +100,7 @@ namespace Welririx.CDR.Tests
         public void An_employee_who_is_no_inspector_is_refused_and_nothing_changes()
         {
             VisualApplet viewer;
-            VisualApplet schedule = Opened(1, "OnScheduleInspections", out viewer);
+            VisualApplet schedule = Opened(2, "OnScheduleInspections", out viewer);
             string[] before = Inspections(schedule);
             Assert.Equal(schedule.LoadLocalString("NotInspector"),
                 Update(schedule, "JSMITH", null, new DateTime(2024, 6, 1), "Footing", "Framing", "Electrical", "Final"));

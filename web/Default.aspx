@@ -44,7 +44,7 @@
 <option value="Welririx.CDR.TradeLicense.TradeLicenseViewerApplet">Trade License</option>
 <option value="Welririx.CDR.Use.UseApplicationViewerApplet">Use</option>
 </select>
-family application key, on parent tab <input name="args" value="2,false" size="8" />
+family application key, on parent tab <input name="args" value="3,false" size="8" />
 <button type="submit">Open</button>
 </form>
 <h3>Screens shown for one record (as a family viewer would host them)</h3>

@@ -106,11 +106,13 @@ namespace Welririx.UI.Web.Controls
         public string SelectHandler { get; set; }
         public string AddHandler { get; set; }
 
-        /// <summary>The caption over the grid; lasts while the grid is shown.</summary>
+        private string m_Title;
+
+        /// <summary>The caption over the grid: the markup's, or the applet's while the grid is shown.</summary>
         public string Title
         {
-            get { return Convert.ToString(GetAttribute("Title", null)); }
-            set { if (Applet != null) Applet.SetControlAttribute(ID, "Title", value); }
+            get { return Convert.ToString(GetAttribute("Title", m_Title)); }
+            set { if (Applet != null) Applet.SetControlAttribute(ID, "Title", value); else m_Title = value; }
         }
         public string DeleteHandler { get; set; }
         public string EditHandler { get; set; }

@@ -200,6 +200,8 @@ namespace Welririx.UI.Web.Controls
         protected static string Format(object value)
         {
             if (value == null || value is DBNull) return "";
+            // A reference read as its component stands for its key.
+            if (value is IComponent) return Format(((IComponent)value).PrimaryKey);
             if (value is DateTime) return ((DateTime)value).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
             return Convert.ToString(value, CultureInfo.InvariantCulture);
         }
@@ -317,9 +319,11 @@ namespace Welririx.UI.Web.Controls
         protected override object ConvertPosted(string text)
         {
             DateTime date;
-            if (DateTime.TryParse(text, CultureInfo.InvariantCulture, DateTimeStyles.None, out date))
-                return date;
-            return null;
+            if (!DateTime.TryParse(text, CultureInfo.InvariantCulture, DateTimeStyles.None, out date))
+                return null;
+            // The box shows the day only: the same day keeps the time of day held.
+            object held = GetValue();
+            return held is DateTime && ((DateTime)held).Date == date ? held : date;
         }
     }
 

@@ -67,8 +67,8 @@ namespace Welririx.UI.Web
         }
 
         /// <summary>
-        /// Opens the family viewer of the application with the key, which shows the contained
-        /// applet; the contained applet comes back.
+        /// Opens the family viewer of the application with the key on the tab of the contained
+        /// applet (its container uccX sits in tab tpgX); the contained applet comes back.
         /// </summary>
         public static Result OpenContained(string moniker, int key, out VisualApplet applet)
         {
@@ -83,6 +83,7 @@ namespace Welririx.UI.Web
                 return new Result(-1L, ResultSeverity.Error, "No application " + key);
             loaded = Open(viewer, out host, application.CDRProductFamilyApplicationKey, false);
             if (host.HostedApplets.ContainsKey(container)) applet = host.HostedApplets[container];
+            host.SetControlAttribute("tpApplInfo", "current", "tpg" + container.Substring(3));
             return loaded;
         }
 

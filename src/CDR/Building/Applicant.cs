@@ -110,8 +110,13 @@ namespace Welririx.CDR.Building
             return accountHolder == null ? Result.NoDataFound : Result.Success;
         }
 
+        /// <summary>Stores the applicant; the primary applicant is not made a non-primary one (2290978).</summary>
         public Result UpdateContactLink(ICommonApplicant applicant)
         {
+            var stored = new Applicant { UserInfo = UserInfo };
+            stored.SetProperty("ApplicantKey", applicant.PrimaryKey);
+            if (stored.LoadByKey().IsSuccess && stored.IsPrimary && !applicant.IsPrimary)
+                return new Result(2290978L, ResultSeverity.Error, "");
             Result result = applicant.Update();
             if (result.IsSuccess)
                 ((ApplicantCollection)ContactLinks).Keep(applicant);

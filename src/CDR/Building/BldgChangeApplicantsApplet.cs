@@ -83,9 +83,15 @@ namespace Welririx.CDR.Building
             return DeleteApplicants(application.ContactLinks, "gApplicants");
         }
 
+        /// <summary>Saves the applicant shown; a refused save reloads the applicants and tells why.</summary>
         private Result Save()
         {
-            return AddOrUpdateContactLinkInformation() + OnEditApplicant(null);
+            var application = CompList.GetById<ICommonApplication>(ApplicationComponentId);
+            Result result = AddOrUpdateContactLinkInformation();
+            if (result.IsSuccess)
+                return result + OnEditApplicant(null);
+            application.LoadByKey();
+            return new Result(result.Code, ResultSeverity.Error, GetValidationMessage(application, result));
         }
     }
 }

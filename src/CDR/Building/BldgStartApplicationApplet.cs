@@ -24,10 +24,16 @@ namespace Welririx.CDR.Building
             MainComponent = "Application";
             PrimaryApplicantId = "PrimaryApplicant";
             ApplicantsGrid = "gApplicants";
+            return base.InitView() + NewApplication();
+        }
+
+        /// <summary>A new application of today with no applicants, and a new applicant shown.</summary>
+        private Result NewApplication(params object[] unused)
+        {
             var application = NewComponent<BuildingApplication>();
             application.SetProperty("ApplicationDate", ServerApplication.GetDateToday());
             CompList.Add(MainComponent, application);
-            return base.InitView() + NewApplicant();
+            return ReloadApplicants() + NewApplicant();
         }
 
         /// <summary>The building application types, after an empty choice.</summary>
@@ -62,7 +68,13 @@ namespace Welririx.CDR.Building
             if (!result.IsSuccess)
                 return result;
             result = SetComponentProperty(m_COMPID_APPLICANT + ".Contact", GetDelegateProperty(FindChild(m_ContactControl), "PrimaryKey"));
-            result += CompList.GetById<ICommonApplication>(MainComponent).AddContactLink(CompList.GetById<ICommonApplicant>(m_COMPID_APPLICANT), false);
+            var application = CompList.GetById<ICommonApplication>(MainComponent);
+            var applicant = CompList.GetById<ICommonApplicant>(m_COMPID_APPLICANT);
+            // One primary applicant: a later tick moves it.
+            if (applicant.IsPrimary)
+                foreach (ICommonApplicant other in application.ContactLinks)
+                    other.IsPrimary = false;
+            result += application.AddContactLink(applicant, false);
             return result + ReloadApplicants() + NewApplicant();
         }
 
@@ -71,7 +83,10 @@ namespace Welririx.CDR.Building
             return DeleteApplicant(CompList.GetById<ICommonApplication>(MainComponent).ContactLinks, ApplicantsGrid);
         }
 
-        /// <summary>Stores the application with its applicants and opens its viewer; without a type or a primary applicant it is refused.</summary>
+        /// <summary>
+        /// Stores the application with its applicants and opens its viewer; once the viewer closes,
+        /// a new application is started. Without a type or a primary applicant it is refused.
+        /// </summary>
         public Result OnCreate()
         {
             var application = CompList.GetById<BuildingApplication>(MainComponent);
@@ -84,7 +99,7 @@ namespace Welririx.CDR.Building
             Result result = ResetAccountHolder(application, PrimaryApplicantId) + application.Add();
             if (!result.IsSuccess)
                 return result;
-            return CallChildApplet("Welririx.CDR.Building.BldgApplicationViewerApplet", null, application.BuildingApplicationKey, false);
+            return CallChildApplet("Welririx.CDR.Building.BldgApplicationViewerApplet", NewApplication, application.BuildingApplicationKey, false);
         }
     }
 }

@@ -77,13 +77,14 @@ namespace Welririx.CDR.Building
 
         /// <summary>
         /// Stores a copy of the application under the next number of its series (the highest
-        /// BLD-24-… plus one), with a common application and its applicants, in one transaction.
+        /// BLD-24-… plus one; none when it has none), with a common application and its applicants,
+        /// in one transaction.
         /// </summary>
         public Result Clone(out BuildingApplication copy)
         {
             copy = new BuildingApplication { UserInfo = UserInfo };
             Result result = copy.CopyFrom(this, false, false, false, false);
-            copy.ApplicationNumber = NextNumber();
+            copy.ApplicationNumber = string.IsNullOrEmpty(ApplicationNumber) ? null : NextNumber();
             foreach (Applicant applicant in ContactLinks)
             {
                 var added = new Applicant { UserInfo = UserInfo };
