@@ -2059,9 +2059,6 @@ namespace Welririx.CDR
             Result result = Result.Success;
             if (grid.ID.Contains("gAssignment"))
             {
-                // CopyKey is declared outside the row loop, so a row whose copy number finds no
-                // match reuses the key resolved for the row before it.
-                int CopyKey = 0;
                 IPlanCopyReviewCollection planCollection = (IPlanCopyReviewCollection)this.CompList.GetByID(m_PlanCopyReviewCollection);
                 IPlanCopyCollection commonplancollection = (IPlanCopyCollection)this.CompList.GetByID(m_PlanCopyCollection);
                 if (planCollection != null)
@@ -2070,6 +2067,9 @@ namespace Welririx.CDR
                     {
                         foreach (GridState.GridRow row in grid.AddedRows)
                         {
+                            // CopyKey starts at 0 for each row, so a row whose copy number finds no
+                            // match is refused instead of reusing the row before it.
+                            int CopyKey = 0;
                             foreach (GridState.GridCell cell in row.Cells)
                             {
                                 if (cell.Column.ID == "gcRevCopyNo")
@@ -2079,7 +2079,7 @@ namespace Welririx.CDR
                                     // The typed copy number is matched against
                                     // CommonPlanCopy.CopyNumber across the loaded plan copies, and
                                     // the first match supplies the PlanCopyKey; if none match,
-                                    // CopyKey keeps its previous value.
+                                    // CopyKey stays 0.
                                     foreach (IPlanCopy item in commonplancollection)
                                     {
                                         int iCommonPlanCopyKey = item.CommonPlanCopy.CopyNumber;
@@ -2139,10 +2139,6 @@ namespace Welririx.CDR
             Result result = Result.Success;
             if (grid.ID.Contains("gAssignment"))
             {
-                // CopyKey and iPlanReviewKey both live outside the row loop, so an updated row
-                // lacking a match or a gcPlanRev cell carries over the previous row's values.
-                int CopyKey = 0;
-                int iPlanReviewKey = 0;
                 IPlanCopyReviewCollection planCollection = (IPlanCopyReviewCollection)this.CompList.GetByID(m_PlanCopyReviewCollection);
                 IPlanCopyCollection commonplancollection = (IPlanCopyCollection)this.CompList.GetByID(m_PlanCopyCollection);
                 if (planCollection != null)
@@ -2151,6 +2147,11 @@ namespace Welririx.CDR
                     {
                         foreach (GridState.GridRow row in grid.UpdatedRows)
                         {
+                            // CopyKey and iPlanReviewKey start at 0 for each row, so an updated row
+                            // lacking a match or a gcPlanRev cell is refused, not given the previous
+                            // row's values.
+                            int CopyKey = 0;
+                            int iPlanReviewKey = 0;
                             foreach (GridState.GridCell cell in row.Cells)
                             {
                                 if (cell.Column.ID == "gcPlanRev")

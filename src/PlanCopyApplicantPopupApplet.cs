@@ -169,7 +169,7 @@ namespace Welririx.CDR
 				result += LoadGroup(true);
 			}
 
-			return base.InitialLoad();
+			return result;
 		}
 
 		/* ------------------------------------ */

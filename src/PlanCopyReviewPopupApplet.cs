@@ -204,7 +204,9 @@ namespace Welririx.CDR
 			DBOperativeCollection lobjWhereClauseList = new DBOperativeCollection();
 			// Filters on CDRKey, the family application key, not on ApKey.
 			lobjWhereClauseList.Add(new IDOperativeByCommonID(lstrNS, lstrOperative, ComparisonOperator.Equals, CDRKey));
-			lobjResult = lobjReviewCollection.Load(lobjWhereClauseList);
+			// Without an application of the four families no collection was added: none are listed.
+			if (lobjReviewCollection != null)
+				lobjResult = lobjReviewCollection.Load(lobjWhereClauseList);
 			return lobjResult;
 		}
 

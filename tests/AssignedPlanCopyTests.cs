@@ -39,8 +39,13 @@ namespace Welririx.CDR.Tests
             return new GridState.GridRow(grid, null, new Dictionary<string, object> { { "gcRevCopyNo", copyNumber.ToString() } });
         }
 
+        private static GridState.GridRow Changed(GridState grid, object key, int copyNumber)
+        {
+            return new GridState.GridRow(grid, key, new Dictionary<string, object> { { "gcPlanRev", key }, { "gcRevCopyNo", copyNumber.ToString() } });
+        }
+
         [Fact]
-        public void The_review_lists_its_copies_and_assignments_are_added_without_duplicates_and_deleted()
+        public void The_review_lists_its_copies_and_assignments_are_added_and_changed_without_duplicates_and_deleted()
         {
             var applet = Open(4);
             GridState grid = Markup.Grid(applet, View, "gAssignment");
@@ -55,6 +60,21 @@ namespace Welririx.CDR.Tests
             applet.SaveGridChanges(grid);
             Assert.Equal("Assignment already exist", applet.ValidationMessages["gAssignment!gcRevCopyNo"]);
             Assert.Equal(2, Markup.Grid(applet, View, "gAssignment").Data.Rows.Count);
+
+            // A copy number that matches no copy is refused, also after a row that matched one.
+            grid = Markup.Grid(applet, View, "gAssignment");
+            grid.AddedRows.Add(Added(grid, 2));
+            grid.AddedRows.Add(Added(grid, 9));
+            applet.SaveGridChanges(grid);
+            Assert.Equal("Invalid Plan Copy Number", applet.ValidationMessages["gAssignment!gcRevCopyNo"]);
+
+            grid = Markup.Grid(applet, View, "gAssignment");
+            var rows = grid.Data.Rows.Cast<DataRow>().ToList();
+            grid.UpdatedRows.Add(Changed(grid, rows[0]["PlanCopyReviewKey"], 2));
+            grid.UpdatedRows.Add(Changed(grid, rows[1]["PlanCopyReviewKey"], 9));
+            applet.SaveGridChanges(grid);
+            Assert.Equal("Invalid Plan Copy Number", applet.ValidationMessages["gAssignment!gcRevCopyNo"]);
+            Assert.Equal(new[] { 1, 2 }, Markup.Grid(applet, View, "gAssignment").Data.Rows.Cast<DataRow>().Select(r => Convert.ToInt32(r["PlanCopy.CommonPlanCopy.CopyNumber"])).ToArray());
 
             grid = Markup.Grid(applet, View, "gAssignment");
             object key = grid.Data.Rows.Cast<DataRow>().First(r => Convert.ToInt32(r["PlanCopy.CommonPlanCopy.CopyNumber"]) == 2)["PlanCopyReviewKey"];
@@ -78,6 +98,11 @@ namespace Welririx.CDR.Tests
             Assert.True(popup.InvokeHandler("OnSelect").IsSuccess);
             Assert.True(popup.IsClosed);
             Assert.Equal(ReviewOf(2), Convert.ToInt32(applet.GetControlValue("ebReview")));
+
+            // An application of a family without reviews (business license) lists none.
+            Assert.True(applet.CallChildApplet("Welririx.CDR.PlanCopyReviewPopupApplet", null, 7).IsSuccess);
+            popup = PlanTrackingTests.Child(applet);
+            Assert.Equal(0, Markup.Grid(popup, "~/CDR/PlanCopyReviewPopup.aspx", "gdSearch").Data.Rows.Count);
         }
 
         [Fact]
