@@ -275,6 +275,9 @@ namespace Welririx.CDR
 												// along with each update.
 												result += planCopy.UpdateWithLog(ApKey);
 											}
+											// A failure ends the loop, so a later copy cannot overwrite it.
+											if (result.IsSuccess == false)
+												break;
 										}
 										else
 										{

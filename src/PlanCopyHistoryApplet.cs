@@ -597,7 +597,8 @@ namespace Welririx.CDR
                                         // Convert.ToDateTime throws on text that is not a date; an
                                         // empty cell leaves the default date, and the check below
                                         // turns that into a validation message.
-                                        planCopyLog.LogDateTime = Convert.ToDateTime(gridCell.Value.ToString());
+                                        if (Convert.ToString(gridCell.Value).Trim().Length > 0)
+                                            planCopyLog.LogDateTime = Convert.ToDateTime(gridCell.Value.ToString());
                                     }
 
                                     else if (gridCell.Column.ID == "gcReviewer")

@@ -98,6 +98,14 @@ namespace Welririx.CDR.Tests
             Assert.Equal("DateTime is required", history.ValidationMessages["gPlanCopyHistory!gcCheckOutDate"]);
             history.ValidationMessages.Clear();
 
+            DataRow blank = logs.Data.NewRow();
+            foreach (GridColumn column in logs.Columns) blank[column.Bind] = "";
+            blank["Status"] = "In";
+            logs.AddedRows.Add(new GridState.GridRow(logs, blank));
+            history.SaveGridChanges(logs);
+            Assert.Equal("DateTime is required", history.ValidationMessages["gPlanCopyHistory!gcCheckOutDate"]);
+            history.ValidationMessages.Clear();
+
             logs.AddedRows.Add(new GridState.GridRow(logs, null, new Dictionary<string, object>
                 { { "gcStatus", "In" }, { "gcCheckOutDate", "2026-12-01" }, { "gcComments", "returned" } }));
             history.SaveGridChanges(logs);
