@@ -2146,6 +2146,9 @@ namespace Welririx.CDR
                         // 2. Foreach row in gridstate's AddedRows
                         foreach (GridState.GridRow row in grid.AddedRows)
                         {
+                            copyNumber = 0;
+                            reviewKeyNumber = 0;
+                            employeeID = "";
              
                             // 3. Foreach col in gridstate's TableColumns
                             foreach (GridState.GridCell cell in row.Cells)
@@ -2290,6 +2293,7 @@ namespace Welririx.CDR
                         // 2. Foreach row in gridstate's UpdatedRows
                         foreach (GridState.GridRow row in grid.UpdatedRows)
                         {                            
+                            nPlanCopyKey = 0;
                             // 3. Foreach col in gridstate's TableColumns                            
                             foreach (GridState.GridCell cell in row.Cells)
                             {

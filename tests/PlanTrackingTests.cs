@@ -136,6 +136,14 @@ namespace Welririx.CDR.Tests
 
             GridState assignments = Markup.Grid(applet, View, "gAssignment");
             object reviewKey = Scalar("SELECT R.BLDGREVIEWKEY FROM CDR.PLANCOPYREVIEW R JOIN CDR.PLANCOPY P ON P.PLANCOPYKEY = R.PLANCOPYKEY WHERE P.APPLICATIONKEY = 2");
+            // Two rows at once: the first one's review is unknown, the second one's copy number is no copy.
+            assignments.AddedRows.Add(Row(assignments, 2, 99999, "MJONES"));
+            assignments.AddedRows.Add(Row(assignments, 9, reviewKey, "MJONES"));
+            applet.SaveGridChanges(assignments);
+            Assert.Equal("Invalid Plan Copy Number", applet.ValidationMessages["gAssignment!gcRevCopyNo"]);
+            Assert.Equal(1, Markup.Grid(applet, View, "gAssignment").Data.Rows.Count);
+            assignments.AddedRows.Clear();
+
             assignments.AddedRows.Add(Row(assignments, 2, reviewKey, "MJONES"));
             applet.SaveGridChanges(assignments);
             Assert.Equal(2, Markup.Grid(applet, View, "gAssignment").Data.Rows.Count);
@@ -144,13 +152,22 @@ namespace Welririx.CDR.Tests
             applet.SaveGridChanges(assignments);
             Assert.Equal("Assignment already exist", applet.ValidationMessages["gAssignment!gcRevCopyNo"]);
             Assert.Equal(2, Markup.Grid(applet, View, "gAssignment").Data.Rows.Count);
+            assignments.AddedRows.Clear();
+
+            // Two changed rows at once, as above: the second one's copy number is no copy.
+            var keyOfCopy = Markup.Grid(applet, View, "gAssignment").Data.Rows.Cast<DataRow>()
+                .ToDictionary(r => Convert.ToInt32(r["PlanCopy.CommonPlanCopy.CopyNumber"]), r => r["PlanCopyReviewKey"]);
+            assignments.UpdatedRows.Add(Row(assignments, 2, 99999, "MJONES", keyOfCopy[1]));
+            assignments.UpdatedRows.Add(Row(assignments, 9, reviewKey, "MJONES", keyOfCopy[2]));
+            applet.SaveGridChanges(assignments);
+            Assert.Equal("Invalid Plan Copy Number", applet.ValidationMessages["gAssignment!gcRevCopyNo"]);
         }
 
-        private static GridState.GridRow Row(GridState grid, int copyNumber, object reviewKey, string reviewer)
+        private static GridState.GridRow Row(GridState grid, int copyNumber, object reviewKey, string reviewer, object key = null)
         {
-            return new GridState.GridRow(grid, null, new System.Collections.Generic.Dictionary<string, object>
+            return new GridState.GridRow(grid, key, new System.Collections.Generic.Dictionary<string, object>
             {
-                { "gcRevCopyNo", copyNumber.ToString() }, { "gcAssignReviewKey", reviewKey.ToString() }, { "gcAssignReviewer", reviewer }
+                { "gcPlanRev", key }, { "gcRevCopyNo", copyNumber.ToString() }, { "gcAssignReviewKey", reviewKey.ToString() }, { "gcAssignReviewer", reviewer }
             });
         }
 
@@ -165,6 +182,12 @@ namespace Welririx.CDR.Tests
             applet.InvokeHandler("OnSearch");
             Assert.Equal("Invalid Record No", applet.ValidationMessages["ebRecordNo"]);
             Assert.Empty(applet.HostedApplets);
+
+            // The Use family, as a Use licence would list it, finds its application's copies.
+            applet.SetControlValue("ddbProductFamily", "UsePermits");
+            applet.SetControlValue("ebRecordNo", "USE-24-0001");
+            Assert.True(applet.InvokeHandler("OnSearch").IsSuccess);
+            Assert.Single(applet.HostedApplets);
         }
     }
 }
