@@ -87,7 +87,7 @@ namespace Welririx.CDR
             AccessIDs.InspAtCostQtyFormulaUpdate = 35787;
             AccessIDs.InspAtCostQtyFormulaDelete = 35788;
 
-            AccessIDs.InspAtCostValueFormulaGroup = 357389;
+            AccessIDs.InspAtCostValueFormulaGroup = 35789;
             AccessIDs.InspAtCostValueFormulaAdd = 35790;
             AccessIDs.InspAtCostValueFormulaUpdate = 35791;
             AccessIDs.InspAtCostValueFormulaDelete = 35792;

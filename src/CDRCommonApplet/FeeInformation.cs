@@ -16,9 +16,9 @@ namespace CDRCommonApplet
             this.TotalPayment = totalPayment;
             this.OverPayment = overPayment;
             this.AmountOwed = amountOwed;
-            // Balance is the sum of payment and amount owed, e.g. 100 paid and 40 owed gives 140;
+            // Balance is the amount owed less the payment, e.g. 140 owed and 100 paid gives 40;
             // overpayment is not included.
-            this.BalanceAmount = totalPayment + amountOwed;
+            this.BalanceAmount = amountOwed - totalPayment;
         }
     }
 }
