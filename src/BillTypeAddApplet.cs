@@ -107,6 +107,8 @@ namespace Welririx.CDR
                 // "already exists" message below instead of creating line items.
                 result = oBillType.SaveCDRBillType(false, false, out boolCheck);
             }
+            else
+                result = new Result(0, ResultSeverity.Error, "No bill type to create");
 
             // The duplicate flag is checked before the save result, so a duplicate always shows
             // the message box even if the save reported success.

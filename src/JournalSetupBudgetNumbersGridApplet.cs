@@ -73,7 +73,7 @@ namespace Welririx.CDR
 
         public Result InitView(string owner, string evtName)
         {
-            // Opens with the default title, no preselected row (-1) and no access ids saved.
+            // Opens with the default title, no preselected row (-1) and access ids 0.
             return InitView(false, owner, evtName, -1, "");
         }
 
@@ -102,6 +102,10 @@ namespace Welririx.CDR
                 this.SaveStateValue("owner", owner);
                 this.SaveStateValue("event", evtName);
                 this.SaveStateValue("selIdent", selectedIdent);
+                // Access ids 0, as the journal setup screen passes them, so InitialLoad finds them.
+                this.SaveStateValue("AddAccess", 0);
+                this.SaveStateValue("UpdAccess", 0);
+                this.SaveStateValue("DelAccess", 0);
             }
             catch (Exception ex)
             {
@@ -111,8 +115,8 @@ namespace Welririx.CDR
         }
 
         /// <summary>
-        /// Access ids are saved first and then the title overload is called, which does not write
-        /// them again.
+        /// Access ids are saved first and then the title overload taking access ids is called,
+        /// which writes the same ids again.
         /// </summary>
         public Result InitView(string owner, string evtName, string sPopupTitle,
                                        int nAddAccess, int nUpdAccess, int nDelAccess)
@@ -123,7 +127,7 @@ namespace Welririx.CDR
             this.SaveStateValue("UpdAccess", nUpdAccess);
             this.SaveStateValue("DelAccess", nDelAccess);
 
-            retVal = InitView(true, owner, evtName, -1, sPopupTitle);
+            retVal = InitView(true, owner, evtName, -1, sPopupTitle, nAddAccess, nUpdAccess, nDelAccess);
             return retVal;
         }
 
@@ -178,8 +182,7 @@ namespace Welririx.CDR
             // call.
             int selectedIdent = (int)GetStateValue("selIdent");
 
-            // The overloads without access ids never save these keys, so opening through them
-            // makes these casts fail.
+            // The overloads without access ids save them as 0.
             int nAddAccess = (int)GetStateValue("AddAccess");
             int nUpdAccess = (int)GetStateValue("UpdAccess");
             int nDelAccess = (int)GetStateValue("DelAccess");

@@ -217,6 +217,17 @@ namespace Welririx.CDR.Tests
         }
 
         [Fact]
+        public void The_formula_popup_opened_with_only_owner_and_event_lists_the_formulas()
+        {
+            VisualApplet popup;
+            Assert.True(AppletManager.Open("Welririx.CDR.JournalSetupBudgetNumbersGridApplet", out popup,
+                "Welririx.CDR.JournalSetup", "CdrBudgetNumberFormula").IsSuccess);
+            AttachPage<JournalSetupBudgetNumbersGrid>(popup);
+            Assert.True(popup.RunInitialLoad().IsSuccess);
+            Assert.True(Formulas(popup).Data.Rows.Count > 0);
+        }
+
+        [Fact]
         public void The_journal_run_task_settings_open_in_the_task_host_and_validate()
         {
             VisualApplet applet;
