@@ -1207,9 +1207,8 @@ namespace Welririx.CDR
                                 dBOp.Add<IFeeTransaction>(x => x.AssociatedPayment.PaymentKey == Converter.CastToInt(this.TranNo));
                                 result = feeTransCollection.Load(dBOp);
                             }
-                            // No matching fee transactions leaves the fee tab collection as it
-                            // was, without clearing it.
-                            if (result.IsSuccess && result.IsNoDataFound == false)
+                            // No matching fee transactions still clears the fee tab collection.
+                            if (result.IsSuccess)
                             {
                                 result = LoadFeesInFeeTab(Source, feeTransCollection);
                             }
@@ -1251,7 +1250,7 @@ namespace Welririx.CDR
                                 feeTransCollection.AssociatedRefund = Converter.CastToInt(TranNo);
                                 result = feeTransCollection.Load();
                             }
-                            if (result.IsSuccess && result.IsNoDataFound == false)
+                            if (result.IsSuccess)
                             {
                                 result = LoadFeesInFeeTab(Source, feeTransCollection);
                             }

@@ -110,9 +110,7 @@ namespace Welririx.CDR
 
 				retValue += LoadGroup(true);
 			}
-			// A second base.InitialLoad is returned, so the earlier result and LoadGroup's result
-			// are dropped.
-			return base.InitialLoad();
+			return retValue;
 		}
 
 		protected override Result SetDefaultValues()

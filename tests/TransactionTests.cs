@@ -65,5 +65,25 @@ namespace Welririx.CDR.Tests
             Assert.True(((InfoViewerApplet)viewer).OnInfoNext().IsSuccess);
             Assert.Equal(next.Split('-')[1], Convert.ToString(viewer.GetControlValue("ebTranNo")));
         }
+
+        [Fact]
+        public void Stepping_to_a_payment_or_refund_without_fee_lines_shows_no_fees()
+        {
+            object payment = PlanTrackingTests.Scalar("INSERT INTO CDR.APPAYMENT (APKEY, PAYDTTM, PAYAMT) SELECT APKEY, PAYDTTM, 25 FROM CDR.APPAYMENT WHERE APPAYKEY = 5 RETURNING APPAYKEY");
+            object refund = PlanTrackingTests.Scalar("INSERT INTO CDR.APREFUNDTRN (APKEY, APPAYKEY, TRNDTTM, REFUNDAMT) SELECT APKEY, APPAYKEY, TRNDTTM, 20 FROM CDR.APREFUNDTRN WHERE APRFNDTRNNO = 2 RETURNING APRFNDTRNNO");
+            var lookup = Open();
+            lookup.OnSearch();
+            Assert.True(lookup.OnTransactionInfoViewer("Payment-2").IsSuccess);
+            var viewer = (TransactionViewerApplet)PlanTrackingTests.Child(lookup);
+            var fees = (System.Collections.IEnumerable)viewer.CompList.GetByID("FeeTranFees");
+            Assert.NotEmpty(fees.Cast<object>());
+
+            Assert.True(viewer.InfoNextButtonClicked("Payment-" + payment, false).IsSuccess);
+            Assert.Empty(fees.Cast<object>());
+            Assert.True(viewer.InfoNextButtonClicked("Refund-2", false).IsSuccess);
+            Assert.NotEmpty(fees.Cast<object>());
+            Assert.True(viewer.InfoNextButtonClicked("Refund-" + refund, false).IsSuccess);
+            Assert.Empty(fees.Cast<object>());
+        }
     }
 }
