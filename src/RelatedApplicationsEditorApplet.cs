@@ -234,9 +234,14 @@ namespace Welririx.CDR
                             // state is read again.
                             this.BatchExtraInfo = batchRelatedApStruct;
                             
-                            // The Result is not checked. If a load fails, the loop stops and
-                            // ApKeys holds only the keys that came before the failing one.
-                            GetBatchApplicationExtraInfo();
+                            // If a source record fails to load, the batch stops here: ApKeys
+                            // would lack that key and the later ones, so the failure is returned
+                            // and the editor does not open.
+                            oResult = GetBatchApplicationExtraInfo();
+                            if (!oResult.IsSuccess)
+                            {
+                                break;
+                            }
 
                             // MainKey 0 together with IsBatch true is what InitialLoad and
                             // OnLinksSave treat as batch mode.
@@ -1055,7 +1060,10 @@ namespace Welririx.CDR
 						if (result.IsSuccess)
 						{
 							// The target moves to its next state once, after all sources. This
-							// also runs when every source was skipped as already linked.
+							// also runs when every source was skipped as already linked, so the
+							// target's key is set here and not left to the loop.
+							oLinkApp.Application2.ApplicationKey	= ExtraInfo.ApKey;
+							oLinkApp.Application2.LoadByKey();
 							result = oLinkApp.Application2.ProcessNextState();
 						}
 					}

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
@@ -73,7 +74,11 @@ namespace Welririx.CDR.Tests
         /// <summary>Shows the editor the grid opened on its page, with the controls its markup has.</summary>
         private static VisualApplet Editor(VisualApplet grid)
         {
-            VisualApplet editor = grid.Commands.OfType<CmdOpenModalWindow>().Last().Child;
+            return Shown(grid.Commands.OfType<CmdOpenModalWindow>().Last().Child);
+        }
+
+        private static VisualApplet Shown(VisualApplet editor)
+        {
             JournalSetupTests.AttachPage<RelatedApplicationsEditor>(editor, new DropDownBox { ID = "ddProductFamily" },
                 new EditBox { ID = "ebAppNo" }, new EditBox { ID = "ebCapacity" }, new HTMLComments { ID = "HTMLComments1" });
             Assert.True(editor.RunInitialLoad().IsSuccess);
@@ -116,6 +121,19 @@ namespace Welririx.CDR.Tests
             state.DeletedKeys.Add(key);
             Assert.True(grid.OnDeleteLink(key).IsSuccess);
             Assert.DoesNotContain("USE-24-0001", Linked(grid));
+        }
+
+        [Fact]
+        public void A_batch_link_whose_sources_are_all_linked_already_closes_the_editor()
+        {
+            int project = Convert.ToInt32(PlanTrackingTests.Scalar("SELECT PROJECTAPPLICATIONKEY FROM CDR_PROJECT.PROJECTAPPLICATION WHERE APPLICATIONNUMBER = 'PRJ-24-0001'"));
+            long links = Convert.ToInt64(PlanTrackingTests.Scalar("SELECT COUNT(*) FROM CDR.APPLICATIONRELATEDLINK"));
+            VisualApplet editor;
+            Assert.True(AppletManager.Open("Welririx.CDR.RelatedApplicationsEditorApplet", out editor,
+                CDRProductFamily.Project, CDRProductFamily.Building, new ArrayList { project }).IsSuccess);
+            Save(Shown(editor), "Building", "BLD-24-0001", "", "");
+            Assert.True(editor.IsClosed);
+            Assert.Equal(links, Convert.ToInt64(PlanTrackingTests.Scalar("SELECT COUNT(*) FROM CDR.APPLICATIONRELATEDLINK")));
         }
     }
 }
