@@ -388,7 +388,8 @@ namespace Welririx.CDR
           {
             if ((int) ((IComponent) applicant).PrimaryKey > 1)
               customError = byId.ContactLinks.RemoveByKey(((IComponent) applicant).PrimaryKey);
-            customError = ((IComponent) byId.ContactLinks).Update();
+            if (customError.IsSuccess)
+              customError = ((IComponent) byId.ContactLinks).Update();
           }
           if (customError.IsSuccess)
           {

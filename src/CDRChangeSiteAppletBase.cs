@@ -127,12 +127,14 @@ namespace Welririx.CDR
             result = application.LoadByKey();
             if (result.IsSuccess && !result.IsNoDataFound)
             {
-                // The active billing account is set only when the load found the application.
+                // The active billing account is set, and the application saved, only when the load
+                // found the application; a failed load or setting is returned as it is.
                 result = application.Application.SetActiveBillingAccount(application);
+                if (result.IsSuccess)
+                {
+                    result = application.Application.Update();
+                }
             }
-            // Update runs even when the load failed or found no data, and its result replaces any
-            // earlier result.
-            result = application.Application.Update();
 
             return result;
         }

@@ -87,7 +87,7 @@ namespace Welririx.CDR
                             iComp.ScheduledDateTime = DateTime.MinValue;                            
                             iComp.IsScheduled = false;
                             iComp.ScheduledBy.Clear();
-                            iComp.Update();
+                            result += iComp.Update();
                         }
                         else if (r.IsSuccess)
                         {
