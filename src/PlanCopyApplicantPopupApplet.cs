@@ -151,6 +151,7 @@ namespace Welririx.CDR
 			catch (Exception myException)
 			{
 				this.OpenErrorBox(myException);
+				result = new Result(-1L, ResultSeverity.Exception, myException);
 			}
 
 			return result;

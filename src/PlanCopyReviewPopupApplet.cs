@@ -141,6 +141,7 @@ namespace Welririx.CDR
             catch (Exception ex)
             {
                 OpenErrorBox(ex);
+                lobjResult = new Result(-1L, ResultSeverity.Exception, ex);
             }
             return lobjResult;
         }
