@@ -2027,9 +2027,8 @@ namespace Welririx.CDR
                     bool anyReviewer = false;
                     foreach (GridState.GridRow row in gs.SelectedRows)
                     {
-                        // A null status cell throws here. Unlike the single-row path, multi-select
-                        // does not guard it.
-                        switch (row.Cells["gcStatus"].Value.ToString())
+                        // A null status cell reads as empty and sets no flag.
+                        switch (Converter.CastToString(row.Cells["gcStatus"].Value))
 						{ 
                             case "CheckedIn":
                                 {
@@ -2074,9 +2073,10 @@ namespace Welririx.CDR
                              (!anyCheckedIn && !anyApplicant && anyOutsource && !anyReviewer) ||
                              (!anyCheckedIn && !anyApplicant && !anyOutsource && anyReviewer))
                     {
-                        // Every selected row shares one status, so the first row stands for all.
+                        // Every selected row with a status shares it, so the first row stands for
+                        // all; an empty first status enables no check-in.
                         // Change buttons stay off because they need exactly one copy.
-                        string strStatus = gs.SelectedRows[0].Cells["gcStatus"].Value.ToString();
+                        string strStatus = Converter.CastToString(gs.SelectedRows[0].Cells["gcStatus"].Value);
                         res += this.Page.AddCommand(new CmdSetControlAttribute(GetDecoratedName("lEditCopies"), "InfoViewerEnable", this.HasEditCopyAccess));
                         res += this.Page.AddCommand(new CmdSetControlAttribute(GetDecoratedName("lApplicantIn"), "InfoViewerEnable", (strStatus == "Applicant" && this.HasApplicantInAccess)));
                         res += this.Page.AddCommand(new CmdSetControlAttribute(GetDecoratedName("lApplicantOut"), "InfoViewerEnable", false));
