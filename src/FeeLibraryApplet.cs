@@ -770,6 +770,7 @@ namespace Welririx.CDR
                 catch (Exception err)
                 {
                     OpenErrorBox(err);
+                    result += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, err.Message, err);
                 }
 
                 if (result.IsSuccess)
@@ -1342,7 +1343,7 @@ namespace Welririx.CDR
                         }
                         else
                         {
-                            feeTypeVersion.ValueRateTableFormula.Event.Name = this.GetQuantityFormulaMethodName();
+                            feeTypeVersion.ValueRateTableFormula.Event.Name = "FeeValueCalcRateTable";
                             feeTypeVersion.ValueRateTableFormula.Event.ProductFamilyName = string.Format("CDR.{0}", this.CdrProductFamily.ToString());
                             int point = this.ApplicationBOMoniker.LastIndexOf(".");
                             feeTypeVersion.ValueRateTableFormula.Event.BusinessObjectName = this.ApplicationBOMoniker.Substring(point + 1);

@@ -180,9 +180,10 @@ namespace Welririx.CDR
             }
             catch (Exception ex)
             {
-                // The exception goes to an error box and is not added to retVal, so the caller can
-                // still get a success result.
+                // The exception goes to an error box and is added to retVal, so the caller sees
+                // the failure.
                 base.OpenErrorBox(ex);
+                retVal += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, ex.Message, ex);
             }
 
             return retVal;

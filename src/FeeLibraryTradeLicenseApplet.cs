@@ -157,9 +157,10 @@ namespace Welririx.CDR
             }
             catch (Exception exc)
             {
-                // The error is shown to the user instead of being rethrown, and the partial result
-                // is returned.
+                // The error is shown to the user instead of being rethrown, and is added to the
+                // result so the caller sees the failure.
                 OpenErrorBox(exc);
+                returnResult += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, exc.Message, exc);
             }
             return returnResult;
         }
