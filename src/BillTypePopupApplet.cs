@@ -200,7 +200,9 @@ namespace Welririx.CDR
                                     break;
                                 }
 
-                                result += oSelBillType.DeleteBillTypeDetails();
+                                // A failed usage query leaves the bill type undeleted.
+                                if (result.IsSuccess)
+                                    result += oSelBillType.DeleteBillTypeDetails();
 
                                 break;
                             }

@@ -187,7 +187,7 @@ namespace Welririx.CDR
                     }
 
                     // load in the gathered data for this parent
-                    oResult = PopulateLinkedMonikerGrid((String)LoadMonikersList[i], ref dataTable, CurrentUser);
+                    oResult += PopulateLinkedMonikerGrid((String)LoadMonikersList[i], ref dataTable, CurrentUser);
 
                 }
                 // store the results

@@ -389,7 +389,10 @@ namespace Welririx.CDR
 		public Result OnSaveClose()
 		{
 			SaveClose = true;
-			return DefaultSaveRule();
+			var result = DefaultSaveRule();
+			// A failed save stays open; a later plain Save must not close.
+			SaveClose = false;
+			return result;
 		}
 
 		/// <summary>
