@@ -366,9 +366,12 @@ namespace Welririx.CDR
                             {
                                 // now delete the high level component 
                                 lnResult = oApGroup.DeleteApplicationGroup();
-                                // Only the first deleted key that loads is deleted; any later keys
-                                // are skipped.
-                                break;
+                                // Every deleted key that loads is deleted; a failed delete stops
+                                // the loop so that its result is returned.
+                                if (lnResult.IsSuccess == false)
+                                {
+                                    break;
+                                }
                             }
                         }
 
