@@ -280,7 +280,7 @@ namespace Welririx.CDR
 
         /// <summary>
         /// Opens the editor for the link with this key, only if the family's bCanEdit is set;
-        /// otherwise a localized message is shown on the grid.
+        /// otherwise a localized message is shown on the grid. A key of no link does nothing.
         /// </summary>
         public Result OnUpdateLink(object key)
         {
@@ -304,7 +304,7 @@ namespace Welririx.CDR
 				// denies the edit.
 				foreach (FamilyStruct family in settings.Families)
 				{
-                    if (family.Family == GetProductFamily(updateItem.Family))
+                    if (updateItem != null && family.Family == GetProductFamily(updateItem.Family))
 					{
 						bCanUpdate = family.bCanEdit;
 						break;
@@ -317,7 +317,7 @@ namespace Welririx.CDR
 						result = CallChildApplet("Welririx.CDR.RelatedApplicationsEditorApplet", new EventDelegate(OnEditorClosed), updateItem);
 					}
 				}
-				else
+				else if (updateItem != null)
 				{
 					string sErrorMessage = null;
 					result += LoadLocalString(ref sErrorMessage, "ApplRelatedNoUpdateAccess", updateItem.Family, updateItem.ApType);
@@ -354,7 +354,7 @@ namespace Welririx.CDR
 					RelatedApplications settings = (RelatedApplications)GetDelegateProperty(ParentDelegate, "RelatedGridSettings");
 					foreach (FamilyStruct family in settings.Families)
 					{
-                        if (family.Family == GetProductFamily(deleteItem.Family))
+                        if (deleteItem != null && family.Family == GetProductFamily(deleteItem.Family))
 						{
 							bCanDelete = family.bCanDelete;
 							break;
@@ -367,7 +367,7 @@ namespace Welririx.CDR
 						links.Remove(deleteItem);
 						result = deleteItem.DeleteLink();
 					}
-					else
+					else if (deleteItem != null)
 					{
 						string sErrorMessage = null;
 						result += LoadLocalString(ref sErrorMessage, "ApplRelatedNoDeleteAccess", deleteItem.Family, deleteItem.ApType);

@@ -1109,8 +1109,8 @@ namespace Welririx.CDR
         #region Load Child Rule
 
         /// <summary>
-        /// Errors while expanding a node are caught. A localized message is loaded, and the method
-        /// returns Success so the page is not interrupted.
+        /// Errors while expanding a node are caught. A localized message is loaded and shown, and
+        /// the method returns Success so the page is not interrupted.
         /// </summary>
         public Result LoadChildrenRule()
         {
@@ -1128,6 +1128,7 @@ namespace Welririx.CDR
             {
                 string sMsg = "";
                 ServerApplication.Strings.LoadLocalString(ref sMsg,this,"LoadChildNodes");
+                OpenMessageBox(sMsg);
  
             }
         
