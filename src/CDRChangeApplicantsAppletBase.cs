@@ -831,11 +831,14 @@ namespace Welririx.CDR
       if (this.HasCDRBillingLicense)
       {
         customError = ((IComponent) application).LoadByKey();
-        // Sets the active billing account only when the application loaded. Update runs even after
-        // a failed load, and its result replaces any earlier result.
+        // Sets the active billing account and saves only when the application loaded; a failed
+        // load or setting is returned as it is, and nothing is saved.
         if (customError.IsSuccess && !customError.IsNoDataFound)
+        {
           customError = application.Application.SetActiveBillingAccount(application);
-        customError = ((IComponent) application.Application).Update();
+          if (customError.IsSuccess)
+            customError = ((IComponent) application.Application).Update();
+        }
       }
       return customError;
     }
