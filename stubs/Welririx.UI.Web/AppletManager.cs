@@ -82,7 +82,8 @@ namespace Welririx.UI.Web
             if (container == null || !loaded.IsSuccess || viewer == null)
                 return new Result(-1L, ResultSeverity.Error, "No application " + key);
             loaded = Open(viewer, out host, application.CDRProductFamilyApplicationKey, false);
-            if (host.HostedApplets.ContainsKey(container)) applet = host.HostedApplets[container];
+            if (loaded.IsSuccess && !host.HostedApplets.TryGetValue(container, out applet))
+                return new Result(-1L, ResultSeverity.Error, "The viewer of application " + key + " shows no " + container.Substring(3));
             host.SetControlAttribute("tpApplInfo", "current", "tpg" + container.Substring(3));
             return loaded;
         }
