@@ -665,7 +665,7 @@ namespace Welririx.CDR {
             GetCDRProductFamilyFeeAppletPrefix(pcdrApp.CDRProductFamily), 
             "FeeTransferOverpaymentApplet");
         if (pcdrApp.TotalOverpayments > 0.0M && appletName.Length > 0) {
-          result = CallChildApplet(appletName, new EventDelegate(UpdateFees), new object[] { (object)pcdrApp.CDRProductFamilyApplicationKey });
+          result = CallChildApplet(appletName, new EventDelegate(UpdateFees), new object[] { pcdrApp.CDRProductFamilyApplicationKey });
         }
         else {
           this.DisplayMessage("NoOverpaymentBalance");

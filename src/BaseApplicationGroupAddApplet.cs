@@ -432,7 +432,7 @@ namespace Welririx.CDR
             string msg = "";
             // Maps known result codes to localized messages; codes not listed are returned without
             // showing a message box.
-            switch ((long)res.Code)
+            switch (res.Code)
             {
                 case 2290979L:
                     msg = res.LocalizeDescription("Welririx.CDR", "CDRStartApplicationAppletBase_AccountHolderRequired").Description;

@@ -81,7 +81,7 @@ namespace Welririx.CDR
         {
             get
             {
-                return (ArrayList)((Applet)this).GetStateValue(STATE_VALUE_ID_PARENT_MONIKERS_LIST);
+                return (ArrayList)this.GetStateValue(STATE_VALUE_ID_PARENT_MONIKERS_LIST);
             }
             set
             {
@@ -95,7 +95,7 @@ namespace Welririx.CDR
         {
             get
             {
-                return (bool[])((Applet)this).GetStateValue(STATE_VALUE_ID_SHOW_PARENT_FLAG_LIST);
+                return (bool[])this.GetStateValue(STATE_VALUE_ID_SHOW_PARENT_FLAG_LIST);
             }
             set
             {

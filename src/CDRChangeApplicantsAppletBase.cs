@@ -46,19 +46,19 @@ namespace Welririx.CDR
       // The state key is the constant's text, not the property name, so CleanUpStateSettings
       // clears it by that same string.
       get => this.GetStateValue<CDRRespAccountHolder>("RespAccountHolderFlagId");
-      set => this.SaveStateValue("RespAccountHolderFlagId", (object) value);
+      set => this.SaveStateValue("RespAccountHolderFlagId", value);
     }
 
     protected CDRApplicantChangeAction ApplicantChangeAction
     {
       get => this.GetStateValue<CDRApplicantChangeAction>(nameof (ApplicantChangeAction));
-      set => this.SaveStateValue(nameof (ApplicantChangeAction), (object) value);
+      set => this.SaveStateValue(nameof (ApplicantChangeAction), value);
     }
 
     protected EventDelegate SetParentValues
     {
       get => this.GetStateValue<EventDelegate>(nameof (SetParentValues));
-      set => this.SaveStateValue(nameof (SetParentValues), (object) value);
+      set => this.SaveStateValue(nameof (SetParentValues), value);
     }
 
     protected string ApplicationComponentId
@@ -66,13 +66,13 @@ namespace Welririx.CDR
       // Stored under "ApplicationComponent"; this id is looked up in CompList by every handler
       // below, so it must be set before any of them run.
       get => this.GetStateValue<string>("ApplicationComponent");
-      set => this.SaveStateValue("ApplicationComponent", (object) value);
+      set => this.SaveStateValue("ApplicationComponent", value);
     }
 
     protected string ApplicantComponentId
     {
       get => this.GetStateValue<string>("ApplicantComponent");
-      set => this.SaveStateValue("ApplicantComponent", (object) value);
+      set => this.SaveStateValue("ApplicantComponent", value);
     }
 
     /// <summary>
@@ -84,7 +84,7 @@ namespace Welririx.CDR
     protected BillingAccountChangeTransferType ChangeAccountTransferType
     {
       get => this.GetStateValue<BillingAccountChangeTransferType>("ChangeAcctXferTrns");
-      set => this.SaveStateValue("ChangeAcctXferTrns", (object) value);
+      set => this.SaveStateValue("ChangeAcctXferTrns", value);
     }
 
     public override Result InitView()
@@ -139,13 +139,13 @@ namespace Welririx.CDR
       Result success = Result.Success;
       if (applicant.IsPrimary)
       {
-        IEnumerable<ICommonApplicant> cast = ((IEnumerable) application.ContactLinks).Cast<ICommonApplicant>();
+        IEnumerable<ICommonApplicant> cast = application.ContactLinks.Cast<ICommonApplicant>();
         foreach (ICommonApplicant commonApplicant in cast.Where<ICommonApplicant>(x => x.IsPrimary && !x.CompareApplicant(applicant)))
           commonApplicant.IsPrimary = false;
       }
       if (applicant.IsRespAccountHolder)
       {
-        IEnumerable<ICommonApplicant> cast = ((IEnumerable) application.ContactLinks).Cast<ICommonApplicant>();
+        IEnumerable<ICommonApplicant> cast = application.ContactLinks.Cast<ICommonApplicant>();
         foreach (ICommonApplicant commonApplicant in cast.Where<ICommonApplicant>(x => x.IsRespAccountHolder && !x.CompareApplicant(applicant)))
           commonApplicant.IsRespAccountHolder = false;
       }
@@ -154,7 +154,7 @@ namespace Welririx.CDR
 
     protected virtual Result CloseAndSave(string rule)
     {
-      return this.CloseModalView(rule, (object) true, (object) false);
+      return this.CloseModalView(rule, true, false);
     }
 
     protected virtual Result CloseAndCancel() => this.CloseWindow();
@@ -199,7 +199,7 @@ namespace Welririx.CDR
           if (control != null)
             control.IsVisible = hide;
           else
-            result += this.SetControlAttribute(this.GetDecoratedName(respAccountHolderCBCtrlId), "visible", (object) hide);
+            result += this.SetControlAttribute(this.GetDecoratedName(respAccountHolderCBCtrlId), "visible", hide);
         }
       }
       return result;
@@ -227,7 +227,7 @@ namespace Welririx.CDR
             gridColumn.HideAlways = !hide;
             // The grid column flag alone only changes server state; this command pushes the
             // visibility change to the browser.
-            this.Page.AddCommand((Command) new CmdChangeGridColumnVisibility(this.GetDecoratedName(gridState.ID), gridColumn.ID, gridColumn.HideAlways));
+            this.Page.AddCommand(new CmdChangeGridColumnVisibility(this.GetDecoratedName(gridState.ID), gridColumn.ID, gridColumn.HideAlways));
           }
           gridState.Refresh(true);
         }
@@ -248,8 +248,8 @@ namespace Welririx.CDR
         if (visualDelegate != null && visualDelegate.Moniker.CompareTo("Welririx.Resources.ContactControlApplet") == 0)
         {
           if (visualDelegate.Bind != null && visualDelegate.Bind.Length > 0)
-            this.SetComponentProperty(visualDelegate.Bind, (object) this.GetDelegateProperty(visualDelegate, "PrimaryKey"));
-          if (((IContactBase) contact).ContactKey > 1)
+            this.SetComponentProperty(visualDelegate.Bind, this.GetDelegateProperty(visualDelegate, "PrimaryKey"));
+          if (contact.ContactKey > 1)
           {
             string changeMode = (string) this.GetStateValue("ChangeMode");
             // "Single" change mode validates this one application and, on failure, closes with
@@ -260,8 +260,8 @@ namespace Welririx.CDR
               result = this.CheckBeforeAddOrUpdate();
               if (!result.IsSuccess)
               {
-                this.SaveStateValue("Finish", (object) false);
-                result = this.CloseModalView("OnApplicantInfoSave", (object) false, (object) false);
+                this.SaveStateValue("Finish", false);
+                result = this.CloseModalView("OnApplicantInfoSave", false, false);
               }
             }
             else
@@ -300,9 +300,9 @@ namespace Welririx.CDR
         {
           if (childDelegate != null && childDelegate.Moniker.CompareTo("Welririx.Resources.ContactControlApplet") == 0)
           {
-            result1 = VisualApplet.CallEventProc(childDelegate.AppletID, childDelegate.Moniker, "OnValidate", this.VContext.Data, (string) null, this.VContext.Page, (EventDelegate) null);
+            result1 = VisualApplet.CallEventProc(childDelegate.AppletID, childDelegate.Moniker, "OnValidate", this.VContext.Data, null, this.VContext.Page, null);
             if (!result1.HasFailed && result1.Severity != ResultSeverity.Warning && childDelegate.Bind != null && childDelegate.Bind.Length > 0)
-              this.SetComponentProperty(childDelegate.Bind, (object) this.GetDelegateProperty(childDelegate, "PrimaryKey"));
+              this.SetComponentProperty(childDelegate.Bind, this.GetDelegateProperty(childDelegate, "PrimaryKey"));
             break;
           }
         }
@@ -380,36 +380,36 @@ namespace Welririx.CDR
       ICommonApplicant applicant = this.CompList.GetById<ICommonApplicant>(this.ApplicantComponentId);
       if (applicant != null && byId != null)
       {
-        customError = ((IComponent) byId).BeginTransaction("Update CDR Application");
+        customError = byId.BeginTransaction("Update CDR Application");
         if (customError.IsSuccess)
         {
           customError = this.CheckOtherPrimaryAccountHolders(byId, applicant);
           if (customError.IsSuccess)
           {
-            if ((int) ((IComponent) applicant).PrimaryKey > 1)
-              customError = byId.ContactLinks.RemoveByKey(((IComponent) applicant).PrimaryKey);
+            if ((int) applicant.PrimaryKey > 1)
+              customError = byId.ContactLinks.RemoveByKey(applicant.PrimaryKey);
             if (customError.IsSuccess)
               customError = ((IComponent) byId.ContactLinks).Update();
           }
           if (customError.IsSuccess)
           {
-            if ((int) ((IComponent) applicant).PrimaryKey > 1)
+            if ((int) applicant.PrimaryKey > 1)
             {
               customError = byId.UpdateContactLink(applicant);
             }
             else
             {
-              ((IComponent) applicant.CommonApplication).PrimaryKey = ((IComponent) byId).PrimaryKey;
-              ((IComponent) applicant.CommonApplication).LoadByKey();
+              applicant.CommonApplication.PrimaryKey = byId.PrimaryKey;
+              applicant.CommonApplication.LoadByKey();
               customError = byId.AddContactLink(applicant, false);
             }
           }
           if (customError.IsSuccess)
           {
-            customError = ((IComponent) byId).CommitTransaction("Update CDR Application");
+            customError = byId.CommitTransaction("Update CDR Application");
             if (customError.IsSuccess)
             {
-              customError = ((IComponent) byId).LoadByKey();
+              customError = byId.LoadByKey();
               // After commit the applicant is replaced with a fresh component bound to the
               // reloaded application, so a later save starts from an empty applicant.
               applicant = (ICommonApplicant) this.NewComponent(((IReadOnlyComponent) applicant).MonikerName);
@@ -417,7 +417,7 @@ namespace Welririx.CDR
             }
           }
           else
-            customError += ((IComponent) byId).RollBackTransaction("Update CDR Application");
+            customError += byId.RollBackTransaction("Update CDR Application");
         }
       }
       return customError;
@@ -470,7 +470,7 @@ namespace Welririx.CDR
     {
       if (!(this.GetStateValue(pageNav) is Stack stateValue))
         return;
-      stateValue.Push((object) currentPageUrl);
+      stateValue.Push(currentPageUrl);
     }
 
     protected string GetPreviousPage(string pageNav)
@@ -499,7 +499,7 @@ namespace Welririx.CDR
       ICommonApplicant applicantToUpdate)
     {
       Result result1 = Result.Success;
-      ICommonApplicant primaryApplicant = (ICommonApplicant) null;
+      ICommonApplicant primaryApplicant = null;
       // When the new primary is also the account holder, billing is set first, and any failure
       // there stops the primary switch.
       if (applicantToUpdate.IsRespAccountHolder && this.HasCDRBillingLicense)
@@ -593,8 +593,8 @@ namespace Welririx.CDR
           IComponent component;
           foreach (int deletedKey in controlValContaining.DeletedKeys)
           {
-            component = (IComponent) null;
-            result = applicants.FindByKey<IComponent>((object) deletedKey, ref component);
+            component = null;
+            result = applicants.FindByKey<IComponent>(deletedKey, ref component);
             if (!result.IsSuccess || result.IsNoDataFound)
               break;
             if (this.HasCDRBillingLicense && ((ICommonApplicant) component).IsRespAccountHolder)
@@ -632,7 +632,7 @@ namespace Welririx.CDR
         {
           foreach (int deletedKey in controlValContaining.DeletedKeys)
           {
-            result = applicants.RemoveByKey((object) deletedKey);
+            result = applicants.RemoveByKey(deletedKey);
             if (!result.IsSuccess)
               break;
           }
@@ -658,7 +658,7 @@ namespace Welririx.CDR
         return;
       }
       if (result.Code == 2290970L)
-        this.CloseModalView("HandleUnpaidFees", (object) this.GetValidationMessage(byId, result));
+        this.CloseModalView("HandleUnpaidFees", this.GetValidationMessage(byId, result));
     }
 
     public virtual void OnTransferFeeTransactionsOption()
@@ -689,13 +689,13 @@ namespace Welririx.CDR
       ICommonApplicant applicant = this.CompList.GetById<ICommonApplicant>(this.ApplicantComponentId);
       Result val = Result.Success;
       applicant.CommonApplication = byId;
-      val = ((IComponent) applicant.CommonApplication.CommonApplicationType).LoadByKey();
+      val = applicant.CommonApplication.CommonApplicationType.LoadByKey();
       if (val.IsSuccess)
         val = this.CheckOtherPrimaryAccountHolders(byId, applicant);
       if (Edit && val.IsSuccess)
-        val = byId.ContactLinks.RemoveByKey(((IComponent) applicant).PrimaryKey);
+        val = byId.ContactLinks.RemoveByKey(applicant.PrimaryKey);
       if (val.IsSuccess)
-        val = byId.ContactLinks.Add((IComponent) applicant);
+        val = byId.ContactLinks.Add(applicant);
       if (val.IsSuccess)
       {
         // Renumbering keeps every in-memory key above 1, so unsaved rows stay distinct and are not
@@ -704,7 +704,7 @@ namespace Welririx.CDR
         val = this.SetParentValues();
       }
       if (val.IsSuccess)
-        val += this.CloseModalView(true, (object) false);
+        val += this.CloseModalView(true, false);
       return val;
     }
 
@@ -724,13 +724,13 @@ namespace Welririx.CDR
             if (((ICollection) ((IApplicationBase) byId.Application).Fees).Count > 0)
               result = this.CloseModalView("ChangeAccount");
             else
-              result = this.CloseModalView("OnCloseAndReload", (object) true);
+              result = this.CloseModalView("OnCloseAndReload", true);
             break;
           case ResultSeverity.Info:
-            result = this.CloseModalView("OnCloseAndReload", (object) true);
+            result = this.CloseModalView("OnCloseAndReload", true);
             break;
           case ResultSeverity.ERROR:
-            result = this.CloseModalView("HandleUnpaidFees", (object) this.GetValidationMessage(byId, result));
+            result = this.CloseModalView("HandleUnpaidFees", this.GetValidationMessage(byId, result));
             break;
         }
       }
@@ -753,13 +753,13 @@ namespace Welririx.CDR
           if (((ICollection) ((IApplicationBase) byId.Application).Fees).Count > 0)
             result = this.CloseModalView("ChangeAccount");
           else
-            result = this.CloseModalView("OnCloseAndReload", (object) true);
+            result = this.CloseModalView("OnCloseAndReload", true);
           break;
         case ResultSeverity.Info:
-          result = this.CloseModalView("OnCloseAndReload", (object) false);
+          result = this.CloseModalView("OnCloseAndReload", false);
           break;
         case ResultSeverity.ERROR:
-          result = this.CloseModalView("HandleUnpaidFees", (object) this.GetValidationMessage(byId, result));
+          result = this.CloseModalView("HandleUnpaidFees", this.GetValidationMessage(byId, result));
           break;
       }
       return result;
@@ -777,13 +777,13 @@ namespace Welririx.CDR
           if (((ICollection) ((IApplicationBase) byId.Application).Fees).Count > 0)
             result = this.CloseModalView("ChangeAccount");
           else
-            result = this.CloseModalView("OnCloseAndReload", (object) true);
+            result = this.CloseModalView("OnCloseAndReload", true);
           break;
         case ResultSeverity.Info:
-          result = this.CloseModalView("OnCloseAndReload", (object) false);
+          result = this.CloseModalView("OnCloseAndReload", false);
           break;
         case ResultSeverity.ERROR:
-          result = this.CloseModalView("HandleUnpaidFees", (object) this.GetValidationMessage(byId, result));
+          result = this.CloseModalView("HandleUnpaidFees", this.GetValidationMessage(byId, result));
           break;
       }
       return result;
@@ -794,9 +794,9 @@ namespace Welririx.CDR
       if (!this.HasCDRBillingLicense)
         return;
       if (this.GetControlValContaining<string>(this.VContext.SourceID) == "Remove")
-        this.SetControlAttribute(this.GetDecoratedName("cbRespAccountHolder"), "visible", (object) "false");
+        this.SetControlAttribute(this.GetDecoratedName("cbRespAccountHolder"), "visible", "false");
       else
-        this.SetControlAttribute(this.GetDecoratedName("cbRespAccountHolder"), "visible", (object) "true");
+        this.SetControlAttribute(this.GetDecoratedName("cbRespAccountHolder"), "visible", "true");
     }
 
     /// <summary>
@@ -822,7 +822,7 @@ namespace Welririx.CDR
           str = this.LoadLocalString("License", this.GetType().BaseType);
           break;
       }
-      return string.Format(message, (object) str);
+      return string.Format(message, str);
     }
 
     public Result UpdateAccountKey(ICommonApplication application)
@@ -830,14 +830,14 @@ namespace Welririx.CDR
       Result customError = Result.Success;
       if (this.HasCDRBillingLicense)
       {
-        customError = ((IComponent) application).LoadByKey();
+        customError = application.LoadByKey();
         // Sets the active billing account and saves only when the application loaded; a failed
         // load or setting is returned as it is, and nothing is saved.
         if (customError.IsSuccess && !customError.IsNoDataFound)
         {
           customError = application.Application.SetActiveBillingAccount(application);
           if (customError.IsSuccess)
-            customError = ((IComponent) application.Application).Update();
+            customError = application.Application.Update();
         }
       }
       return customError;
@@ -852,7 +852,7 @@ namespace Welririx.CDR
       foreach (ICommonApplicant applicant in (IEnumerable) applicants)
       {
         ++num;
-        ((IComponent) applicant).PrimaryKey = (object) num;
+        applicant.PrimaryKey = num;
       }
     }
 
@@ -864,7 +864,7 @@ namespace Welririx.CDR
         customError = new Result(2290981L, ResultSeverity.ERROR, "Primary/Account Holder setup validation error");
       if (customError.IsSuccess)
       {
-        IEnumerable<ICommonApplicant> cast = ((IEnumerable) application.ContactLinks).Cast<ICommonApplicant>();
+        IEnumerable<ICommonApplicant> cast = application.ContactLinks.Cast<ICommonApplicant>();
         // Any existing link that matches the applicant counts as a duplicate, including the
         // applicant's own link.
         ICommonApplicant commonApplicant = cast.FirstOrDefault<ICommonApplicant>(x => x.CompareApplicant(applicant));

@@ -166,7 +166,7 @@ namespace Welririx.CDR
 			IApplicationRelatedLinkCollection links = (IApplicationRelatedLinkCollection)CompList.GetByID(LINKEDAPPS);        
 			if (links != null)
 			{
-				((IApplicationRelatedLinkCollectionBase)links).Application1 = (int)key;
+				links.Application1 = (int)key;
 				// Kept in state so OnAddLink can restore Application1 on a later postback.
 				SaveStateValue(STATE_VALUE_ID_APKEY, key);
 				if (settings.Families != null)
@@ -271,8 +271,8 @@ namespace Welririx.CDR
             IApplicationRelatedLinkCollection links = (IApplicationRelatedLinkCollection)CompList.GetByID(LINKEDAPPS);
             if (links != null)
             {
-                ((IApplicationRelatedLinkCollectionBase)links).Application1 = (int)GetStateValue(STATE_VALUE_ID_APKEY);
-                result = CallChildApplet("Welririx.CDR.RelatedApplicationsEditorApplet", new EventDelegate(OnEditorClosed), ((IApplicationRelatedLinkCollectionBase)links).Application1);
+                links.Application1 = (int)GetStateValue(STATE_VALUE_ID_APKEY);
+                result = CallChildApplet("Welririx.CDR.RelatedApplicationsEditorApplet", new EventDelegate(OnEditorClosed), links.Application1);
             }
             return result;        
         }
@@ -292,7 +292,7 @@ namespace Welririx.CDR
 				IApplicationRelatedLink updateItem = null;
 				foreach (IApplicationRelatedLink link in links)
 				{
-					if (((IApplicationRelatedLinkBase)link).ApRelatedLinkKey == (int)key)
+					if (link.ApRelatedLinkKey == (int)key)
 					{
 						updateItem = link;
 						break;
@@ -344,7 +344,7 @@ namespace Welririx.CDR
 					IApplicationRelatedLink deleteItem = null;
 					foreach (IApplicationRelatedLink link in links)
 					{
-						if (((IApplicationRelatedLinkBase)link).ApRelatedLinkKey == (int)gridState.DeletedKeys[0])
+						if (link.ApRelatedLinkKey == (int)gridState.DeletedKeys[0])
 						{
 							deleteItem = link;
 							break;
@@ -391,7 +391,7 @@ namespace Welririx.CDR
 			IApplicationRelatedLink clickedItem = null;
 			foreach (IApplicationRelatedLink link in links)
 			{
-				if (((IApplicationRelatedLinkBase)link).ApRelatedLinkKey == (int)key)
+				if (link.ApRelatedLinkKey == (int)key)
 				{
 					clickedItem = link;
 					break;
@@ -404,14 +404,14 @@ namespace Welririx.CDR
 					Welririx.CDR.Building.IBuildingApplication building = (Welririx.CDR.Building.IBuildingApplication)NewComponent("Welririx.CDR.Building.BuildingApplication");
 					if (building != null)
 					{
-						((Welririx.CDR.Building.IBuildingApplicationBase)building).ApplicationNumber = clickedItem.ApNo;
+						building.ApplicationNumber = clickedItem.ApNo;
 						result = building.Load();
 						// Nothing opens when the number finds no record; the load result is then
 						// returned.
 						if (result.IsSuccess && !result.IsNoDataFound)
 						{
 							result = CallChildApplet("Welririx.CDR.Building.BldgApplicationViewerApplet", null,
-								((Welririx.CDR.Building.IBuildingApplicationBase)building).BuildingApplicationKey, false);
+								building.BuildingApplicationKey, false);
 						}
 					}
 				}
@@ -420,12 +420,12 @@ namespace Welririx.CDR
 					Welririx.CDR.BusinessLicense.ILicenseApplication license = (Welririx.CDR.BusinessLicense.ILicenseApplication)NewComponent("Welririx.CDR.BusinessLicense.LicenseApplication");
 					if (license != null)
 					{
-						((Welririx.CDR.BusinessLicense.ILicenseApplicationBase)license).LicenseNumber = clickedItem.ApNo;
+						license.LicenseNumber = clickedItem.ApNo;
 						result = license.Load();
 						if (result.IsSuccess && !result.IsNoDataFound)
 						{
 							result = CallChildApplet("Welririx.CDR.BusinessLicense.LicApplicationViewerApplet", null,
-								((Welririx.CDR.BusinessLicense.ILicenseApplicationBase)license).LicenseKey, false);
+								license.LicenseKey, false);
 						}
 					}
 				}
@@ -434,12 +434,12 @@ namespace Welririx.CDR
 					Welririx.CDR.CodeEnforcement.ICase cCase = (Welririx.CDR.CodeEnforcement.ICase)NewComponent("Welririx.CDR.CodeEnforcement.Case");
 					if (cCase != null)
 					{
-						((Welririx.CDR.CodeEnforcement.ICaseBase)cCase).CaseNumber = clickedItem.ApNo; 
+						cCase.CaseNumber = clickedItem.ApNo; 
 						result = cCase.Load();
 						if (result.IsSuccess && !result.IsNoDataFound)
 						{
 							result = CallChildApplet("Welririx.CDR.CodeEnforcement.CaseViewerApplet", null,
-								((Welririx.CDR.CodeEnforcement.ICaseBase)cCase).CaseKey, false);
+								cCase.CaseKey, false);
 						}
 					}
 				}
@@ -448,12 +448,12 @@ namespace Welririx.CDR
 					Welririx.CDR.Planning.IPlanningApplication plan = (Welririx.CDR.Planning.IPlanningApplication)NewComponent("Welririx.CDR.Planning.PlanningApplication");
 					if (plan != null)
 					{
-						((Welririx.CDR.Planning.IPlanningApplicationBase)plan).ApplicationNumber = clickedItem.ApNo;
+						plan.ApplicationNumber = clickedItem.ApNo;
 						result = plan.Load();
 						if (result.IsSuccess && !result.IsNoDataFound)
 						{
 							result = CallChildApplet("Welririx.CDR.Planning.PlanApplicationViewerApplet", null,
-								((Welririx.CDR.Planning.IPlanningApplicationBase)plan).PlanningApplicationKey, false);
+								plan.PlanningApplicationKey, false);
 						}
 					}
 				}
@@ -462,12 +462,12 @@ namespace Welririx.CDR
 					Welririx.CDR.Project.IProjectApplication proj = (Welririx.CDR.Project.IProjectApplication)NewComponent("Welririx.CDR.Project.ProjectApplication");
 					if (proj != null)
 					{
-						((Welririx.CDR.Project.IProjectApplicationBase)proj).ApplicationNumber = clickedItem.ApNo;
+						proj.ApplicationNumber = clickedItem.ApNo;
 						result = proj.Load();
 						if (result.IsSuccess && !result.IsNoDataFound)
 						{
 							result = CallChildApplet("Welririx.CDR.Project.ProjApplicationViewerApplet", null,
-								((Welririx.CDR.Project.IProjectApplicationBase)proj).ProjectApplicationKey, false);
+								proj.ProjectApplicationKey, false);
 						}
 					}
 				}
@@ -476,12 +476,12 @@ namespace Welririx.CDR
 					Welririx.CDR.TradeLicense.ITradeLicense trLic = (Welririx.CDR.TradeLicense.ITradeLicense)NewComponent("Welririx.CDR.TradeLicense.TradeLicense");
 					if (trLic != null)
 					{
-						((Welririx.CDR.TradeLicense.ITradeLicenseBase)trLic).LicenseNumber = clickedItem.ApNo;
+						trLic.LicenseNumber = clickedItem.ApNo;
 						result = trLic.Load();
 						if (result.IsSuccess && !result.IsNoDataFound)
 						{
 							result = CallChildApplet("Welririx.CDR.TradeLicense.TradeLicenseViewerApplet", null,
-								((Welririx.CDR.TradeLicense.ITradeLicenseBase)trLic).TradeLicenseKey, false);
+								trLic.TradeLicenseKey, false);
 						}
 					}
 				}
@@ -490,12 +490,12 @@ namespace Welririx.CDR
 					Welririx.CDR.Use.IUseApplication use = (Welririx.CDR.Use.IUseApplication)NewComponent("Welririx.CDR.Use.UseApplication");
 					if (use != null)
 					{
-						((Welririx.CDR.Use.IUseApplicationBase)use).ApplicationNumber = clickedItem.ApNo;
+						use.ApplicationNumber = clickedItem.ApNo;
 						result = use.Load();
 						if (result.IsSuccess && !result.IsNoDataFound)
 						{
 							result = CallChildApplet("Welririx.CDR.Use.UseApplicationViewerApplet", null,
-								((Welririx.CDR.Use.IUseApplicationBase)use).UseApplicationKey, false);
+								use.UseApplicationKey, false);
 						}
 					}
 				}

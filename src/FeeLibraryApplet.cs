@@ -367,12 +367,12 @@ namespace Welririx.CDR
                 //Add FeeType Component for Moniker Welririx.CDR.FeeType to CompList
                 IFeeType feeType = (IFeeType)(NewComponent(MONIKER_FEE_TYPE, CurrentUser));
                 if (feeType != null)
-                    CompList.Add((Welririx.Core.Business.IComponent)feeType, COMP_LIST_ID_FEE_TYPE);
+                    CompList.Add(feeType, COMP_LIST_ID_FEE_TYPE);
 
                 //Add FeeTypeVersion Component for Moniker Welririx.CDR.FeeTypeVersion to CompList
                 IFeeTypeVersion feeTypeVersion = (IFeeTypeVersion)(NewComponent(MONIKER_FEE_TYPE_VERSION, CurrentUser));
                 if (feeType != null)
-                    CompList.Add((Welririx.Core.Business.IComponent)feeTypeVersion, COMP_LIST_ID_FEE_TYPE_VERSION);
+                    CompList.Add(feeTypeVersion, COMP_LIST_ID_FEE_TYPE_VERSION);
 
                 //Add the Moniker DataTable to sate
                 DataTable monikerDT = new DataTable();
@@ -829,7 +829,7 @@ namespace Welririx.CDR
                 IFeeTypeVersion feeTypeVersion = (IFeeTypeVersion)ServerApplication.NewComponent(MONIKER_FEE_TYPE_VERSION, null, CurrentUser);
                 if (feeTypeVersion != null)
                 {
-                    CompList.Add((Welririx.Core.Business.IComponent)feeTypeVersion, COMP_LIST_ID_FEE_TYPE_VERSION);
+                    CompList.Add(feeTypeVersion, COMP_LIST_ID_FEE_TYPE_VERSION);
                     this.SaveStateValue(STATE_VALUE_ID_CURRENT_PAGE, "FeeLibraryFeeTypeVersionEditPage.aspx");
                     this.SaveStateValue(STATE_VALUE_ID_FEE_TYPE_VER_EDIT_MODE, "Add");
                     string title = LoadLocalString(STRING_RES_ID_VERSION_EDIT_DIALOG_TITLE, typeof(FeeLibraryApplet));
@@ -862,8 +862,8 @@ namespace Welririx.CDR
                         {
                             if (feeTypeVersion.FeeTypeVersionKey == (int)FeeTypeVersionKey)
                             {
-                                tempFeeTypeVersion.CopyFrom((Welririx.Core.Business.IComponent)feeTypeVersion, true, false, false, false);
-                                CompList.Add((Welririx.Core.Business.IComponent)tempFeeTypeVersion, COMP_LIST_ID_FEE_TYPE_VERSION);
+                                tempFeeTypeVersion.CopyFrom(feeTypeVersion, true, false, false, false);
+                                CompList.Add(tempFeeTypeVersion, COMP_LIST_ID_FEE_TYPE_VERSION);
                             }
                         }
                         this.SaveStateValue(STATE_VALUE_ID_CURRENT_PAGE, "FeeLibraryFeeTypeVersionEditPage.aspx");

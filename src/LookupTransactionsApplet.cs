@@ -1396,7 +1396,7 @@ namespace Welririx.CDR
                     String paramName = CurrentUser.GetProvider().Dialect.CreateParameterName(FormatParameterName(controlId));
                     // For an equality test the original object is bound, so a DateTime keeps its
                     // type. For LIKE the rewritten string is bound instead.
-                    AddToParamList(FormatParameterName(controlId), op == ComparisonOperator.Like ? (Object)value : oValue);
+                    AddToParamList(FormatParameterName(controlId), op == ComparisonOperator.Like ? value : oValue);
                     if (String.IsNullOrEmpty(operationOverride))
                     {
                         if (op == ComparisonOperator.Equals)

@@ -530,7 +530,7 @@ namespace Welririx.CDR
 			var returnState = false;
 			var journalSetup = (IJournalSetup)CompList.GetByID(m_Component);
 			var eventName = "CdrBudgetNumberFormula";
-			IWelririxEvent Oh = (IWelririxEvent)ServerApplication.NewComponent("Welririx.Core.WelririxEvent", (IComponent)null, CurrentUser);
+			IWelririxEvent Oh = (IWelririxEvent)ServerApplication.NewComponent("Welririx.Core.WelririxEvent", null, CurrentUser);
 			Oh.ProductFamilyName = Moniker.GetFamilyName("Welririx.CDR.JournalSetup");
 			Oh.BusinessObjectName = Moniker.GetCompName("Welririx.CDR.JournalSetup");
 			Oh.Name = eventName;
@@ -632,7 +632,7 @@ namespace Welririx.CDR
 							else
 								if ((sourceID != null) && sourceID.Contains("ebCreditBudgetNo"))
 								{	
-									if (!((IJournalSetupBase)jornalSetup).CreditBudgetNumberFormula.HandlerKey.Equals(key))
+									if (!jornalSetup.CreditBudgetNumberFormula.HandlerKey.Equals(key))
 									{
                                         result += DisableSaveButton(false);
                                         jornalSetup.CreditBudgetNumberFormula.HandlerKey = key;

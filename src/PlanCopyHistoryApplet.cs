@@ -618,7 +618,7 @@ namespace Welririx.CDR
                                 }//end of grid cell loop
 
                                 // If no date was entered, then do not attempt to add a detail
-                                if ((DateTime)planCopyLog.LogDateTime != NullDefault.DateTimeDefault)
+                                if (planCopyLog.LogDateTime != NullDefault.DateTimeDefault)
                                 {
                                     result = planCopyLog.Add();
 

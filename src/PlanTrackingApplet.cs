@@ -1139,7 +1139,7 @@ namespace Welririx.CDR
                                 OpenMessageBox("Cannot create PlanCopyReview Object");
                                 // Error severity is added on top of the message so callers
                                 // checking Severity skip AcceptEdits and the reload.
-                                res += new Result((Int64)0, ResultSeverity.Error, "Cannot create PlanCopyReview Object");
+                                res += new Result(0, ResultSeverity.Error, "Cannot create PlanCopyReview Object");
                             }
                         }
                         else if (!res.IsNoDataFound)
@@ -1147,14 +1147,14 @@ namespace Welririx.CDR
                             // The validation message is attached to the copy number cell of the
                             // assignment grid.
                             res = this.SetValidationMessage(GetDecoratedName("gAssignment") + "!gcRevCopyNo", "Assignment already exist");
-                            res += new Result((Int64)0, ResultSeverity.Error, "Assignment already exist");
+                            res += new Result(0, ResultSeverity.Error, "Assignment already exist");
                         }
 
                     }
                     else
                     {
                         OpenMessageBox("Cannot create PlanCopyReview Object");
-                        res += new Result((Int64)0, ResultSeverity.Error, "Cannot create PlanCopyReview Object");
+                        res += new Result(0, ResultSeverity.Error, "Cannot create PlanCopyReview Object");
                     }
                     break;
                 case CDRProductFamily.Planning:
@@ -1194,20 +1194,20 @@ namespace Welririx.CDR
                             else
                             {
                                 OpenMessageBox("Cannot create PlanCopyReview Object");
-                                res += new Result((Int64)0, ResultSeverity.Error, "Cannot create PlanCopyReview Object");
+                                res += new Result(0, ResultSeverity.Error, "Cannot create PlanCopyReview Object");
                             }
                         }
                         else if (!res.IsNoDataFound)
                         {
                             res = this.SetValidationMessage(GetDecoratedName("gAssignment") + "!gcRevCopyNo", "Assignment already exist");
-                            res += new Result((Int64)0, ResultSeverity.Error, "Assignment already exist");
+                            res += new Result(0, ResultSeverity.Error, "Assignment already exist");
                         }
 
                     }
                     else
                     {
                         OpenMessageBox("Cannot create PlanCopyReview Object");
-                        res += new Result((Int64)0, ResultSeverity.Error, "Cannot create PlanCopyReview Object");
+                        res += new Result(0, ResultSeverity.Error, "Cannot create PlanCopyReview Object");
                     }
                     break;
 
@@ -1249,20 +1249,20 @@ namespace Welririx.CDR
                             else
                             {
                                 OpenMessageBox("Cannot create PlanCopyReview Object");
-                                res += new Result((Int64)0, ResultSeverity.Error, "Cannot create PlanCopyReview Object");
+                                res += new Result(0, ResultSeverity.Error, "Cannot create PlanCopyReview Object");
                             }
                         }
                         else if (!res.IsNoDataFound)
                         {
                             res = this.SetValidationMessage(GetDecoratedName("gAssignment") + "!gcRevCopyNo", "Assignment already exist");
-                            res += new Result((Int64)0, ResultSeverity.Error, "Assignment already exist");
+                            res += new Result(0, ResultSeverity.Error, "Assignment already exist");
                         }
 
                     }
                     else
                     {
                         OpenMessageBox("Cannot create PlanCopyReview Object");
-                        res += new Result((Int64)0, ResultSeverity.Error, "Cannot create PlanCopyReview Object");
+                        res += new Result(0, ResultSeverity.Error, "Cannot create PlanCopyReview Object");
                     }
                     break;
 
@@ -1302,20 +1302,20 @@ namespace Welririx.CDR
                             else
                             {
                                 OpenMessageBox("Cannot create PlanCopyReview Object");
-                                res += new Result((Int64)0, ResultSeverity.Error, "Cannot create PlanCopyReview Object");
+                                res += new Result(0, ResultSeverity.Error, "Cannot create PlanCopyReview Object");
                             }
                         }
                         else if (!res.IsNoDataFound)
                         {
                             res = this.SetValidationMessage(GetDecoratedName("gAssignment") + "!gcRevCopyNo", "Assignment already exist");
-                            res += new Result((Int64)0, ResultSeverity.Error, "Assignment already exist");
+                            res += new Result(0, ResultSeverity.Error, "Assignment already exist");
                         }
 
                     }
                     else
                     {
                         OpenMessageBox("Cannot create PlanCopyReview Object");
-                        res += new Result((Int64)0, ResultSeverity.Error, "Cannot create PlanCopyReview Object");
+                        res += new Result(0, ResultSeverity.Error, "Cannot create PlanCopyReview Object");
                     }
                     break;
             }
@@ -1375,27 +1375,27 @@ namespace Welririx.CDR
                                     else if (!res.IsNoDataFound)
                                     {
                                         res = this.SetValidationMessage(GetDecoratedName("gAssignment") + "!gcRevCopyNo", "Assignment already exist");
-                                        res += new Result((Int64)0, ResultSeverity.Error, "Assignment already exist");
+                                        res += new Result(0, ResultSeverity.Error, "Assignment already exist");
                                     }
 
                                 }
                                 else
                                 {
                                     OpenMessageBox("Cannot create PlanCopyReview Object");
-                                    res += new Result((Int64)0, ResultSeverity.Error, "Cannot create PlanCopyReview Object");
+                                    res += new Result(0, ResultSeverity.Error, "Cannot create PlanCopyReview Object");
                                 }
                             }
                             else
                             {
                                 OpenMessageBox("Invalid PlanCopyReview Key");
-                                res += new Result((Int64)0, ResultSeverity.Error, "Invalid PlanCopyReview Key");
+                                res += new Result(0, ResultSeverity.Error, "Invalid PlanCopyReview Key");
                             }
                         }
                     }
                     else
                     {
                         OpenMessageBox("Cannot create PlanCopyReview Object");
-                        res += new Result((Int64)0, ResultSeverity.Error, "Cannot create PlanCopyReview Object");
+                        res += new Result(0, ResultSeverity.Error, "Cannot create PlanCopyReview Object");
                     }
                     break;
 
@@ -1435,27 +1435,27 @@ namespace Welririx.CDR
                                     else if (!res.IsNoDataFound)
                                     {
                                         res = this.SetValidationMessage(GetDecoratedName("gAssignment") + "!gcRevCopyNo", "Assignment already exist");
-                                        res += new Result((Int64)0, ResultSeverity.Error, "Assignment already exist");
+                                        res += new Result(0, ResultSeverity.Error, "Assignment already exist");
                                     }
 
                                 }
                                 else
                                 {
                                     OpenMessageBox("Cannot create PlanCopyReview Object");
-                                    res += new Result((Int64)0, ResultSeverity.Error, "Cannot create PlanCopyReview Object");
+                                    res += new Result(0, ResultSeverity.Error, "Cannot create PlanCopyReview Object");
                                 }
                             }
                             else
                             {
                                 OpenMessageBox("Invalid PlanCopyReview Key");
-                                res += new Result((Int64)0, ResultSeverity.Error, "Invalid PlanCopyReview Key");
+                                res += new Result(0, ResultSeverity.Error, "Invalid PlanCopyReview Key");
                             }
                         }
                     }
                     else
                     {
                         OpenMessageBox("Cannot create PlanCopyReview Object");
-                        res += new Result((Int64)0, ResultSeverity.Error, "Cannot create PlanCopyReview Object");
+                        res += new Result(0, ResultSeverity.Error, "Cannot create PlanCopyReview Object");
                     }
                     break;
 
@@ -1495,27 +1495,27 @@ namespace Welririx.CDR
                                     else if (!res.IsNoDataFound)
                                     {
                                         res = this.SetValidationMessage(GetDecoratedName("gAssignment") + "!gcRevCopyNo", "Assignment already exist");
-                                        res += new Result((Int64)0, ResultSeverity.Error, "Assignment already exist");
+                                        res += new Result(0, ResultSeverity.Error, "Assignment already exist");
                                     }
 
                                 }
                                 else
                                 {
                                     OpenMessageBox("Cannot create PlanCopyReview Object");
-                                    res += new Result((Int64)0, ResultSeverity.Error, "Cannot create PlanCopyReview Object");
+                                    res += new Result(0, ResultSeverity.Error, "Cannot create PlanCopyReview Object");
                                 }
                             }
                             else
                             {
                                 OpenMessageBox("Invalid PlanCopyReview Key");
-                                res += new Result((Int64)0, ResultSeverity.Error, "Invalid PlanCopyReview Key");
+                                res += new Result(0, ResultSeverity.Error, "Invalid PlanCopyReview Key");
                             }
                         }
                     }
                     else
                     {
                         OpenMessageBox("Cannot create PlanCopyReview Object");
-                        res += new Result((Int64)0, ResultSeverity.Error, "Cannot create PlanCopyReview Object");
+                        res += new Result(0, ResultSeverity.Error, "Cannot create PlanCopyReview Object");
                     }
                     break;
 
@@ -1555,27 +1555,27 @@ namespace Welririx.CDR
                                     else if (!res.IsNoDataFound)
                                     {
                                         res = this.SetValidationMessage(GetDecoratedName("gAssignment") + "!gcRevCopyNo", "Assignment already exist");
-                                        res += new Result((Int64)0, ResultSeverity.Error, "Assignment already exist");
+                                        res += new Result(0, ResultSeverity.Error, "Assignment already exist");
                                     }
 
                                 }
                                 else
                                 {
                                     OpenMessageBox("Cannot create PlanCopyReview Object");
-                                    res += new Result((Int64)0, ResultSeverity.Error, "Cannot create PlanCopyReview Object");
+                                    res += new Result(0, ResultSeverity.Error, "Cannot create PlanCopyReview Object");
                                 }
                             }
                             else
                             {
                                 OpenMessageBox("Invalid PlanCopyReview Key");
-                                res += new Result((Int64)0, ResultSeverity.Error, "Invalid PlanCopyReview Key");
+                                res += new Result(0, ResultSeverity.Error, "Invalid PlanCopyReview Key");
                             }
                         }
                     }
                     else
                     {
                         OpenMessageBox("Cannot create PlanCopyReview Object");
-                        res += new Result((Int64)0, ResultSeverity.Error, "Cannot create PlanCopyReview Object");
+                        res += new Result(0, ResultSeverity.Error, "Cannot create PlanCopyReview Object");
                     }
                     break;
             }

@@ -332,7 +332,7 @@ namespace Welririx.CDR
                                     RemoveChild(vd.AppletID);
                                 }
 
-                                result = AddChildAppletEx((string)null, AppletID, DestDiv, CompositeID);
+                                result = AddChildAppletEx(null, AppletID, DestDiv, CompositeID);
                             }
                             else
                             {

@@ -406,7 +406,7 @@ namespace Welririx.CDR
                 if (r.IsSuccess)
                 {
                     DropDownBox _ddbox = (DropDownBox)FindControl(GetDecoratedName("ddbProductFamily"));
-                    EnumerationUtil enumUtil = (EnumerationUtil)ServerApplication.EnumerationsConfig.GetEnumerationUtil(typeof(CDRProductFamily));
+                    EnumerationUtil enumUtil = ServerApplication.EnumerationsConfig.GetEnumerationUtil(typeof(CDRProductFamily));
 
                     if (_ddbox != null)
                     {
@@ -573,7 +573,7 @@ namespace Welririx.CDR
             object[] arrArgs = new object[2];
     
             string sApplet = "";
-            string value = (string)GetControlValue<string>("ddbProductFamily");
+            string value = GetControlValue<string>("ddbProductFamily");
             if (value == string.Empty)
             {
                 OpenMessageBox(LoadLocalString(STRING_NOT_VALID_FAMILY, typeof(ProjectHierarchyMainBrowserApplet)));
@@ -2338,14 +2338,14 @@ namespace Welririx.CDR
                     + " (" + extension.CurrentMilestone + ")";
                 // The leading 0 takes the place of the family number. ShowProductDetails relies on
                 // it to read this id with the extension layout.
-                sExtension = ((int)0).ToString() + seperator +
+                sExtension = 0.ToString() + seperator +
                     (int)extn;
                 icon = IDS_TREE_ICON_WORKER;
            }
             else
             {
                 sLabel = extension.ApplicationNumber + " " + extension.ApplicationType;
-                sExtension = ((int)0).ToString() + seperator +
+                sExtension = 0.ToString() + seperator +
                    (int)extn;
                 icon = IDS_TREE_ICON_SERVICE;
 

@@ -556,7 +556,7 @@ namespace Welririx.CDR
                 {
                     IApplication app = NewComponent<IApplication>();
                     app.ApplicationKey = appKey;
-                    result = ((IComponent)app).LoadByKey();
+                    result = app.LoadByKey();
                     // A missing application comes back as success with no data, so both flags are
                     // checked before opening a viewer.
                     if (result.IsSuccess && result.IsNoDataFound == false)
@@ -1195,7 +1195,7 @@ namespace Welririx.CDR
                     if (paymentTransaction != null)
                     {
                         paymentTransaction.PaymentKey = Converter.CastToInt(TranNo);
-                        result = ((IComponent)paymentTransaction).LoadByKey();
+                        result = paymentTransaction.LoadByKey();
                         if (result.IsSuccess)
                         {
                             IFeeTransactionCollection feeTransCollection = CompList.GetById<IFeeTransactionCollection>(m_FeeTransactions);
@@ -1221,7 +1221,7 @@ namespace Welririx.CDR
                     if (paymentTransaction != null)
                     {
                         paymentTransaction.PaymentKey = Converter.CastToInt(TranNo);
-                        result = ((IComponent)paymentTransaction).LoadByKey();
+                        result = paymentTransaction.LoadByKey();
                         if (result.IsSuccess)
                         {
                             // Billing payments carry their own account and deposit transactions,
@@ -1239,7 +1239,7 @@ namespace Welririx.CDR
                     if (refundTransaction != null)
                     {
                         refundTransaction.RefundTransactionNumber = Converter.CastToInt(TranNo);
-                        result = ((IComponent)refundTransaction).LoadByKey();
+                        result = refundTransaction.LoadByKey();
                         if (result.IsSuccess)
                         {
                             IFeeTransactionCollection feeTransCollection = CompList.GetById<IFeeTransactionCollection>(m_FeeTransactions);
@@ -1263,7 +1263,7 @@ namespace Welririx.CDR
                     if (refundTransaction != null)
                     {
                         refundTransaction.RefundKey = Converter.CastToInt(TranNo);
-                        result = ((IComponent)refundTransaction).LoadByKey();
+                        result = refundTransaction.LoadByKey();
                     }
                 }
             }
@@ -1273,7 +1273,7 @@ namespace Welririx.CDR
                 if (escrowTransaction != null)
                 {
                     escrowTransaction.TransactionNumber = Converter.CastToInt(TranNo);
-                    result = ((IComponent)escrowTransaction).LoadByKey();
+                    result = escrowTransaction.LoadByKey();
                 }
             }
             return result;

@@ -134,12 +134,12 @@ namespace Welririx.UI.Web.Controls
             if (ValueType == "int")
             {
                 int number;
-                return int.TryParse(text, out number) ? (object)number : 0;
+                return int.TryParse(text, out number) ? number : 0;
             }
             if (ValueType == "decimal")
             {
                 decimal number;
-                return decimal.TryParse(text, NumberStyles.Number, CultureInfo.InvariantCulture, out number) ? (object)number : 0m;
+                return decimal.TryParse(text, NumberStyles.Number, CultureInfo.InvariantCulture, out number) ? number : 0m;
             }
             return text;
         }
