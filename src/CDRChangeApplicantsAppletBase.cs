@@ -109,21 +109,19 @@ namespace Welririx.CDR
 
     protected override Result SetDefaultValues()
     {
-      Result result = Result.Success;
-      Result defaultValues = base.SetDefaultValues();
+      Result result = base.SetDefaultValues();
       if (this.CompList != null)
         this.CompList.Clear();
       // NotSet makes SetRespAccountHolderCheckBoxProperties copy the mode from the application
       // type on the next call; any other value here would be kept instead.
       this.RespAccountHolder = CDRRespAccountHolder.NotSet;
-      return defaultValues;
+      return result;
     }
 
     protected override Result InitialLoad()
     {
       Result result = Result.Success;
-      Result val = result + base.InitialLoad();
-      return val;
+      return result + base.InitialLoad();
     }
 
     /// <summary>
@@ -136,20 +134,20 @@ namespace Welririx.CDR
       ICommonApplication application,
       ICommonApplicant applicant)
     {
-      Result success = Result.Success;
+      Result result = Result.Success;
       if (applicant.IsPrimary)
       {
-        IEnumerable<ICommonApplicant> cast = application.ContactLinks.Cast<ICommonApplicant>();
-        foreach (ICommonApplicant commonApplicant in cast.Where<ICommonApplicant>(x => x.IsPrimary && !x.CompareApplicant(applicant)))
+        IEnumerable<ICommonApplicant> applicants = application.ContactLinks.Cast<ICommonApplicant>();
+        foreach (ICommonApplicant commonApplicant in applicants.Where<ICommonApplicant>(x => x.IsPrimary && !x.CompareApplicant(applicant)))
           commonApplicant.IsPrimary = false;
       }
       if (applicant.IsRespAccountHolder)
       {
-        IEnumerable<ICommonApplicant> cast = application.ContactLinks.Cast<ICommonApplicant>();
-        foreach (ICommonApplicant commonApplicant in cast.Where<ICommonApplicant>(x => x.IsRespAccountHolder && !x.CompareApplicant(applicant)))
+        IEnumerable<ICommonApplicant> applicants = application.ContactLinks.Cast<ICommonApplicant>();
+        foreach (ICommonApplicant commonApplicant in applicants.Where<ICommonApplicant>(x => x.IsRespAccountHolder && !x.CompareApplicant(applicant)))
           commonApplicant.IsRespAccountHolder = false;
       }
-      return success;
+      return result;
     }
 
     protected virtual Result CloseAndSave(string rule)
@@ -278,13 +276,13 @@ namespace Welririx.CDR
     /// </summary>
     protected virtual string BeforeAddUpdateConditionFailureMsg(Result result)
     {
-      string str = string.Empty;
+      string message = string.Empty;
       // Resource names are looked up against the base type, so subclasses share one resource set.
       if (result.Code == 2290998L)
-        str = this.LoadLocalString("CannotChangeAcctUnpaidFeesMsg", this.GetType().BaseType);
+        message = this.LoadLocalString("CannotChangeAcctUnpaidFeesMsg", this.GetType().BaseType);
       else if (result.Code == 2290997L)
-        str = this.LoadLocalString("CannotChangeAcctDepositBalanceMsg", this.GetType().BaseType);
-      return str;
+        message = this.LoadLocalString("CannotChangeAcctDepositBalanceMsg", this.GetType().BaseType);
+      return message;
     }
 
     /// <summary>
@@ -293,21 +291,21 @@ namespace Welririx.CDR
     /// </summary>
     protected virtual Result ValidateContact()
     {
-      Result result1 = Result.Success;
+      Result result = Result.Success;
       if (this.ChildDelegates.Count > 0)
       {
         foreach (VisualDelegate childDelegate in this.ChildDelegates)
         {
           if (childDelegate != null && childDelegate.Moniker.CompareTo("Welririx.Resources.ContactControlApplet") == 0)
           {
-            result1 = VisualApplet.CallEventProc(childDelegate.AppletID, childDelegate.Moniker, "OnValidate", this.VContext.Data, null, this.VContext.Page, null);
-            if (!result1.HasFailed && result1.Severity != ResultSeverity.Warning && childDelegate.Bind != null && childDelegate.Bind.Length > 0)
+            result = VisualApplet.CallEventProc(childDelegate.AppletID, childDelegate.Moniker, "OnValidate", this.VContext.Data, null, this.VContext.Page, null);
+            if (!result.HasFailed && result.Severity != ResultSeverity.Warning && childDelegate.Bind != null && childDelegate.Bind.Length > 0)
               this.SetComponentProperty(childDelegate.Bind, this.GetDelegateProperty(childDelegate, "PrimaryKey"));
             break;
           }
         }
       }
-      return result1;
+      return result;
     }
 
     /// <summary>
@@ -375,52 +373,52 @@ namespace Welririx.CDR
     /// </summary>
     protected virtual Result AddOrUpdateContactLinkInformation()
     {
-      Result customError = Result.Success;
-      ICommonApplication byId = this.CompList.GetById<ICommonApplication>(this.ApplicationComponentId);
+      Result result = Result.Success;
+      ICommonApplication application = this.CompList.GetById<ICommonApplication>(this.ApplicationComponentId);
       ICommonApplicant applicant = this.CompList.GetById<ICommonApplicant>(this.ApplicantComponentId);
-      if (applicant != null && byId != null)
+      if (applicant != null && application != null)
       {
-        customError = byId.BeginTransaction("Update CDR Application");
-        if (customError.IsSuccess)
+        result = application.BeginTransaction("Update CDR Application");
+        if (result.IsSuccess)
         {
-          customError = this.CheckOtherPrimaryAccountHolders(byId, applicant);
-          if (customError.IsSuccess)
+          result = this.CheckOtherPrimaryAccountHolders(application, applicant);
+          if (result.IsSuccess)
           {
             if ((int) applicant.PrimaryKey > 1)
-              customError = byId.ContactLinks.RemoveByKey(applicant.PrimaryKey);
-            if (customError.IsSuccess)
-              customError = ((IComponent) byId.ContactLinks).Update();
+              result = application.ContactLinks.RemoveByKey(applicant.PrimaryKey);
+            if (result.IsSuccess)
+              result = ((IComponent) application.ContactLinks).Update();
           }
-          if (customError.IsSuccess)
+          if (result.IsSuccess)
           {
             if ((int) applicant.PrimaryKey > 1)
             {
-              customError = byId.UpdateContactLink(applicant);
+              result = application.UpdateContactLink(applicant);
             }
             else
             {
-              applicant.CommonApplication.PrimaryKey = byId.PrimaryKey;
+              applicant.CommonApplication.PrimaryKey = application.PrimaryKey;
               applicant.CommonApplication.LoadByKey();
-              customError = byId.AddContactLink(applicant, false);
+              result = application.AddContactLink(applicant, false);
             }
           }
-          if (customError.IsSuccess)
+          if (result.IsSuccess)
           {
-            customError = byId.CommitTransaction("Update CDR Application");
-            if (customError.IsSuccess)
+            result = application.CommitTransaction("Update CDR Application");
+            if (result.IsSuccess)
             {
-              customError = byId.LoadByKey();
+              result = application.LoadByKey();
               // After commit the applicant is replaced with a fresh component bound to the
               // reloaded application, so a later save starts from an empty applicant.
               applicant = (ICommonApplicant) this.NewComponent(((IReadOnlyComponent) applicant).MonikerName);
-              applicant.CommonApplication = byId;
+              applicant.CommonApplication = application;
             }
           }
           else
-            customError += byId.RollBackTransaction("Update CDR Application");
+            result += application.RollBackTransaction("Update CDR Application");
         }
       }
-      return customError;
+      return result;
     }
 
     /// <summary>
@@ -430,12 +428,12 @@ namespace Welririx.CDR
     protected virtual bool TransferRequiresApproval()
     {
       bool isApprovalRequired = false;
-      ICommonApplication byId = this.CompList.GetById<ICommonApplication>(this.ApplicationComponentId);
+      ICommonApplication application = this.CompList.GetById<ICommonApplication>(this.ApplicationComponentId);
       if (this.ChangeAccountTransferType == BillingAccountChangeTransferType.TransferFeeTransactions)
       {
         isApprovalRequired = true;
         CDRConfig config = (CDRConfig) Welririx.Core.ServerApplication.ConfigContext.GetConfig("CDR");
-        if (config != null && !config.TransferAllAccountRequiresApproval(((IApplicationBase) byId.Application).CDRProductFamily))
+        if (config != null && !config.TransferAllAccountRequiresApproval(((IApplicationBase) application.Application).CDRProductFamily))
           isApprovalRequired = false;
       }
       return isApprovalRequired;
@@ -498,17 +496,17 @@ namespace Welririx.CDR
       ICommonApplication application,
       ICommonApplicant applicantToUpdate)
     {
-      Result result1 = Result.Success;
+      Result result = Result.Success;
       ICommonApplicant primaryApplicant = null;
       // When the new primary is also the account holder, billing is set first, and any failure
       // there stops the primary switch.
       if (applicantToUpdate.IsRespAccountHolder && this.HasCDRBillingLicense)
-        result1 = this.OnRespAccountCheckYesClick(application, applicantToUpdate, application.CommonApplicationType.AccountType);
-      if (result1.IsSuccess)
+        result = this.OnRespAccountCheckYesClick(application, applicantToUpdate, application.CommonApplicationType.AccountType);
+      if (result.IsSuccess)
       {
-        result1 += application.GetPrimaryApplicant(ref primaryApplicant);
+        result += application.GetPrimaryApplicant(ref primaryApplicant);
         // NoDataFound means no current primary, so no flags are cleared.
-        if (result1.IsSuccess && !result1.IsNoDataFound)
+        if (result.IsSuccess && !result.IsNoDataFound)
         {
           primaryApplicant.IsPrimary = false;
           // In Single mode the primary and the account holder are one person, so the old primary
@@ -517,7 +515,7 @@ namespace Welririx.CDR
             primaryApplicant.IsRespAccountHolder = false;
         }
       }
-      return result1;
+      return result;
     }
 
     public virtual Result OnPrimaryCheckNoClick(ICommonApplicant applicant)
@@ -534,11 +532,10 @@ namespace Welririx.CDR
       ICommonApplication application,
       ICommonApplicant applicant)
     {
-      Result result = Result.Success;
-      Result customError = this.AddOrUpdateContactLinkInformation();
-      if (customError.IsSuccess)
-        customError = this.UpdateAccountKey(application);
-      return customError;
+      Result result = this.AddOrUpdateContactLinkInformation();
+      if (result.IsSuccess)
+        result = this.UpdateAccountKey(application);
+      return result;
     }
 
     public virtual Result OnRespAccountCheckYesClick(
@@ -546,9 +543,7 @@ namespace Welririx.CDR
       ICommonApplicant applicant,
       short accountType)
     {
-      Result result = Result.Success;
-      Result customError = CDRUtils.SetRespAccountHolder(application, applicant, accountType);
-      return customError;
+      return CDRUtils.SetRespAccountHolder(application, applicant, accountType);
     }
 
     public virtual Result OnRespAccountCheckNoClick(ICommonApplicant applicant)
@@ -563,14 +558,11 @@ namespace Welririx.CDR
       ICommonApplicant applicant,
       short accountType)
     {
-      Result result = Result.Success;
-      Result customError = this.OnPrimaryCheckYesClick(application, applicant);
-      return customError;
+      return this.OnPrimaryCheckYesClick(application, applicant);
     }
 
     protected virtual Result OnCheckApplicantCancel(ICommonApplicant applicant)
     {
-      Result result = Result.Success;
       applicant.IsRespAccountHolder = false;
       applicant.IsPrimary = false;
       this.CloseAndCancel();
@@ -587,11 +579,11 @@ namespace Welririx.CDR
       Result result = Result.Success;
       try
       {
-        GridState controlValContaining = this.GetControlValContaining<GridState>(gridId);
-        if (controlValContaining != null)
+        GridState gridState = this.GetControlValContaining<GridState>(gridId);
+        if (gridState != null)
         {
           IComponent component;
-          foreach (int deletedKey in controlValContaining.DeletedKeys)
+          foreach (int deletedKey in gridState.DeletedKeys)
           {
             component = null;
             result = applicants.FindByKey<IComponent>(deletedKey, ref component);
@@ -609,7 +601,7 @@ namespace Welririx.CDR
             if (!result.IsSuccess)
               break;
           }
-          result += controlValContaining.Refresh(true);
+          result += gridState.Refresh(true);
         }
       }
       catch (Exception ex)
@@ -627,16 +619,16 @@ namespace Welririx.CDR
       Result result = Result.Success;
       try
       {
-        GridState controlValContaining = this.GetControlValContaining<GridState>(gridId);
-        if (controlValContaining != null)
+        GridState gridState = this.GetControlValContaining<GridState>(gridId);
+        if (gridState != null)
         {
-          foreach (int deletedKey in controlValContaining.DeletedKeys)
+          foreach (int deletedKey in gridState.DeletedKeys)
           {
             result = applicants.RemoveByKey(deletedKey);
             if (!result.IsSuccess)
               break;
           }
-          result += controlValContaining.Refresh(true);
+          result += gridState.Refresh(true);
         }
       }
       catch (Exception ex)
@@ -648,17 +640,17 @@ namespace Welririx.CDR
 
     private void OpenChangeBillAccountApprovalWindow()
     {
-      ICommonApplication byId = (ICommonApplication) this.CompList.GetByID(this.ApplicationComponentId);
+      ICommonApplication application = (ICommonApplication) this.CompList.GetByID(this.ApplicationComponentId);
       // Checks the chosen transfer type before approval. Only the partial-paid-fees code produces
       // a message; other failures close nothing.
-      Result result = byId.Application.CheckBeforeChangingBillingAccount(this.ChangeAccountTransferType);
+      Result result = application.Application.CheckBeforeChangingBillingAccount(this.ChangeAccountTransferType);
       if (result.IsSuccess)
       {
         this.CloseModalView("OpenChangeBillAccountApproval");
         return;
       }
-      if (result.Code == 2290970L)
-        this.CloseModalView("HandleUnpaidFees", this.GetValidationMessage(byId, result));
+      if (result.Code == CDRResultCodes.ACCOUNT_CHANGE_MULTIFUNDRECEIPT_PARTIAL_PAID_FEE)
+        this.CloseModalView("HandleUnpaidFees", this.GetValidationMessage(application, result));
     }
 
     public virtual void OnTransferFeeTransactionsOption()
@@ -685,27 +677,27 @@ namespace Welririx.CDR
     /// </summary>
     protected virtual Result ApplicantEditSave(bool Edit)
     {
-      ICommonApplication byId = this.CompList.GetById<ICommonApplication>(this.ApplicationComponentId);
+      ICommonApplication application = this.CompList.GetById<ICommonApplication>(this.ApplicationComponentId);
       ICommonApplicant applicant = this.CompList.GetById<ICommonApplicant>(this.ApplicantComponentId);
-      Result val = Result.Success;
-      applicant.CommonApplication = byId;
-      val = applicant.CommonApplication.CommonApplicationType.LoadByKey();
-      if (val.IsSuccess)
-        val = this.CheckOtherPrimaryAccountHolders(byId, applicant);
-      if (Edit && val.IsSuccess)
-        val = byId.ContactLinks.RemoveByKey(applicant.PrimaryKey);
-      if (val.IsSuccess)
-        val = byId.ContactLinks.Add(applicant);
-      if (val.IsSuccess)
+      Result result = Result.Success;
+      applicant.CommonApplication = application;
+      result = applicant.CommonApplication.CommonApplicationType.LoadByKey();
+      if (result.IsSuccess)
+        result = this.CheckOtherPrimaryAccountHolders(application, applicant);
+      if (Edit && result.IsSuccess)
+        result = application.ContactLinks.RemoveByKey(applicant.PrimaryKey);
+      if (result.IsSuccess)
+        result = application.ContactLinks.Add(applicant);
+      if (result.IsSuccess)
       {
         // Renumbering keeps every in-memory key above 1, so unsaved rows stay distinct and are not
         // taken as the key of a new row.
-        this.MakeKey(byId.ContactLinks);
-        val = this.SetParentValues();
+        this.MakeKey(application.ContactLinks);
+        result = this.SetParentValues();
       }
-      if (val.IsSuccess)
-        val += this.CloseModalView(true, false);
-      return val;
+      if (result.IsSuccess)
+        result += this.CloseModalView(true, false);
+      return result;
     }
 
     protected virtual Result PrimaryCheckYesClickHandler()
@@ -713,15 +705,15 @@ namespace Welririx.CDR
       Result result = Result.Success;
       try
       {
-        ICommonApplication byId = this.CompList.GetById<ICommonApplication>(this.ApplicationComponentId);
+        ICommonApplication application = this.CompList.GetById<ICommonApplication>(this.ApplicationComponentId);
         ICommonApplicant applicantToUpdate = this.CompList.GetById<ICommonApplicant>(this.ApplicantComponentId);
-        result = this.OnPrimaryCheckYesClick(byId, applicantToUpdate);
+        result = this.OnPrimaryCheckYesClick(application, applicantToUpdate);
         // Warning means the account changed; with fees present the user picks a transfer option,
         // otherwise the page reloads. Other severities leave the result unchanged.
         switch (result.Severity)
         {
           case ResultSeverity.Warning:
-            if (((ICollection) ((IApplicationBase) byId.Application).Fees).Count > 0)
+            if (((ICollection) ((IApplicationBase) application.Application).Fees).Count > 0)
               result = this.CloseModalView("ChangeAccount");
             else
               result = this.CloseModalView("OnCloseAndReload", true);
@@ -730,7 +722,7 @@ namespace Welririx.CDR
             result = this.CloseModalView("OnCloseAndReload", true);
             break;
           case ResultSeverity.ERROR:
-            result = this.CloseModalView("HandleUnpaidFees", this.GetValidationMessage(byId, result));
+            result = this.CloseModalView("HandleUnpaidFees", this.GetValidationMessage(application, result));
             break;
         }
       }
@@ -744,13 +736,13 @@ namespace Welririx.CDR
     protected virtual Result RespAccountCheckYesClickHandler()
     {
       Result result = Result.Success;
-      ICommonApplication byId = this.CompList.GetById<ICommonApplication>(this.ApplicationComponentId);
+      ICommonApplication application = this.CompList.GetById<ICommonApplication>(this.ApplicationComponentId);
       ICommonApplicant applicant = this.CompList.GetById<ICommonApplicant>(this.ApplicantComponentId);
-      result = this.OnRespAccountCheckYesClick(byId, applicant, byId.CommonApplicationType.AccountType);
+      result = this.OnRespAccountCheckYesClick(application, applicant, application.CommonApplicationType.AccountType);
       switch (result.Severity)
       {
         case ResultSeverity.Warning:
-          if (((ICollection) ((IApplicationBase) byId.Application).Fees).Count > 0)
+          if (((ICollection) ((IApplicationBase) application.Application).Fees).Count > 0)
             result = this.CloseModalView("ChangeAccount");
           else
             result = this.CloseModalView("OnCloseAndReload", true);
@@ -759,7 +751,7 @@ namespace Welririx.CDR
           result = this.CloseModalView("OnCloseAndReload", false);
           break;
         case ResultSeverity.ERROR:
-          result = this.CloseModalView("HandleUnpaidFees", this.GetValidationMessage(byId, result));
+          result = this.CloseModalView("HandleUnpaidFees", this.GetValidationMessage(application, result));
           break;
       }
       return result;
@@ -768,13 +760,13 @@ namespace Welririx.CDR
     protected virtual Result CheckApplicantOkHandler()
     {
       Result result = Result.Success;
-      ICommonApplication byId = this.CompList.GetById<ICommonApplication>(this.ApplicationComponentId);
+      ICommonApplication application = this.CompList.GetById<ICommonApplication>(this.ApplicationComponentId);
       ICommonApplicant applicant = this.CompList.GetById<ICommonApplicant>(this.ApplicantComponentId);
-      result = this.OnCheckApplicantOk(byId, applicant, byId.CommonApplicationType.AccountType);
+      result = this.OnCheckApplicantOk(application, applicant, application.CommonApplicationType.AccountType);
       switch (result.Severity)
       {
         case ResultSeverity.Warning:
-          if (((ICollection) ((IApplicationBase) byId.Application).Fees).Count > 0)
+          if (((ICollection) ((IApplicationBase) application.Application).Fees).Count > 0)
             result = this.CloseModalView("ChangeAccount");
           else
             result = this.CloseModalView("OnCloseAndReload", true);
@@ -783,7 +775,7 @@ namespace Welririx.CDR
           result = this.CloseModalView("OnCloseAndReload", false);
           break;
         case ResultSeverity.ERROR:
-          result = this.CloseModalView("HandleUnpaidFees", this.GetValidationMessage(byId, result));
+          result = this.CloseModalView("HandleUnpaidFees", this.GetValidationMessage(application, result));
           break;
       }
       return result;
@@ -805,42 +797,42 @@ namespace Welririx.CDR
     /// </summary>
     private string ReplaceTokenInMessage(CDRProductFamily productFamily, string message)
     {
-      string str = string.Empty;
+      string noun = string.Empty;
       switch (productFamily)
       {
         case CDRProductFamily.Permit:
         case CDRProductFamily.Project:
         case CDRProductFamily.Admin:
         case CDRProductFamily.Business:
-          str = this.LoadLocalString("Application", this.GetType().BaseType);
+          noun = this.LoadLocalString("Application", this.GetType().BaseType);
           break;
         case CDRProductFamily.Case:
-          str = this.LoadLocalString("Case", this.GetType().BaseType);
+          noun = this.LoadLocalString("Case", this.GetType().BaseType);
           break;
         case CDRProductFamily.License:
         case CDRProductFamily.Rental:
-          str = this.LoadLocalString("License", this.GetType().BaseType);
+          noun = this.LoadLocalString("License", this.GetType().BaseType);
           break;
       }
-      return string.Format(message, str);
+      return string.Format(message, noun);
     }
 
     public Result UpdateAccountKey(ICommonApplication application)
     {
-      Result customError = Result.Success;
+      Result result = Result.Success;
       if (this.HasCDRBillingLicense)
       {
-        customError = application.LoadByKey();
+        result = application.LoadByKey();
         // Sets the active billing account and saves only when the application loaded; a failed
         // load or setting is returned as it is, and nothing is saved.
-        if (customError.IsSuccess && !customError.IsNoDataFound)
+        if (result.IsSuccess && !result.IsNoDataFound)
         {
-          customError = application.Application.SetActiveBillingAccount(application);
-          if (customError.IsSuccess)
-            customError = application.Application.Update();
+          result = application.Application.SetActiveBillingAccount(application);
+          if (result.IsSuccess)
+            result = application.Application.Update();
         }
       }
-      return customError;
+      return result;
     }
 
     /// <summary>
@@ -848,30 +840,30 @@ namespace Welririx.CDR
     /// </summary>
     private void MakeKey(IComponentCollection applicants)
     {
-      int num = 1;
+      int key = 1;
       foreach (ICommonApplicant applicant in (IEnumerable) applicants)
       {
-        ++num;
-        applicant.PrimaryKey = num;
+        ++key;
+        applicant.PrimaryKey = key;
       }
     }
 
     protected virtual Result ValidateApplicant(ICommonApplication application, ICommonApplicant applicant)
     {
-      Result customError = Result.Success;
+      Result result = Result.Success;
       // In Single mode the primary and account-holder flags must both be set or both be clear.
       if (application.CommonApplicationType.RespAccountHolder == CDRRespAccountHolder.Single && this.HasCDRBillingLicense && (!applicant.IsPrimary && applicant.IsRespAccountHolder || applicant.IsPrimary && !applicant.IsRespAccountHolder))
-        customError = new Result(2290981L, ResultSeverity.ERROR, "Primary/Account Holder setup validation error");
-      if (customError.IsSuccess)
+        result = new Result(2290981L, ResultSeverity.ERROR, "Primary/Account Holder setup validation error");
+      if (result.IsSuccess)
       {
-        IEnumerable<ICommonApplicant> cast = application.ContactLinks.Cast<ICommonApplicant>();
+        IEnumerable<ICommonApplicant> applicants = application.ContactLinks.Cast<ICommonApplicant>();
         // Any existing link that matches the applicant counts as a duplicate, including the
         // applicant's own link.
-        ICommonApplicant commonApplicant = cast.FirstOrDefault<ICommonApplicant>(x => x.CompareApplicant(applicant));
+        ICommonApplicant commonApplicant = applicants.FirstOrDefault<ICommonApplicant>(x => x.CompareApplicant(applicant));
         if (commonApplicant != null)
-          customError = new Result(2290976L, ResultSeverity.ERROR, "Duplicate contact");
+          result = new Result(2290976L, ResultSeverity.ERROR, "Duplicate contact");
       }
-      return customError;
+      return result;
     }
 
     public struct ResultCodesApplet
