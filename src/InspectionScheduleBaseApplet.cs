@@ -23,7 +23,7 @@ namespace Welririx.CDR
 
             // Set when at least one inspection had its schedule cleared because it failed the
             // schedule check; this changes the success message.
-            bool flag = false;
+            bool scheduleCleared = false;
             string warningIDs = "";
             string warningMessage = "";
             
@@ -74,9 +74,9 @@ namespace Welririx.CDR
                         // This result code marks a schedule condition failure that is reported as
                         // a warning: the inspection is unscheduled and saved rather than failing
                         // the whole batch.
-                        if (r.Code == 4748992)
+                        if (r.Code == InspectionResultCodes.ScheduleConditionFailed)
                         {
-                            flag = true;
+                            scheduleCleared = true;
                             if (warningIDs.Length > 0)
                             {
                                 
@@ -119,7 +119,7 @@ namespace Welririx.CDR
                 if (result.IsSuccess)
                 { 
                   
-                    if (!flag)
+                    if (!scheduleCleared)
                     {
                         warningMessage = base.LoadLocalString("UpdateSuccess", typeof(InspectionScheduleBaseApplet));
                     }

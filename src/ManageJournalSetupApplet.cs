@@ -167,9 +167,9 @@ namespace Welririx.CDR
 
 		private CDRFeeTransactionType getFeeTransactionEnumType(string id)
 		{
-			// Unparsable ids, such as the title node ids, map to 0, which callers treat as "no
+			// Unparsable ids, such as the title node ids, map to None, which callers treat as "no
 			// transaction type" and show the blank view.
-			var tranType = (CDRFeeTransactionType)0;
+			var tranType = CDRFeeTransactionType.None;
 			try
 			{
 				tranType = (CDRFeeTransactionType)Enum.Parse(typeof(CDRFeeTransactionType), id, true);
@@ -194,7 +194,7 @@ namespace Welririx.CDR
 			//
 			// Loads the tranType JournalSetup record. If journal setup record doesn't exist creates one
 			//
-			if (tranType != 0)
+			if (tranType != CDRFeeTransactionType.None)
 			{
 				result = GetJournalSetup(journalSetup, tranType);
 				//

@@ -436,7 +436,7 @@ namespace Welririx.CDR
                         result = CloseModalView();
                     }
                     // apply location rule problem
-                    else if (result.Code == 4783996L)
+                    else if (result.Code == CommonPlanCopy.LocationInUse)
                     {
                         SetValidationMessage(GetDecoratedName("ebLocation"), "Location is in use");
                         result = Result.Success;
@@ -468,7 +468,7 @@ namespace Welririx.CDR
                         result = CloseModalView();
                     }
                     // apply location rule problem
-                    else if (result.Code == 4783996L)
+                    else if (result.Code == CommonPlanCopy.LocationInUse)
                     {
                         SetValidationMessage(GetDecoratedName("ebLocation"), "Location is in use");
                         result = Result.Success;
@@ -500,7 +500,7 @@ namespace Welririx.CDR
                         result = CloseModalView();
                     }
                     // apply location rule problem
-                    else if (result.Code == 4783996L)
+                    else if (result.Code == CommonPlanCopy.LocationInUse)
                     {
                         SetValidationMessage(GetDecoratedName("ebLocation"), "Location is in use");
                         result = Result.Success;
@@ -532,7 +532,7 @@ namespace Welririx.CDR
                         result = CloseModalView();
                     }
                     // apply location rule problem
-                    else if (result.Code == 4783996L)
+                    else if (result.Code == CommonPlanCopy.LocationInUse)
                     {
                         SetValidationMessage(GetDecoratedName("ebLocation"), "Location is in use");
                         result = Result.Success;
@@ -584,7 +584,7 @@ namespace Welririx.CDR
                         result = CloseModalView();
                     }
                     // apply location rule problem
-                    else if (result.Code == 4783996L)
+                    else if (result.Code == CommonPlanCopy.LocationInUse)
                     {
                         SetValidationMessage(GetDecoratedName("ebLocation"), "Location is in use");
                         result = Result.Success;
@@ -616,7 +616,7 @@ namespace Welririx.CDR
                         result = CloseModalView();
                     }
                     // apply location rule problem
-                    else if (result.Code == 4783996L)
+                    else if (result.Code == CommonPlanCopy.LocationInUse)
                     {
                         SetValidationMessage(GetDecoratedName("ebLocation"), "Location is in use");
                         result = Result.Success;
@@ -648,7 +648,7 @@ namespace Welririx.CDR
                         result = CloseModalView();
                     }
                     // apply location rule problem
-                    else if (result.Code == 4783996L)
+                    else if (result.Code == CommonPlanCopy.LocationInUse)
                     {
                         SetValidationMessage(GetDecoratedName("ebLocation"), "Location is in use");
                         result = Result.Success;

@@ -415,7 +415,7 @@ namespace Welririx.CDR
                                     // This result code is shown as "Location is in use" on the
                                     // location field and then cleared to Success, so the popup
                                     // stays open for another choice instead of showing an error.
-                                    if (lobjResult.Code == 4783996)
+                                    if (lobjResult.Code == CommonPlanCopy.LocationInUse)
                                     {
                                         SetValidationMessage(GetDecoratedName("ebLocation"), "Location is in use");
                                         lobjResult = Result.Success;
