@@ -530,13 +530,13 @@ namespace Welririx.CDR
 			var returnState = false;
 			var journalSetup = (IJournalSetup)CompList.GetByID(m_Component);
 			var eventName = "CdrBudgetNumberFormula";
-			IWelririxEvent Oh = (IWelririxEvent)ServerApplication.NewComponent("Welririx.Core.WelririxEvent", null, CurrentUser);
-			Oh.ProductFamilyName = Moniker.GetFamilyName("Welririx.CDR.JournalSetup");
-			Oh.BusinessObjectName = Moniker.GetCompName("Welririx.CDR.JournalSetup");
-			Oh.Name = eventName;
-			Oh.Load();
+			IWelririxEvent formulaEvent = (IWelririxEvent)ServerApplication.NewComponent("Welririx.Core.WelririxEvent", null, CurrentUser);
+			formulaEvent.ProductFamilyName = Moniker.GetFamilyName("Welririx.CDR.JournalSetup");
+			formulaEvent.BusinessObjectName = Moniker.GetCompName("Welririx.CDR.JournalSetup");
+			formulaEvent.Name = eventName;
+			formulaEvent.Load();
 
-        foreach (IEventHandler ihandler in Oh.AssociatedEvents)
+        foreach (IEventHandler ihandler in formulaEvent.AssociatedEvents)
         {
             // Matching is exact and case-sensitive against the handler display name; the first
             // match wins.
