@@ -800,8 +800,6 @@ namespace Welririx.CDR
 
         public void OnSelectDeleteFeeType()
         {
-            Result result = Result.Success; ;
-            string nodeID = NullDefault.StringDefault;
             this.SaveStateValue(STATE_VALUE_ID_TREE_VIEW_MODE, "DeleteFeeType");
             string deletePromptMsg = LoadLocalString(STRING_RES_ID_DELETE_FEE_TYPE_CONFIRM_PROMPT_MSG, typeof(FeeLibraryApplet));
             OpenMessageBox(deletePromptMsg, CmdShowMessageBox.MessageBoxType.YesNo,
