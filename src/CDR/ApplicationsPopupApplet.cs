@@ -58,9 +58,7 @@ namespace Welririx.CDR
             string[] names = { "ApplicationNumber", "ApplicationType", "Status", "Description" };
             for (int i = 0; i < names.Length; i++)
                 found.Columns[i].ColumnName = names[i];
-            var grid = GetControlValue(GetGridName()) as GridState;
-            if (grid == null)
-                SetControlValue(GetGridName(), grid = new GridState(GetGridName()));
+            GridState grid = GridStateOf(GetGridName());
             Result result = grid.AddData(found, false);
             return found.Rows.Count > 0 ? result : OpenMessageBox("No applications found.");
         }

@@ -122,10 +122,7 @@ namespace Welririx.Search
                 return new Result(-1L, ResultSeverity.Error, "The search has no criteria");
             string table = first.CommonId.Split('.')[0];
             DataTable data = ComponentSearch.Search(first.Family, table, null, wheres, null, applet.CurrentUser);
-            var state = applet.GetControlValue(m_GridName) as GridState;
-            if (state == null)
-                applet.SetControlValue(m_GridName, state = new GridState(m_GridName));
-            return state.AddData(data, false);
+            return applet.GridStateOf(m_GridName).AddData(data, false);
         }
 
         /// <summary>
