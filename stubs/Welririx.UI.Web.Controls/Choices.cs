@@ -70,11 +70,6 @@ namespace Welririx.UI.Web.Controls
     /// </summary>
     public class DropDownBox : WxControl, ISearchableControl
     {
-        public bool IsVisible
-        {
-            set { Visible = value; }
-        }
-
         /// <summary>"SearchCombo_", unless the id has it already.</summary>
         public string SearchPrefix
         {

@@ -71,7 +71,7 @@ namespace Welririx.UI.Web.Controls
         {
             var grid = Parent as Grid;
             if (grid == null || grid.Applet == null) return null;
-            GridColumn kept = grid.State.Columns.FirstOrDefault(c => c.ID == ID);
+            GridColumn kept = grid.State.Columns[ID];
             return kept == this ? null : kept;
         }
 

@@ -217,11 +217,10 @@ namespace Welririx.UI.Web.Controls
         /// <summary>The data column of a grid column: its Bind, or the id itself.</summary>
         internal string DataColumnOf(string columnId)
         {
-            GridColumn column = Columns.FirstOrDefault(c => c.ID == columnId);
+            GridColumn column = Columns[columnId];
             return column != null && column.Bind != null ? column.Bind : columnId;
         }
 
-        /// <summary>The selected rows; clearing them clears the selection.</summary>
         /// <summary>A grid's columns, by position or by id (null when there is none).</summary>
         public class GridColumnList : List<GridColumn>
         {
@@ -242,6 +241,7 @@ namespace Welririx.UI.Web.Controls
             }
         }
 
+        /// <summary>The selected rows; clearing them clears the selection.</summary>
         public class GridRowList : List<GridRow>
         {
             private readonly GridState m_State;
@@ -304,7 +304,7 @@ namespace Welririx.UI.Web.Controls
             {
                 get
                 {
-                    GridColumn column = m_State.Columns.FirstOrDefault(c => c.ID == columnId)
+                    GridColumn column = m_State.Columns[columnId]
                         ?? new GridColumn { ID = columnId, Bind = columnId };
                     return new GridCell(column, m_Value(columnId));
                 }
