@@ -32,13 +32,6 @@ namespace Welririx.CDR.Tests
             return state.Data.Rows.Cast<DataRow>().Select(r => r["BillType.BillType"].ToString()).ToArray();
         }
 
-        private static object Scalar(string sql)
-        {
-            DataSet ds;
-            Assert.True(DataServices.ExecSQL(DataProvider.Default, sql, null, out ds).IsSuccess);
-            return ds.Tables[0].Rows[0][0];
-        }
-
         /// <summary>Opens the setup modal from the popup and saves a bill type named as given.</summary>
         private static BillTypeAddApplet Create(BillTypePopupApplet popup, string name)
         {
@@ -56,7 +49,7 @@ namespace Welririx.CDR.Tests
         [Fact]
         public void Search_lists_current_utility_bill_types_and_a_name_narrows_it()
         {
-            Scalar("INSERT INTO BILLING.BILLTYPE (BILLTYPE, EFFECTIVEDATE, EXPIREDATE, BILLINGFAMILY) VALUES "
+            PlanTrackingTests.Scalar("INSERT INTO BILLING.BILLTYPE (BILLTYPE, EFFECTIVEDATE, EXPIREDATE, BILLINGFAMILY) VALUES "
                 + "('SRCH CURRENT', CURRENT_DATE, NULL, " + (int)Constants.BillingFamily.Utility + "), "
                 + "('SRCH LATER', CURRENT_DATE, CURRENT_DATE + 30, " + (int)Constants.BillingFamily.Utility + "), "
                 + "('SRCH EXPIRED', CURRENT_DATE - 30, CURRENT_DATE - 1, " + (int)Constants.BillingFamily.Utility + "), "
@@ -103,8 +96,8 @@ namespace Welririx.CDR.Tests
             Assert.False(again.IsClosed);
             var box = again.Commands.OfType<CmdShowMessageBox>().Single();
             Assert.Equal("Bill Type already exists", box.Message);
-            Assert.Equal(1L, Convert.ToInt64(Scalar("SELECT COUNT(*) FROM BILLING.BILLTYPE WHERE BILLTYPE = 'SEWER'")));
-            Assert.Equal(5L, Convert.ToInt64(Scalar("SELECT COUNT(*) FROM BILLING.LINEITEMSETUP WHERE CODE LIKE 'SEWER %'")));
+            Assert.Equal(1L, Convert.ToInt64(PlanTrackingTests.Scalar("SELECT COUNT(*) FROM BILLING.BILLTYPE WHERE BILLTYPE = 'SEWER'")));
+            Assert.Equal(5L, Convert.ToInt64(PlanTrackingTests.Scalar("SELECT COUNT(*) FROM BILLING.LINEITEMSETUP WHERE CODE LIKE 'SEWER %'")));
         }
 
         [Fact]
@@ -118,9 +111,9 @@ namespace Welririx.CDR.Tests
 
             Assert.True(popup.OnBillTypeDelete().IsSuccess);
             Assert.DoesNotContain("TRASH", Names(popup));
-            Assert.Equal(0L, Convert.ToInt64(Scalar("SELECT COUNT(*) FROM BILLING.BILLTYPE WHERE BILLTYPE = 'TRASH'")));
-            Assert.Equal(0L, Convert.ToInt64(Scalar("SELECT COUNT(*) FROM BILLING.LINEITEMSETUP WHERE CODE LIKE 'TRASH %'")));
-            Assert.Equal(0L, Convert.ToInt64(Scalar("SELECT COUNT(*) FROM BILLING.BILLTYPELINEITEMSETUP WHERE BILLTYPEKEY = " + key)));
+            Assert.Equal(0L, Convert.ToInt64(PlanTrackingTests.Scalar("SELECT COUNT(*) FROM BILLING.BILLTYPE WHERE BILLTYPE = 'TRASH'")));
+            Assert.Equal(0L, Convert.ToInt64(PlanTrackingTests.Scalar("SELECT COUNT(*) FROM BILLING.LINEITEMSETUP WHERE CODE LIKE 'TRASH %'")));
+            Assert.Equal(0L, Convert.ToInt64(PlanTrackingTests.Scalar("SELECT COUNT(*) FROM BILLING.BILLTYPELINEITEMSETUP WHERE BILLTYPEKEY = " + key)));
         }
     }
 }

@@ -31,13 +31,6 @@ namespace Welririx.CDR.Tests
             Assert.True(applet.InvokeHandler(handler).IsSuccess);
         }
 
-        private static object Scalar(string sql)
-        {
-            DataSet ds;
-            Assert.True(DataServices.ExecSQL(DataProvider.Default, sql, null, out ds).IsSuccess);
-            return ds.Tables[0].Rows.Count == 0 ? null : ds.Tables[0].Rows[0][0];
-        }
-
         /// <summary>Adds a version in the version modal, as its page does.</summary>
         private static void AddVersion(FeeLibraryApplet applet, DateTime effective, decimal amount)
         {
@@ -88,22 +81,22 @@ namespace Welririx.CDR.Tests
             Assert.Null(applet.ModalUrl);
             Assert.True(applet.InvokeHandler("OnSave").IsSuccess);
 
-            object key = Scalar("SELECT FEETYPEKEY FROM CDR.FEETYPE WHERE FEECODE = 'T01' AND CDRPRODUCTFAMILY = " + (int)CDRProductFamily.Planning);
+            object key = PlanTrackingTests.Scalar("SELECT FEETYPEKEY FROM CDR.FEETYPE WHERE FEECODE = 'T01' AND CDRPRODUCTFAMILY = " + (int)CDRProductFamily.Planning);
             Assert.NotNull(key);
-            Assert.Equal(75m, Convert.ToDecimal(Scalar("SELECT AMOUNT FROM CDR.FEETYPEVERSION WHERE FEETYPEKEY = " + key)));
+            Assert.Equal(75m, Convert.ToDecimal(PlanTrackingTests.Scalar("SELECT AMOUNT FROM CDR.FEETYPEVERSION WHERE FEETYPEKEY = " + key)));
             string nodeId = TreeSelectionState.Of(applet, Tree).Nodes.Single(n => n.Text == "T01 - Test Fee").NodeId;
 
             Click(applet, nodeId, "OnSelectUpdateFeeType");
             feeType.SetProperty("FeeDescription", "Renamed Fee");
             Assert.True(applet.InvokeHandler("OnSave").IsSuccess);
-            Assert.Equal("Renamed Fee", Scalar("SELECT FEEDESCRIPTION FROM CDR.FEETYPE WHERE FEETYPEKEY = " + key));
+            Assert.Equal("Renamed Fee", PlanTrackingTests.Scalar("SELECT FEEDESCRIPTION FROM CDR.FEETYPE WHERE FEETYPEKEY = " + key));
 
             Click(applet, nodeId, "OnSelectDeleteFeeType");
             var box = applet.Commands.OfType<CmdShowMessageBox>().Last();
             box.Callback("No");
-            Assert.NotNull(Scalar("SELECT FEETYPEKEY FROM CDR.FEETYPE WHERE FEETYPEKEY = " + key));
+            Assert.NotNull(PlanTrackingTests.Scalar("SELECT FEETYPEKEY FROM CDR.FEETYPE WHERE FEETYPEKEY = " + key));
             box.Callback("Yes");
-            Assert.Null(Scalar("SELECT FEETYPEKEY FROM CDR.FEETYPE WHERE FEETYPEKEY = " + key));
+            Assert.Null(PlanTrackingTests.Scalar("SELECT FEETYPEKEY FROM CDR.FEETYPE WHERE FEETYPEKEY = " + key));
             Assert.DoesNotContain(TreeSelectionState.Of(applet, Tree).Nodes, n => n.NodeId == nodeId);
         }
 
@@ -125,7 +118,7 @@ namespace Welririx.CDR.Tests
         public void Renaming_a_fee_type_renames_its_access_groups()
         {
             const string Groups = "SELECT COUNT(*) FROM SECURITY.ACCESSGROUP WHERE NAME = ";
-            long before = Convert.ToInt64(Scalar(Groups + "'STD01 - Permit Fee'"));
+            long before = Convert.ToInt64(PlanTrackingTests.Scalar(Groups + "'STD01 - Permit Fee'"));
             var applet = Open("Building");
             Click(applet, "ROOT@@Standard", "OnExpandTreeNode");
             string nodeId = TreeSelectionState.Of(applet, Tree).Nodes.Single(n => n.Text == "STD01 - Permit Fee").NodeId;
@@ -133,8 +126,8 @@ namespace Welririx.CDR.Tests
             ((IFeeType)applet.CompList.GetByID("FeeType")).SetProperty("FeeDescription", "Building Permit Fee");
 
             Assert.True(applet.InvokeHandler("OnSave").IsSuccess);
-            Assert.Equal(1L, Convert.ToInt64(Scalar(Groups + "'STD01 - Building Permit Fee'")));
-            Assert.Equal(before - 1, Convert.ToInt64(Scalar(Groups + "'STD01 - Permit Fee'")));
+            Assert.Equal(1L, Convert.ToInt64(PlanTrackingTests.Scalar(Groups + "'STD01 - Building Permit Fee'")));
+            Assert.Equal(before - 1, Convert.ToInt64(PlanTrackingTests.Scalar(Groups + "'STD01 - Permit Fee'")));
         }
 
         [Fact]

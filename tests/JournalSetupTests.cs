@@ -56,9 +56,7 @@ namespace Welririx.CDR.Tests
 
         private static object Saved(CDRFeeTransactionType type, string column)
         {
-            DataSet ds;
-            Assert.True(DataServices.ExecSQL(DataProvider.Default, "SELECT " + column + " FROM CDR.JOURNALSETUP WHERE FEETRANSACTIONTYPE = " + (int)type, null, out ds).IsSuccess);
-            return ds.Tables[0].Rows.Count == 0 ? null : ds.Tables[0].Rows[0][0];
+            return PlanTrackingTests.Scalar("SELECT " + column + " FROM CDR.JOURNALSETUP WHERE FEETRANSACTIONTYPE = " + (int)type);
         }
 
         private static bool SaveEnabled(VisualApplet applet)
