@@ -58,7 +58,7 @@ namespace Welririx.CDR.Tests
             VisualApplet change = Opened(3, "OnChangeSite", out viewer);
             Assert.True(change.InvokeHandler("OnFindProperty").IsSuccess);
             VisualApplet search = PlanTrackingTests.Child(change);
-            GridState found = (GridState)search.GetControlValue("gdSearch");
+            GridState found = Markup.Grid(search, "~/CDR/PropertySearchPopup.ascx", "gdSearch");
             found.SelectedKeys.Add(found.RowKey(found.Data.Rows.Cast<DataRow>().Single(r => r["PropertyInformation.PropertyID"].Equals("PR-2002"))));
             Assert.True(search.InvokeHandler("OnSelect").IsSuccess);
             Assert.True(change.InvokeHandler("OnSave").IsSuccess);
